@@ -1,0 +1,29 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using Microsoft.EntityFrameworkCore;
+
+namespace DORBENO.DatabaseAccess.FenvozoDataModels;
+
+[Table("ATVariableInstanceString")]
+[Index("ReferenceId", Name = "RefID")]
+public partial class AtvariableInstanceString
+{
+    [Key]
+    [Column("InstanceID")]
+    public int InstanceId { get; set; }
+
+    [Column("VariableID")]
+    public int VariableId { get; set; }
+
+    [StringLength(255)]
+    public string? Value { get; set; }
+
+    [Column("ReferenceID")]
+    public int? ReferenceId { get; set; }
+
+    [StringLength(50)]
+    public string? Name { get; set; }
+
+    public int DataType { get; set; }
+}

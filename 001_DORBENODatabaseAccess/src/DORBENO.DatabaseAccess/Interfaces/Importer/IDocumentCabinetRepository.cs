@@ -1,0 +1,6 @@
+namespace DORBENO.DatabaseAccess.Interfaces.Importer;
+
+public interface IDocumentCabinetRepository
+{
+    Task<Dictionary<string, int>> GetCabinetDataAsync();
+}

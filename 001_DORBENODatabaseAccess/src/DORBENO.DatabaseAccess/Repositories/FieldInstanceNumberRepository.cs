@@ -1,0 +1,32 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using DORBENO.DatabaseAccess.Interfaces;
+using DORBENO.DatabaseAccess.FenvozoDataContext;
+using DORBENO.DatabaseAccess.FenvozoDataModels;
+using Microsoft.EntityFrameworkCore;
+
+
+namespace DORBENO.DatabaseAccess.Repositories;
+
+public class FieldInstanceNumberRepository: FENVOZORepository<AtfieldInstanceNumber>, IFieldInstanceNumberRepository
+{
+    private readonly GalveVik2015Context _dbContext;
+    
+    public async Task<bool> UpdateOrInsertValueAsync(int fieldId, int workItemId, decimal newValue)
+    {
+        AtfieldInstanceNumber tableToUpdate =
+            await _dbContext.AtfieldInstanceNumbers.FirstOrDefaultAsync(fis => fis.WorkItemId == workItemId && fis.FieldId == fieldId);
+        
+        if (tableToUpdate == null)
+        {
+            tableToUpdate = new AtfieldInstanceNumber
+                { WorkItemId = workItemId, FieldId = fieldId, FieldValue = newValue };
+            _dbContext.AtfieldInstanceNumbers.Add(tableToUpdate);
+            return await _dbContext.SaveChangesAsync() > 0;
+        }
+        
+        tableToUpdate.FieldValue = newValue;
+        return await _dbContext.SaveChangesAsync() > 0;
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Linq;
+using System.Runtime.ConstrainedExecution;
+using System.Threading.Tasks;
+using DORBENO.DatabaseAccess.Interfaces;
+using DORBENO.DatabaseAccess.FenvozoDataContext;
+using DORBENO.DatabaseAccess.FenvozoDataModels;
+using Microsoft.Data.SqlClient;
+using Microsoft.EntityFrameworkCore;
+
+
+namespace DORBENO.DatabaseAccess.Repositories;
+
+public class FieldInstanceDateRepository: FENVOZORepository<AtfieldInstanceDate>, IFieldInstanceDateRepository
+{
+    private readonly GalveVik2015Context _dbContext;
+
+    public async Task<bool> UpdateOrInsertValueAsync(int fieldId, int workItemId, DateTime newValue)
+    {
+        AtfieldInstanceDate tableToUpdate =
+            await _dbContext.AtfieldInstanceDates.FirstOrDefaultAsync(fis => fis.WorkItemId == workItemId && fis.FieldId == fieldId);
+
+        if (tableToUpdate == null)
+        {
+            tableToUpdate = new AtfieldInstanceDate
+                { WorkItemId = workItemId, FieldId = fieldId, FieldValue = newValue };
+            _dbContext.AtfieldInstanceDates.Add(tableToUpdate);
+            int changesDateInsert = await _dbContext.SaveChangesAsync();
+            return changesDateInsert > 0;
+        }
+
+        tableToUpdate.FieldValue = newValue;
+        int changes = await _dbContext.SaveChangesAsync();
+        return changes > 0;
+    }
+    
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace DORBENO.Core.DTO
+{
+    /// <summary>
+    /// Data Transfer Object representing response containing template identification information
+    /// and permission fields.
+    /// </summary>
+    public class DocumentTemplateLitimResponseDTO
+    {
+        public Guid TemplateId { get; set; }
+        
+        public string? TemplateName { get; set; }
+        
+        public ProcessFieldPermissionsDTO[]? Fields { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace DORBENO.Core.DTO.IAdmin.Schedules;
+
+public class ScheduleUpdateRequestDTO : ScheduleCreateRequestDTO
+{
+    public int StatusId { get; set; }
+}

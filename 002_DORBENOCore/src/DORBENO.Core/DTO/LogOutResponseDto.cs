@@ -1,0 +1,6 @@
+namespace DORBENO.Core.DTO;
+
+public class LogOutResponseDto
+{
+    public bool LogOutSuccessful { get; set; }
+}

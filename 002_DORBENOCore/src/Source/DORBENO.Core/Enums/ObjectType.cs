@@ -1,0 +1,12 @@
+namespace DORBENO.Core.Enums;
+
+public enum ObjectType : int
+{
+    TheSystem, // all applications rights
+    Process,
+    Queue,
+    Button,
+    FolderField,
+    DocumentField,
+    DocumentCabinet
+}

@@ -1,0 +1,9 @@
+namespace DORBENO.Core.Enums;
+
+public enum ServerRequest
+{
+    NewWorkItem = 1,
+    ForwardExistingWorkItem = 9,
+    FinishWorkItem = 10,
+    ErrorWorkItem = 999
+}

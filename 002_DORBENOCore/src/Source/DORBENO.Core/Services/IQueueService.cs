@@ -1,0 +1,10 @@
+using DORBENO.Core.DTO;
+using DORBENO.Core.Models;
+using DORBENO.Core.Models.Request;
+
+namespace DORBENO.Core.Services;
+
+public interface IQueueService
+{
+    Task<CodeResponse<ListQueuesResponseDTO>> ListQueues(ListQueuesRequest listQueuesRequest);
+}

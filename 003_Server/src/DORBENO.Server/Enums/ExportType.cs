@@ -1,0 +1,8 @@
+namespace DORBENO.Server.Enums
+{
+    public enum ExportType : byte
+    {
+        Documents = 1,
+        Fields = 2,
+    }
+}

@@ -1,0 +1,70 @@
+#pragma warning disable SYSLIB0014
+namespace DORBENO.Server.Utils;
+
+using System;
+using System.Net;
+using System.Net.Mail;
+using Core.Models;
+
+internal static class MailSender
+{
+    internal static bool SendEmail(MailTask mailTask, string host, string userName, string password)
+    {
+        // Check for port number in host name
+        string[] s1 = host.Split(':');
+        int port = 25;
+        if (s1.Length > 1)
+        {
+            host = s1[0];
+            _ = int.TryParse(s1[1], out port);
+        }
+
+        SmtpClient client = new SmtpClient(host, port)
+        {
+            DeliveryMethod = SmtpDeliveryMethod.Network,
+            UseDefaultCredentials = false,
+            Credentials = new NetworkCredential(userName.Trim(), password.Trim()),
+            EnableSsl = true
+        };
+        MailAddress msgFrom = new MailAddress(mailTask.From);
+        MailAddress from = new MailAddress(mailTask.ReplyTo);
+
+        foreach (string recipient in mailTask.Recipients)
+        {
+            MailAddress to = new MailAddress(recipient);
+
+            MailMessage msg = new MailMessage(msgFrom, to)
+            {
+                Priority = mailTask.Priority,
+                ReplyToList = {from},
+                Subject = mailTask.Subject,
+                SubjectEncoding = System.Text.Encoding.UTF8,
+                Body = mailTask.Message,
+                BodyEncoding = System.Text.Encoding.UTF8,
+                IsBodyHtml = true
+            };
+
+            // Add CC recipients if any
+            foreach (string cc in mailTask.CC)
+            {
+                if (!string.IsNullOrWhiteSpace(cc))
+                {
+                    msg.CC.Add(new MailAddress(cc));
+                }
+            }
+
+            // Add BCC recipients if any
+            foreach (string bcc in mailTask.BCC)
+            {
+                if (!string.IsNullOrWhiteSpace(bcc))
+                {
+                    msg.Bcc.Add(new MailAddress(bcc));
+                }
+            }
+            client.Send(msg);
+        }
+
+        return true;
+    }
+}
+#pragma warning restore SYSLIB0014

@@ -1,0 +1,21 @@
+using DORBENO.Core.Enums;
+using DORBENO.Core.Helpers;
+using DORBENO.Server.Helpers.TriggerProcessors;
+
+namespace IxnoNex.Helpers.TriggerProcessors
+{
+    internal static class TriggerProcessorFactory
+    {
+        public static ITriggerProcessor GetTriggerProcessor(ATTriggerAction triggerAction, IMessageProcessor messageProcessor)
+        {
+            return triggerAction switch
+            {
+                ATTriggerAction.Email => new EmailTriggerProcessor(messageProcessor),
+                ATTriggerAction.MoveToEvent => new MoveToEventTriggerProcessor(),
+                ATTriggerAction.MoveToProcess => new MoveToProcessTriggerProcessor(),
+                ATTriggerAction.AssignFolderFieldValueFromQueryResult => new AssignFolderFieldValueFromQueryTriggerProcessor(),
+                _ => throw new NotImplementedException($"Trigger action '{triggerAction}' is not implemented.")
+            };
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using DORBENO.Server;
+using DORBENO.Server.Configuration;
+using DORBENO.Server.Extensions;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Serilog;
+using Syncfusion.Licensing;
+
+var builder = Host.CreateApplicationBuilder(args);
+
+string strSfPdfLicense = "YOUR-SYNCFUSION-LICENSE-KEY";
+
+SyncfusionLicenseProvider.RegisterLicense(strSfPdfLicense);
+
+var Services = builder.Services;
+
+Log.Logger = new LoggerConfiguration()
+    .ReadFrom.Configuration(builder.Configuration)
+    .CreateLogger();
+Services.AddSingleton(Log.Logger);
+Services.AddSerilog();
+
+Services.Configure<ProcessAgent>(builder.Configuration.GetSection("ProcessAgent"));
+Services.AddHostedService<Worker>();
+
+Services.RegisterDependencies(builder.Configuration);
+
+var host = builder.Build();
+host.Run();

@@ -1,0 +1,89 @@
+using System.Data;
+using System.Diagnostics;
+using DORBENO.Core;
+using DORBENO.Core.Models.Processing;
+using Microsoft.Data.SqlClient;
+
+namespace DORBENO.Server.EventProcessors;
+
+public class CodeProcessor : EventProcessor
+{
+    private Serilog.ILogger _logger;
+
+    public override async Task<bool> ProcessEventAsync(EventModel eventData, int processId)
+    {
+        await using SqlConnection sqlConnection = new SqlConnection(ConnectionString);
+        {
+            string Sql = "SELECT TOP (1) codeName, codePath, codeArgs FROM ATCode With (NoWait) where processId = @processId AND EventId = @eventId";
+            SqlDataAdapter da = new SqlDataAdapter(Sql, sqlConnection);
+            da.SelectCommand.Parameters.AddWithValue("@processId", eventData.CurrentProcessId);
+            da.SelectCommand.Parameters.AddWithValue("@eventId", eventData.CurrentEventId);
+
+            DataSet ds = new DataSet();
+            da.Fill(ds);
+
+            string codePath = ds.Tables[0].Rows[0][1].ToString();
+            string codeArgs = ds.Tables[0].Rows[0][2].ToString() ?? "";
+
+            var process = new Process()
+            {
+                StartInfo = new ProcessStartInfo()
+                {
+                    FileName = codePath,
+                    Arguments = codeArgs,
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                    CreateNoWindow = true
+                }
+            };
+
+            process.Start();
+
+            string stdout = "";
+
+            string stderr = "";
+
+            while (!process.StandardOutput.EndOfStream || !process.StandardError.EndOfStream)
+            {
+                if (!process.StandardOutput.EndOfStream)
+                {
+                    var tmp = process.StandardOutput.ReadLine();
+                    if (tmp != null) stdout += tmp + "\n";
+                }
+
+                if (!process.StandardError.EndOfStream)
+                {
+                    var tmp = process.StandardError.ReadLine();
+                    if (tmp != null) stderr += tmp + "\n";
+                }
+            }
+
+            await process.WaitForExitAsync();
+
+            var serverRequest = process.ExitCode == 0 ? 9 : 999;
+
+            Sql =
+                "UPDATE ATWorkItemReference SET EventID = @nextEventId, ServerRequest = @serverRequest, ServerRequestParam = NULL, LastActionDate = @lastActionDate WHERE WorkItemID = @workItemId";
+
+            var sqlAction = new SqlCommand(Sql, sqlConnection);
+            sqlAction.Parameters.AddWithValue("@nextEventId", (object)eventData.NextEventId ?? DBNull.Value);
+            sqlAction.Parameters.AddWithValue("@serverRequest", serverRequest);
+            sqlAction.Parameters.AddWithValue("@lastActionDate", DateTime.Now);
+            sqlAction.Parameters.AddWithValue("@workItemId", eventData.WorkItemId);
+
+            if (sqlConnection.State != ConnectionState.Open)
+            {
+                await sqlConnection.OpenAsync();
+            }
+
+            await sqlAction.ExecuteNonQueryAsync();
+
+            if (process.ExitCode != 0)
+                _logger.Error("WorkItem {WorkItemId} did not return successful exit code for Code task. Exit code: {ExitCode}\nSTDOUT: {StdOut}\nSTDERR: {StdErr}",
+                    eventData.WorkItemId, process.ExitCode, stdout, stderr);
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using DORBENO.Core;
+using DORBENO.Core.Enums;
+using DORBENO.Core.Helpers;
+using DORBENO.DatabaseAccess.Extensions;
+using DORBENO.Server.EventProcessors;
+using DORBENO.Services.Helpers;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Configuration;
+
+namespace DORBENO.Server.Extensions;
+
+internal static class ServiceCollectionExtensions
+{
+    internal static IServiceCollection RegisterDependencies(this IServiceCollection services, IConfiguration configuration)
+    {
+        // database
+        services.RegisterDatabaseAccess(configuration);
+
+        // add helpers
+        services.AddTransient<IMessageProcessor, MessageProcessor>();
+
+        // register processors
+        services.AddKeyedScoped<IEventProcessor, StartProcessor>(ATEventType.Start);
+        services.AddKeyedScoped<IEventProcessor, StopProcessor>(ATEventType.Stop);
+        services.AddKeyedScoped<IEventProcessor, QueueProcessor>(ATEventType.Queue);
+        services.AddKeyedScoped<IEventProcessor, InboxProcessor>(ATEventType.Inbox);
+        services.AddKeyedScoped<IEventProcessor, TrackingProcessor>(ATEventType.Tracking);
+        services.AddKeyedScoped<IEventProcessor, MailProcessor>(ATEventType.Email);
+        services.AddKeyedScoped<IEventProcessor, DecisionProcessor>(ATEventType.Condition);
+        services.AddKeyedScoped<IEventProcessor, CodeProcessor>(ATEventType.Code);
+        services.AddKeyedScoped<IEventProcessor, TimerProcessor>(ATEventType.Timer);
+        services.AddKeyedScoped<IEventProcessor, SetDataProcessor>(ATEventType.SetInstanceData);
+        services.AddKeyedScoped<IEventProcessor, RuleProcessor>(ATEventType.Rule);
+        services.AddKeyedScoped<IEventProcessor, ExportProcessor>(ATEventType.Export);
+        services.AddKeyedScoped<IEventProcessor, ConvertProcessor>(ATEventType.Convert);
+
+        return services;
+    }
+}

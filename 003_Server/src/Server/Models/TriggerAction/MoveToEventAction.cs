@@ -1,0 +1,6 @@
+namespace DORBENO.Server.Models.TriggerActionModels;
+
+internal class MoveToEventTriggerAction
+{
+    public int EventId { get; set; }
+}

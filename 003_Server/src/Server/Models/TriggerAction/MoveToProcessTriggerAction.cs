@@ -1,0 +1,6 @@
+namespace DORBENO.Server.Models.TriggerActionModels;
+
+internal class MoveToProcessTriggerAction
+{
+    public int ProcessId { get; set; }
+}

@@ -1,0 +1,9 @@
+using DORBENO.LdapClient.Models;
+
+namespace DORBENO.LdapClient.Interfaces
+{
+    public interface ILdapClient
+    {
+        LdapLogInResponse LdapLogIn(LdapLogInRequest ldapLogInRequest);
+    }
+}

@@ -1,0 +1,24 @@
+using DORBENO.Core.Enums;
+using DORBENO.Core.EventTrigger;
+using DORBENO.Core.Models.TriggerAction;
+using DORBENO.DatabaseAccess.Interfaces;
+using Newtonsoft.Json;
+
+namespace DORBENO.Services.EventTrigger
+{
+    public class MoveToEventTriggerProcessor : ITriggerProcessor
+    {
+        private IWorkItemReferenceRepository _workItemReferenceRepository;
+
+        public MoveToEventTriggerProcessor(IWorkItemReferenceRepository workItemReferenceRepository)
+        {
+            _workItemReferenceRepository = workItemReferenceRepository;
+        }
+
+        public async Task<bool> ProcessTrigger(string triggerAction, int workItemId)
+        {
+            var action = JsonConvert.DeserializeObject<MoveToEventTriggerAction>(triggerAction);
+            return await _workItemReferenceRepository.UpdateEventId(workItemId, action.EventId);
+        }
+    }
+}

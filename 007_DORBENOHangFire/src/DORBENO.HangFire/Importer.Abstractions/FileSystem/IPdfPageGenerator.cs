@@ -1,0 +1,6 @@
+namespace DORBENO.Importer.Abstractions.FileSystem;
+
+public interface IPdfPageGenerator<in T>
+{
+    string Generate(T data);
+}

@@ -1,0 +1,6 @@
+namespace DORBENO.Importer.Abstractions.Interfaces;
+
+public interface IDocumentValidator
+{
+    bool ValidatePdf(string pdfFilePath);
+}
