@@ -19,9 +19,9 @@ namespace DORBENO.DatabaseAccess.Interfaces
         /// whether any entity meets the condition.</returns>
         Task<bool> AnyAsync(Expression<Func<T, bool>> predicate);
 
-        Task<List<T>> ListAsync(Expression<Func<T, bool>> predicate = null, params Expression<Func<T, object>>[] includes);
+        Task<List<T>> ListAsync(Expression<Func<T, bool>> predicate = null, params Expression<Func<T, object>>[] includeEntities);
 
-        Task<T> FindAsync(Expression<Func<T, bool>> predicate = null, params Expression<Func<T, object>>[] includes);
+        Task<T> FindAsync(Expression<Func<T, bool>> predicate = null, params Expression<Func<T, object>>[] includeEntities);
 
         Task AddAsync(T entity);
 

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using DORBENO.Core.Enums;
 using DORBENO.DatabaseAccess.FenvozoDataModels;
 using DORBENO.Core.Models;
-using DORBENO.Core.Models.Processing.EventGeneration;
 
 namespace DORBENO.DatabaseAccess.Interfaces;
 

@@ -21,6 +21,12 @@ namespace DORBENO.DatabaseAccess.Repositories
         private GalveVik2015Context _fenvozoDataContext;
         private ILogger _logger;
 
+        public ProcessRepository(GalveVik2015Context context, ILogger logger) : base(context)
+        {
+            _fenvozoDataContext = context;
+            _logger = logger;
+        }
+
         /// <summary>
         /// Retrieves the list of processes that the current user is allowed to view, and filters
         /// the list based on the specified search criteria.
@@ -37,7 +43,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                  from right in user.Parents.SelectMany(parent => parent.Atrights)
                  where user.UserName.ToLower() == userName.ToLower()
                      && right.ObjectType == 1
-                     && right.AllowRights == (int)ATRightAllowRight.Ter
+                     && right.AllowRights == (int)ATRightAllowRight.UseProcess
                  select right.ObjectGuid)
                 .Distinct();
 

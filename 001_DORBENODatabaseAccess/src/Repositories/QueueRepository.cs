@@ -17,6 +17,12 @@ namespace DORBENO.DatabaseAccess.Repositories
         private GalveVik2015Context _fenvozoDataContext;
         private ILogger _logger;
 
+        public QueueRepository(GalveVik2015Context context, ILogger logger) : base(context)
+        {
+            _fenvozoDataContext = context;
+            _logger = logger;
+        }
+
         /// <summary>
         /// Retrieves the list of queues that the user is allowed to view.
         /// </summary>
@@ -28,7 +34,7 @@ namespace DORBENO.DatabaseAccess.Repositories
 
             var allowedQueuesGuids = (from user in _fenvozoDataContext.Atusers.AsNoTracking()
                                       from right in user.Parents.SelectMany(parent => parent.Atrights)
-                                      where user.UserName == request.UserName && right.ObjectType == (int)ATRightObjectType.Q && right.AllowRights == (int)ATRightAllowRight.Read2
+                                      where user.UserName == request.UserName && right.ObjectType == (int)ObjectType.Queue && right.AllowRights == (int)ATRightAllowRight.UseQueue
                                       select right.ObjectGuid).Distinct();
 
             var query = (from queue in _fenvozoDataContext.Atqueues.AsNoTracking().Include(e => e.Process)

@@ -92,7 +92,7 @@ namespace DORBENO.Signature
             await _workItemReferenceRepository.SaveChangesAsync();
 
 
-            return new CodeResponse<SignatureResponseDTO>(Core.Enums.ResponseCode.Success, string.Empty, response);
+            return new CodeResponse<SignatureResponseDTO>(Core.Enums.ResponseCode.OK, string.Empty, response);
         }
 
         IntPtr context = IntPtr.Zero;

@@ -4,8 +4,8 @@ namespace DORBENO.Signature
     {
         public static string[] PK_CERTIFICATES_FILE_NAMES = { };
 
-        public static string CAS_JSON_PATH = "SignatureAssets\\CAs.All.json";
-        public static string CA_CERTIFICATES_PATH = "SignatureAssets\\CACertificates.p7b";
+        public static string CAS_JSON_PATH = Path.Combine(AppContext.BaseDirectory, "SignatureAssets", "CAs.All.json");
+        public static string CA_CERTIFICATES_PATH = Path.Combine(AppContext.BaseDirectory, "SignatureAssets", "CACertificates.p7b");
 
         public static bool PROXY_USE = false;
         public static string PROXY_ADDRESS = "";

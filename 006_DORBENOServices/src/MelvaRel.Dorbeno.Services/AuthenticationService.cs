@@ -81,7 +81,7 @@ public class AuthenticationService : IAuthenticationService
         
         var responseDto = new LogInResponseDto(ldapEntity.SAMAccountName, accessToken, refreshToken);
 		
-        return new CodeResponse<LogInResponseDto>(ResponseCode.Success,data:responseDto);
+        return new CodeResponse<LogInResponseDto>(ResponseCode.OK,data:responseDto);
     }
 
     public async Task<CodeResponse<LogInResponseDto>> RefreshTokenAsync(RefreshTokenRequest refreshTokenRequest)
@@ -151,7 +151,7 @@ public class AuthenticationService : IAuthenticationService
             _logger.Information("Refresh token successfully renewed for user: {UserName}", normalizedUserName);
 
             LogInResponseDto responseDto = new(user.UserName, newAccessToken, newRefreshToken);
-            return new CodeResponse<LogInResponseDto>(ResponseCode.Success, data: responseDto);
+            return new CodeResponse<LogInResponseDto>(ResponseCode.OK, data: responseDto);
         }
         catch (Exception ex)
         {
@@ -167,7 +167,7 @@ public class AuthenticationService : IAuthenticationService
         {
             LogOutSuccessful = removeUserPropertiesResult
         };
-        return new CodeResponse<LogOutResponseDto>(ResponseCode.Success, data:logOutResponseDto);
+        return new CodeResponse<LogOutResponseDto>(ResponseCode.OK, data:logOutResponseDto);
     }
 
     private string GenerateJwtToken(string userName, string[] groups, string? userId = null)

@@ -59,7 +59,7 @@ public class ButtonService : IButtonService
                 allowedButtons.atRights.Any(r => r.ObjectGuid == button.ObjectId && r.AllowRights == 22), 
                 button.ButtonIndex)).ToList();
         
-            return new CodeResponse<List<ButtonListItemDTO>>(ResponseCode.Success, data: response1);
+            return new CodeResponse<List<ButtonListItemDTO>>(ResponseCode.OK, data: response1);
         }
         
         
@@ -80,6 +80,6 @@ public class ButtonService : IButtonService
         
         var response = buttons.Select(button => new ButtonListItemDTO(button.ButtonName, button.ButtonValue, true, button.ButtonIndex)).ToList();
         
-        return new CodeResponse<List<ButtonListItemDTO>>(ResponseCode.Success, data: response);
+        return new CodeResponse<List<ButtonListItemDTO>>(ResponseCode.OK, data: response);
     }
 }

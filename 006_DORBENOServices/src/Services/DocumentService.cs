@@ -92,7 +92,7 @@ public class DocumentService : IDocumentService
             throw new InvalidOperationException($"User {documentRequest.UserName} is not allowed to view document fields values for WorkItemId {documentRequest.WorkItemReferenceId} because it is locked");
         }
 
-        var rights = await _rightsRepository.ListUserRelatedRights(documentRequest.UserName, ObjectType.DOCUMENT, ATRightAllowRight.EditDocumentFieldValue);
+        var rights = await _rightsRepository.ListUserRelatedRights(documentRequest.UserName, ObjectType.DocumentField, ATRightAllowRight.EditDocField);
         var idsAllowedToEdit = rights.Select(right => right.ObjectGuid).ToList();
 
         var dataResponse = await _documentRepository.ListDocumentsByWorkItemReference(documentRequest);
@@ -156,7 +156,7 @@ public class DocumentService : IDocumentService
 
         var process = await _processRepository.FindAsync(process => process.ProcessId == renameDocumentRequest.ProcessId);
 
-        var rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.PROCESS, ATRightAllowRight.ChangeDocumentName, process.ObjectId);
+        var rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.Process, ATRightAllowRight.EditDocument, process.ObjectId);
 
         if (rights.Count == 0)
         {
@@ -168,7 +168,7 @@ public class DocumentService : IDocumentService
 
         var result = MapAtDocumentToDocumentListItemDTO(response);
 
-        var codeResponse = new CodeResponse<DocumentListItemDTO>(ResponseCode.Ok, data: result);
+        var codeResponse = new CodeResponse<DocumentListItemDTO>(ResponseCode.OK, data: result);
 
         return codeResponse;
     }
@@ -177,7 +177,7 @@ public class DocumentService : IDocumentService
     {
         var process = await _processRepository.FindAsync(process => process.ProcessId == updateDocumentContentRequest.ProcessId);
 
-        var rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.PROCESS, ATRightAllowRight.ChangeDocumentName, process.ObjectId);
+        var rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.Process, ATRightAllowRight.EditDocument, process.ObjectId);
 
         if (rights.Count == 0)
         {
@@ -199,7 +199,7 @@ public class DocumentService : IDocumentService
 
         var result = MapAtDocumentToDocumentListItemDTO(response);
 
-        var codeResponse = new CodeResponse<DocumentListItemDTO>(ResponseCode.Ok, data: result);
+        var codeResponse = new CodeResponse<DocumentListItemDTO>(ResponseCode.OK, data: result);
 
         return codeResponse;
     }
@@ -218,7 +218,7 @@ public class DocumentService : IDocumentService
 
         await _updateDocumentFieldsRequestValidator.ValidateAndThrowAsync(updateDocumentFieldListRequest);
 
-        var rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.DOCUMENT, ATRightAllowRight.EditDocumentFieldValue);
+        var rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.DocumentField, ATRightAllowRight.EditDocField);
 
         //List of DocumentTemplateField that the user is allowed to edit
         var cabinet = await _documentCabinetRepository.FindAsync(cabinet => cabinet.CabinetId == updateDocumentFieldListRequest.DocumentTemplateId, cabinet => cabinet.AtdocumentCabinetDefs);
@@ -266,7 +266,7 @@ public class DocumentService : IDocumentService
             
             process = await _processRepository.FindAsync(process => process.ProcessId == workItem.WorkItem.ProcessId);
             
-            rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.PROCESS, ATRightAllowRight.DeleteDocument, process.ObjectId);
+            rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.Process, ATRightAllowRight.DeleteDocument, process.ObjectId);
         }
         catch (Exception ex)
         {
@@ -307,7 +307,7 @@ public class DocumentService : IDocumentService
     {
         var process = await _processRepository.FindAsync(process => process.ProcessId == documentRequest.ProcessId);
 
-        var processRights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.PROCESS, ATRightAllowRight.AddDocument, process.ObjectId);
+        var processRights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.Process, ATRightAllowRight.AttachDocument, process.ObjectId);
 
         if (processRights.Count == 0)
         {
@@ -319,7 +319,7 @@ public class DocumentService : IDocumentService
 
         var selectedTemplateFields = dataResponse.Cabinet.AtdocumentCabinetDefs.Select(field => field.ObjectId).ToArray(); 
 
-        var editDocumentFieldRights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.DOCUMENT, ATRightAllowRight.EditDocumentFieldValue, selectedTemplateFields);
+        var editDocumentFieldRights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.DocumentField, ATRightAllowRight.EditDocField, selectedTemplateFields);
 
         var editableFieldsIds = dataResponse.Cabinet.AtdocumentCabinetDefs.Where(field => editDocumentFieldRights.Any(right => right.ObjectGuid == field.ObjectId)).Select(field => field.ObjectId).Distinct().ToList();
 

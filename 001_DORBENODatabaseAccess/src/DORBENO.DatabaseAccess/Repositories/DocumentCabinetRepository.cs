@@ -19,7 +19,7 @@ using Serilog;
 namespace DORBENO.DatabaseAccess.Repositories;
 
 public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logger)
-    : FENVOZORepository<AtdocumentCabinet>(context, logger), Interfaces.IDocumentCabinetRepository
+    : FENVOZORepository<AtdocumentCabinet>(context), Interfaces.IDocumentCabinetRepository
 {
     private GalveVik2015Context _context = context;
     private ILogger _logger = logger;

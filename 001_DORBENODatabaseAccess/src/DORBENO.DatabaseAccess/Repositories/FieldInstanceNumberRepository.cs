@@ -12,6 +12,11 @@ namespace DORBENO.DatabaseAccess.Repositories;
 public class FieldInstanceNumberRepository: FENVOZORepository<AtfieldInstanceNumber>, IFieldInstanceNumberRepository
 {
     private readonly GalveVik2015Context _dbContext;
+
+    public FieldInstanceNumberRepository(GalveVik2015Context context) : base(context)
+    {
+        _dbContext = context;
+    }
     
     public async Task<bool> UpdateOrInsertValueAsync(int fieldId, int workItemId, decimal newValue)
     {

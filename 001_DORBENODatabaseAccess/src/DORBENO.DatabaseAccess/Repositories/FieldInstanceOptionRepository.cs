@@ -12,6 +12,11 @@ namespace DORBENO.DatabaseAccess.Repositories;
 public class FieldInstanceOptionRepository: FENVOZORepository<AtfieldInstanceOption>, IFieldInstanceOptionRepository
 {
     private readonly GalveVik2015Context _dbContext;
+
+    public FieldInstanceOptionRepository(GalveVik2015Context context) : base(context)
+    {
+        _dbContext = context;
+    }
     
     public async Task<bool> UpdateOrInsertValueAsync(int fieldId, int workItemId, string newValue)
     {

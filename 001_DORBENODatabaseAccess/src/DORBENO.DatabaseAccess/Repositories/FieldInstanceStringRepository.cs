@@ -9,6 +9,11 @@ public partial class FieldInstanceStringRepository : FENVOZORepository<AtfieldIn
 {
     private GalveVik2015Context _context;
 
+    public FieldInstanceStringRepository(GalveVik2015Context context) : base(context)
+    {
+        _context = context;
+    }
+
     public async Task<bool> UpdateOrInsertValueAsync(
         int fieldId,
         int workItemId,

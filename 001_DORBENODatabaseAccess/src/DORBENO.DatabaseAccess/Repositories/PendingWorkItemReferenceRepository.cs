@@ -9,6 +9,11 @@ public partial class PendingWorkItemReferenceRepository : FENVOZORepository<Atpe
 {
     private GalveVik2015Context _context;
 
+    public PendingWorkItemReferenceRepository(GalveVik2015Context context) : base(context)
+    {
+        _context = context;
+    }
+
     public async Task AddOrUpdateAsync(AtpendingWorkItemReference pendingWorkItemReference)
     {
         var existedReference = await _context.AtpendingWorkItemReferences

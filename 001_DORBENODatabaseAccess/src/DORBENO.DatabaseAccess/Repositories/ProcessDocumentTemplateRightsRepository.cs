@@ -12,6 +12,12 @@ public partial class ProcessDocumentTemplateRightsRepository : FENVOZORepository
     private GalveVik2015Context _context;
     private ILogger _logger;
 
+    public ProcessDocumentTemplateRightsRepository(GalveVik2015Context context, ILogger logger) : base(context)
+    {
+        _context = context;
+        _logger = logger;
+    }
+
     public async Task<int> UpdateLimitTemplate(List<UpdateProcessDefaultTemplateRequest> request)
     {
         _logger.Information("Updating limit template for {Count} items", request.Count);

@@ -9,6 +9,15 @@ namespace DORBENO.DatabaseAccess.Repositories
 {
     public class TriggerDefinitionRepository : FENVOZORepository<AteventTriggerDefinition>, ITriggerDefinitionRepository
     {
+        private readonly GalveVik2015Context _projectDB;
+        private readonly ILogger _log;
+
+        public TriggerDefinitionRepository(GalveVik2015Context context, ILogger logger) : base(context)
+        {
+            _projectDB = context;
+            _log = logger;
+        }
+
         public async Task<List<AteventTriggerDefinition>> ListTriggerDefinitionsByWorkItemIdAsync(int workItemId,
             ATTriggerHook? hook = null, ATTriggerAction? action = null)
         {

@@ -7,6 +7,13 @@ namespace DORBENO.DatabaseAccess.Repositories
 {
     public class UserPropertyRepository : FENVOZORepository<AtuserProperty>, IUserPropertyRepository
     {
+        private readonly GalveVik2015Context _projectDB;
+
+        public UserPropertyRepository(GalveVik2015Context context) : base(context)
+        {
+            _projectDB = context;
+        }
+
         public async Task<bool> AddOrUpdateRefreshTokenData(string userName, string refreshToken,
             DateTime refreshTokenExpiry)
         {

@@ -8,6 +8,15 @@ namespace DORBENO.DatabaseAccess.Repositories
 {
     public class UserRepository : FENVOZORepository<Atuser>, IUserRepository
     {
+        private readonly GalveVik2015Context _projectDB;
+        private readonly ILogger _log;
+
+        public UserRepository(GalveVik2015Context context, ILogger logger) : base(context)
+        {
+            _projectDB = context;
+            _log = logger;
+        }
+
         public async Task<Atuser> GetUserWithGroupsAsync(string userName)
         {
             _log.Information("Starting GetUserWithGroupsAsync for user: {UserName}", userName);

@@ -23,6 +23,12 @@ namespace DORBENO.DatabaseAccess.Repositories
         private readonly GalveVik2015Context _galveVik2015Context;
         private readonly ILogger _logger;
 
+        public WorkItemReferenceRepository(GalveVik2015Context context, ILogger logger) : base(context)
+        {
+            _galveVik2015Context = context;
+            _logger = logger;
+        }
+
         public async Task<List<AtworkItemReference>> GetInboxWorkItems(
             BaseRequest baseRequest)
         {

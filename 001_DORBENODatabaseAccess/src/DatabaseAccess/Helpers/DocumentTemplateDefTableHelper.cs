@@ -21,7 +21,7 @@ namespace DORBENO.DatabaseAccess.Helpers
                 {
                     FieldName = "DocumentId",
                     FieldValue = documentId.ToString(),
-                    FieldType = Core.Enums.ATDocumentFieldType.DocumentFieldInteger
+                    FieldType = Core.Enums.ATDocumentFieldType.Integer
                 }
             };
             allFields.AddRange(fieldsToUpdate.Select(field => new UpdateDocumentFieldRequest

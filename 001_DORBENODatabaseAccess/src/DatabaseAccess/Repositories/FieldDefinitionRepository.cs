@@ -18,6 +18,12 @@ public class FieldDefinitionRepository: FENVOZORepository<AtfieldDefinition>, IF
     private readonly GalveVik2015Context _dbContext;
     private readonly ILogger _logger;
 
+    public FieldDefinitionRepository(GalveVik2015Context context, ILogger logger) : base(context)
+    {
+        _dbContext = context;
+        _logger = logger;
+    }
+
     public async Task<List<AtfieldDefinition>> ListFieldDefinitionsAndInstancesByWorkItemReferenceIdAsync(
         int workItemReferenceId, string userName)
     {

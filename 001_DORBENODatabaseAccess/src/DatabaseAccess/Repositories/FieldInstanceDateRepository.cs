@@ -15,6 +15,11 @@ public class FieldInstanceDateRepository: FENVOZORepository<AtfieldInstanceDate>
 {
     private readonly GalveVik2015Context _dbContext;
 
+    public FieldInstanceDateRepository(GalveVik2015Context context) : base(context)
+    {
+        _dbContext = context;
+    }
+
     public async Task<bool> UpdateOrInsertValueAsync(int fieldId, int workItemId, DateTime newValue)
     {
         AtfieldInstanceDate tableToUpdate =

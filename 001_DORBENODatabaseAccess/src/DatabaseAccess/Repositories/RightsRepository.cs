@@ -13,6 +13,12 @@ namespace DORBENO.DatabaseAccess.Repositories
         private GalveVik2015Context _context;
         private ILogger _logger;
 
+        public RightsRepository(GalveVik2015Context context, ILogger logger) : base(context)
+        {
+            _context = context;
+            _logger = logger;
+        }
+
         public async Task<List<Atright>> ListUserRelatedRights(string userName, ObjectType? objectType, ATRightAllowRight? allowRight = null, params Guid[] objectIds)
         {
             //Get all the groups which the user belons to

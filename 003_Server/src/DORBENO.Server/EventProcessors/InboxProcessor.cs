@@ -73,13 +73,13 @@ public class InboxProcessor : EventProcessor
             // Process assignment based on type
             switch (inboxAssignment.AtAssigmentType)
             {
-                case ATAssignmentType.None:
+                case ATAssignmentType.NoneSelected:
                     Logger.Debug("No assignment type selected, processing as queue event only");
                     // No assignment type selected - only process as queue event
                     // assignedTo remains null - only update QueueId and EventID
                     break;
                     
-                case ATAssignmentType.Folder:
+                case ATAssignmentType.FolderField:
                     Logger.Debug("Processing folder field assignment with field name: {FieldName}", inboxAssignment.AssigmentValue);
                     // Folder/field assignment
                     assignedTo = ProcessFolderFieldAssignment(sqlConnection, eventData.WorkItemId, 
@@ -87,7 +87,7 @@ public class InboxProcessor : EventProcessor
                     Logger.Information("Folder field assignment result: {AssignedTo}", assignedTo ?? "NULL");
                     break;
                     
-                case ATAssignmentType.System:
+                case ATAssignmentType.SystemVariable:
                     Logger.Debug("Processing system variable assignment with variable: {SystemVariable}", 
                         inboxAssignment.AssigmentValue);
                     // System variable assignment (LastBy, LastAction, LastActionDate, EventCount)
@@ -96,7 +96,7 @@ public class InboxProcessor : EventProcessor
                     Logger.Information("System variable assignment result: {AssignedTo}", assignedTo ?? "NULL");
                     break;
                     
-                case ATAssignmentType.Named:
+                case ATAssignmentType.AssignedName:
                     Logger.Debug("Using direct name assignment");
                     // Direct name assignment
                     assignedTo = inboxAssignment.AssigmentValue;
@@ -109,8 +109,8 @@ public class InboxProcessor : EventProcessor
                     return false;
             }
             
-            // Allow processing without assignment (for ATAssignmentType.None)
-            if (inboxAssignment.AtAssigmentType != ATAssignmentType.None && string.IsNullOrWhiteSpace(assignedTo))
+            // Allow processing without assignment (for ATAssignmentType.NoneSelected)
+            if (inboxAssignment.AtAssigmentType != ATAssignmentType.NoneSelected && string.IsNullOrWhiteSpace(assignedTo))
             {
                 Logger.Error("No assigned user determined for inbox assignment. WorkItemId: {WorkItemId}, AssignmentType: {AssignmentType}", 
                     eventData.WorkItemId, inboxAssignment.AtAssigmentType);
@@ -191,7 +191,7 @@ public class InboxProcessor : EventProcessor
             case FieldInstanceType.String:
                 sqlQuery = $"SELECT [FieldValue] FROM [ATFieldInstanceString] WHERE [WorkItemID] = {workItemId} AND [FieldID] = {fieldId}";
                 break;
-            case FieldInstanceType.OptionList:
+            case FieldInstanceType.Option:
                 sqlQuery = $"SELECT [FieldValue] FROM [ATFieldInstanceOption] WHERE [WorkItemID] = {workItemId} AND [FieldID] = {fieldId}";
                 break;
         }
@@ -214,12 +214,12 @@ public class InboxProcessor : EventProcessor
         
         string sqlQuery = String.Empty;
         
-        if (enumVar == ATUserSystemVariable.LastBy || enumVar == ATUserSystemVariable.EventCount)
+        if (enumVar == ATUserSystemVariable.creator || enumVar == ATUserSystemVariable.lockedBy)
         {
             sqlQuery = "SELECT [" + enumVar + "] FROM [ATWorkItem] WHERE [WorkItemID] = @workItemId";
             Logger.Debug("Using ATWorkItem table for system variable lookup");
         }
-        else if (enumVar == ATUserSystemVariable.LastAction || enumVar == ATUserSystemVariable.LastActionDate)
+        else if (enumVar == ATUserSystemVariable.lastAction || enumVar == ATUserSystemVariable.sourceUser)
         {
             sqlQuery = "SELECT [" + enumVar + "] FROM [ATWorkItemReference] WHERE [WorkItemID] = @workItemId";
             Logger.Debug("Using ATWorkItemReference table for system variable lookup");
@@ -237,7 +237,7 @@ public class InboxProcessor : EventProcessor
         Logger.Debug("Retrieved system variable raw value: {RawValue}", systemValue ?? "NULL");
         
         // Special case for LastAction variable: take content before first colon
-        if (!string.IsNullOrWhiteSpace(systemValue) && enumVar == ATUserSystemVariable.LastAction)
+        if (!string.IsNullOrWhiteSpace(systemValue) && enumVar == ATUserSystemVariable.lastAction)
         {
             var colonIndex = systemValue.IndexOf(':');
             if (colonIndex > 0 && colonIndex < systemValue.Length - 1)

@@ -7,7 +7,7 @@ using DORBENO.Core.Models;
 using DORBENO.Core.Helpers;
 using DORBENO.DatabaseAccess.Interfaces;
 using DORBENO.DatabaseAccess.FenvozoDataModels;
-using DORBENO.Server.Utils;
+using DORBENO.Services.Helpers;
 using DORBENO.Core.Enums;
 using System.Net.Mail;
 
@@ -20,6 +20,12 @@ public class MailProcessor : EventProcessor
     private readonly IWorkItemReferenceRepository _workItemReferenceRepository;
     private readonly IMailRepository _mailRepository;
     private readonly IConnectionRepository _connectionRepository;
+
+    public MailProcessor(ILogger logger, IConfiguration configuration, IMessageProcessor msgProcessor, IWorkItemReferenceRepository workItemReferenceRepository,
+        IMailRepository mailRepository, IConnectionRepository connectionRepository) : base(logger, configuration)
+    {
+        (_logger, _msgProcessor, _workItemReferenceRepository, _mailRepository, _connectionRepository) = (logger, msgProcessor, workItemReferenceRepository, mailRepository, connectionRepository);
+    }
 
     public override async Task<bool> ProcessEventAsync(EventModel eventData, int processId)
     {

@@ -10,10 +10,10 @@ namespace IxnoNex.Helpers.TriggerProcessors
         {
             return triggerAction switch
             {
-                ATTriggerAction.Email => new EmailTriggerProcessor(messageProcessor),
-                ATTriggerAction.MoveToEvent => new MoveToEventTriggerProcessor(),
-                ATTriggerAction.MoveToProcess => new MoveToProcessTriggerProcessor(),
-                ATTriggerAction.AssignFolderFieldValueFromQueryResult => new AssignFolderFieldValueFromQueryTriggerProcessor(),
+                ATTriggerAction.SendEmail => new EmailTriggerProcessor(messageProcessor),
+                ATTriggerAction.SendToEvent => new MoveToEventTriggerProcessor(),
+                ATTriggerAction.SendToProcess => new MoveToProcessTriggerProcessor(),
+                ATTriggerAction.RunSqlQueryWithResultInFolderField => new AssignFolderFieldValueFromQueryTriggerProcessor(),
                 _ => throw new NotImplementedException($"Trigger action '{triggerAction}' is not implemented.")
             };
         }

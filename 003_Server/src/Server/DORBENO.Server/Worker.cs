@@ -54,9 +54,9 @@ namespace DORBENO.Server
             {
                 _logger.Information("Worker running at: {time}", DateTimeOffset.Now);
 
-                await ProcessWorkItemsAsync(ServerRequest.StartUp);
+                await ProcessWorkItemsAsync(ServerRequest.NewWorkItem);
 
-                await ProcessWorkItemsAsync(ServerRequest.Continue);
+                await ProcessWorkItemsAsync(ServerRequest.ForwardExistingWorkItem);
 
                 await ProcessPendingWorkItemsAsync();
 
@@ -129,7 +129,7 @@ namespace DORBENO.Server
                 return true;
             }
 
-            if (workItemsToProcess.Count > 0 && serverRequest == ServerRequest.StartUp)
+            if (workItemsToProcess.Count > 0 && serverRequest == ServerRequest.NewWorkItem)
             {
                 foreach (var workItem in workItemsToProcess)
                 {
@@ -203,7 +203,7 @@ namespace DORBENO.Server
                 //Process the work item, we need to update the process of the work item
                 //if the ProcessId for the event is different and also update the created date to prevent
                 //Timeout errors because of long Hung event time diferences in OrangeWorks
-                if(eventModel.ServerRequest == ServerRequest.StartUp)
+                if(eventModel.ServerRequest == ServerRequest.NewWorkItem)
                 {
                     await using (var connection = new SqlConnection(_connectionString))
                     {
@@ -224,7 +224,7 @@ namespace DORBENO.Server
                 await WriteTracking(eventModel);
 
                 //Execute trigger actions which are set to trigger on entry of the event
-                foreach (var triggerDefinition in triggerDefinitions.Where(trigger => trigger.Hook == ATTriggerHook.EventEntered))
+                foreach (var triggerDefinition in triggerDefinitions.Where(trigger => trigger.Hook == ATTriggerHook.OnArrival))
                 {
                     if (await HandleTriggerAction(triggerDefinition,
                         //Email/MoveTo = ATTriggerAction
@@ -238,7 +238,7 @@ namespace DORBENO.Server
                     {
                         //If the action is sendemail and returns true this means that it's not completed and stays in holding
                         //Until the email is responded to. It's then completed by the ProcessPendingWorkItemsAsync
-                        if (triggerDefinition.Action == ATTriggerAction.SendEmail || triggerDefinition.Action == ATTriggerAction.MoveTo)
+                        if (triggerDefinition.Action == ATTriggerAction.SendEmail || triggerDefinition.Action == ATTriggerAction.SendToEvent)
                         {
                             return true;
                         }
@@ -267,7 +267,7 @@ namespace DORBENO.Server
                 await WriteErrorAsync(eventModel.WorkItemId, ex);
 
                 //Execute trigger actions which are set to trigger on error
-                foreach (var triggerDefinition in triggerDefinitions.Where(trigger => trigger.Hook == ATTriggerHook.ErrorOccured))
+                foreach (var triggerDefinition in triggerDefinitions.Where(trigger => trigger.Hook == ATTriggerHook.OnError))
                 {
                     //Email/MoveTo = ATTriggerAction
                     await HandleTriggerAction(triggerDefinition, eventModel.CurrentEventType, eventModel.CurrentEventId, eventModel.WorkItemId, eventModel.SourceUser, eventModel.QueueId ?? 0, eventModel.SourceQueueId ?? 0, eventModel.LastAction);
@@ -335,11 +335,11 @@ namespace DORBENO.Server
             await using (var connection = new SqlConnection(_connectionString))
             {
                 await connection.OpenAsync();
-                triggerDefinitions = DefinitionRepository.GetTriggerDefinitions(connection, expiredWorkIteModel.CurrentEventId, ATTriggerHook.Expired);
+                triggerDefinitions = DefinitionRepository.GetTriggerDefinitions(connection, expiredWorkIteModel.CurrentEventId, ATTriggerHook.OnExpireWorkItem);
             }
 
             //Execute trigger actions which are set to trigger on expiry of the event
-            foreach (var triggerDefinition in triggerDefinitions.Where(trigger => trigger.Hook == ATTriggerHook.Expired))
+            foreach (var triggerDefinition in triggerDefinitions.Where(trigger => trigger.Hook == ATTriggerHook.OnExpireWorkItem))
             {
                 await HandleTriggerAction(triggerDefinition, expiredWorkIteModel.CurrentEventType, expiredWorkIteModel.CurrentEventId, expiredWorkIteModel.WorkItemId, expiredWorkIteModel.SourceUser, expiredWorkIteModel.QueueId ?? 0, expiredWorkIteModel.SourceQueueId ?? 0, expiredWorkIteModel.LastAction);
             }            
@@ -364,7 +364,7 @@ namespace DORBENO.Server
                 {
                     int? knownQueueId = null;
 
-                    if (eventModel.CurrentEventType == ATEventType.Queue || eventModel.CurrentEventType == ATEventType.Hung)
+                    if (eventModel.CurrentEventType == ATEventType.Queue || eventModel.CurrentEventType == ATEventType.User)
                     {
                         knownQueueId = Repository.GetQueueId(connection, eventModel.CurrentEventId);
                     }
@@ -440,7 +440,7 @@ namespace DORBENO.Server
 
                                     switch (externalTrackingExternalTrackingDefinition.SourceType)
                                     {
-                                        case ATExternalTrackingSourceType.Variable:
+                                        case ATExternalTrackingSourceType.PDSystemValue:
                                             {
                                                 valueToProcess = await messageProcessor.ProcessMessage(new MessageModel
                                                 {
@@ -454,12 +454,12 @@ namespace DORBENO.Server
 
                                                 break;
                                             }
-                                        case ATExternalTrackingSourceType.FolderFieldInstance:
+                                        case ATExternalTrackingSourceType.FolderField:
                                             {
                                                 valueToProcess = FolderFieldRepository.GetFolderFieldInstanceValue(connection, eventModel.WorkItemId, externalTrackingExternalTrackingDefinition.SourceValue, eventModel.CurrentProcessId ?? 0);
                                                 break;
                                             }
-                                        case ATExternalTrackingSourceType.Value:
+                                        case ATExternalTrackingSourceType.TextEntry:
                                             {
                                                 valueToProcess = externalTrackingExternalTrackingDefinition.SourceValue;
                                                 break;
@@ -635,7 +635,7 @@ namespace DORBENO.Server
 
             using var connection = new SqlConnection(_connectionString);
             
-            bool isTargetEvent = eventType == ATEventType.Queue || eventType == ATEventType.Hung;
+            bool isTargetEvent = eventType == ATEventType.Queue || eventType == ATEventType.User;
             
             bool success;
 

@@ -10,6 +10,8 @@ public class CodeProcessor : EventProcessor
 {
     private Serilog.ILogger _logger;
 
+    public CodeProcessor(Serilog.ILogger logger, Microsoft.Extensions.Configuration.IConfiguration configuration) : base(logger, configuration) => _logger = logger;
+
     public override async Task<bool> ProcessEventAsync(EventModel eventData, int processId)
     {
         await using SqlConnection sqlConnection = new SqlConnection(ConnectionString);

@@ -23,13 +23,13 @@ internal static class ServiceCollectionExtensions
         services.AddKeyedScoped<IEventProcessor, StartProcessor>(ATEventType.Start);
         services.AddKeyedScoped<IEventProcessor, StopProcessor>(ATEventType.Stop);
         services.AddKeyedScoped<IEventProcessor, QueueProcessor>(ATEventType.Queue);
-        services.AddKeyedScoped<IEventProcessor, InboxProcessor>(ATEventType.Inbox);
+        services.AddKeyedScoped<IEventProcessor, InboxProcessor>(ATEventType.User);
         services.AddKeyedScoped<IEventProcessor, TrackingProcessor>(ATEventType.Tracking);
-        services.AddKeyedScoped<IEventProcessor, MailProcessor>(ATEventType.Email);
-        services.AddKeyedScoped<IEventProcessor, DecisionProcessor>(ATEventType.Condition);
+        services.AddKeyedScoped<IEventProcessor, MailProcessor>(ATEventType.Mail);
+        services.AddKeyedScoped<IEventProcessor, DecisionProcessor>(ATEventType.Decision);
         services.AddKeyedScoped<IEventProcessor, CodeProcessor>(ATEventType.Code);
         services.AddKeyedScoped<IEventProcessor, TimerProcessor>(ATEventType.Timer);
-        services.AddKeyedScoped<IEventProcessor, SetDataProcessor>(ATEventType.SetInstanceData);
+        services.AddKeyedScoped<IEventProcessor, SetDataProcessor>(ATEventType.SetData);
         services.AddKeyedScoped<IEventProcessor, RuleProcessor>(ATEventType.Rule);
         services.AddKeyedScoped<IEventProcessor, ExportProcessor>(ATEventType.Export);
         services.AddKeyedScoped<IEventProcessor, ConvertProcessor>(ATEventType.Convert);

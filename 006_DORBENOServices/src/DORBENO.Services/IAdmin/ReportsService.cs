@@ -35,7 +35,7 @@ namespace DORBENO.Services.IAdminServices
                     r.IsActive
                 )).ToList();
 
-            return new CodeResponse<List<ReportDetailsDTO>>(ResponseCode.Ok, null, response);
+            return new CodeResponse<List<ReportDetailsDTO>>(ResponseCode.OK, null, response);
         }
 
         public async Task<CodeResponse<ReportDetailsDTO>> GetReportDetailsAsync(int reportId)
@@ -57,7 +57,7 @@ namespace DORBENO.Services.IAdminServices
                report.IsActive
             );
 
-            return new CodeResponse<ReportDetailsDTO>(ResponseCode.Ok, null, response);
+            return new CodeResponse<ReportDetailsDTO>(ResponseCode.OK, null, response);
         }
 
         public async Task<CodeResponse<RunReportResultDTO>> RunReportAsync(int reportId)
@@ -87,7 +87,7 @@ namespace DORBENO.Services.IAdminServices
                     rows: rowsList
                 );
 
-                return new CodeResponse<RunReportResultDTO>(ResponseCode.Ok, null, runReportResultDTO);
+                return new CodeResponse<RunReportResultDTO>(ResponseCode.OK, null, runReportResultDTO);
             }
             catch (Exception ex)
             {
@@ -114,7 +114,7 @@ namespace DORBENO.Services.IAdminServices
 
             var response = new MakeActiveReportResponseDTO(reportId, report.IsActive);
 
-            return new CodeResponse<MakeActiveReportResponseDTO>(ResponseCode.Ok, null, response);
+            return new CodeResponse<MakeActiveReportResponseDTO>(ResponseCode.OK, null, response);
         }
         public async Task<CodeResponse<ReportDetailsDTO>> CreateReportAsync(CreateReportRequestDTO request)
         {
@@ -146,7 +146,7 @@ namespace DORBENO.Services.IAdminServices
                 isActive: report.IsActive
             );
 
-            return new CodeResponse<ReportDetailsDTO>(ResponseCode.Ok, null, response);
+            return new CodeResponse<ReportDetailsDTO>(ResponseCode.OK, null, response);
         }
 
         public async Task<CodeResponse<ReportDetailsDTO>> UpdateReportAsync(int reportId, UpdateReportRequestDTO request)
@@ -182,7 +182,7 @@ namespace DORBENO.Services.IAdminServices
                 isActive: report.IsActive
             );
 
-            return new CodeResponse<ReportDetailsDTO>(ResponseCode.Ok, null, response);
+            return new CodeResponse<ReportDetailsDTO>(ResponseCode.OK, null, response);
         }
 
         public async Task<bool> DeleteReportAsync(int reportId)

@@ -27,7 +27,7 @@ namespace DORBENO.Services.IAdminServices
 
             var entities = await _taskRepo.ListByScheduleAsync(scheduleId);
             var dtos = entities.Select(t => ToDto(t)).ToList();
-            return new CodeResponse<List<ScheduleTaskDTO>>(Core.Enums.ResponseCode.Success, null, dtos);
+            return new CodeResponse<List<ScheduleTaskDTO>>(Core.Enums.ResponseCode.OK, null, dtos);
         }
 
         public async Task<CodeResponse<ScheduleTaskDTO>> GetTaskAsync(int taskId)
@@ -37,7 +37,7 @@ namespace DORBENO.Services.IAdminServices
             {
                 return new CodeResponse<ScheduleTaskDTO>(Core.Enums.ResponseCode.NotFound, "Task not found", null);
             }
-            return new CodeResponse<ScheduleTaskDTO>(Core.Enums.ResponseCode.Success, null, ToDto(entity));
+            return new CodeResponse<ScheduleTaskDTO>(Core.Enums.ResponseCode.OK, null, ToDto(entity));
         }
 
         public async Task<CodeResponse<ScheduleTaskDTO>> CreateTaskAsync(int scheduleId, ScheduleTaskRequestDTO request)

@@ -37,7 +37,7 @@ namespace DORBENO.Services.IAdminServices
                     s.ScheduleType?.ScheduleTypeId == 2 ? (CronExpression.Parse(s.RecurrenceExpression).GetNextOccurrence(DateTime.UtcNow)) : null,
                     s.LastRunStatus?.StatusName
                 )).ToList();
-            return new CodeResponse<List<ScheduleListItemDTO>>(Core.Enums.ResponseCode.Success, null, schedules);
+            return new CodeResponse<List<ScheduleListItemDTO>>(Core.Enums.ResponseCode.OK, null, schedules);
         }
 
         public async Task<CodeResponse<ScheduleDetailsDTO>> GetScheduleDetailsAsync(int scheduleId)
@@ -82,7 +82,7 @@ namespace DORBENO.Services.IAdminServices
                 s.UpdatedAt
             );
 
-            return new CodeResponse<ScheduleDetailsDTO>(Core.Enums.ResponseCode.Success, null, dto);
+            return new CodeResponse<ScheduleDetailsDTO>(Core.Enums.ResponseCode.OK, null, dto);
         }
 
         public async Task<CodeResponse<ScheduleDetailsDTO>> CreateScheduleAsync(ScheduleCreateRequestDTO request)

@@ -45,7 +45,7 @@ namespace DORBENO.Services
                 // Validate WorkItemReferenceId
                 if (trackingRecordRequest.WorkItemReferenceId == 0)
                 {
-                    return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.ValidationFailed, "Work Item Reference Id should be greater than null");
+                    return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.BadRequest, "Work Item Reference Id should be greater than null");
                 }
 
                 // Retrieve the WorkItemReference
@@ -55,32 +55,32 @@ namespace DORBENO.Services
                 var queue = await _queueRepository.FindAsync(q => q.Id == workItemReference.QueueId);
 
                 // Retrieve the EventDefinition
-                var eventDform = await _eventDefinitionRepository.FindAsync(atEvent => atEvent.EventId == queue.EventId && (atEvent.EventTypeId == (int)EventTypes.Inbox || atEvent.EventTypeId == (int)EventTypes.Process),includeEntities: atEvent=>atEvent.AtinboxEvents);
+                var eventDform = await _eventDefinitionRepository.FindAsync(atEvent => atEvent.EventId == queue.EventId && (atEvent.EventTypeId == (int)ATEventType.User || atEvent.EventTypeId == (int)ATEventType.Queue),includeEntities: atEvent=>atEvent.AtinboxEvents);
 
                 // Rights validation
-                if (eventDform.EventTypeId == (int)EventTypes.Inbox)
+                if (eventDform.EventTypeId == (int)ATEventType.User)
                 {
                     if (workItemReference.AssignedTo != null && !workItemReference.AssignedTo.Equals(trackingRecordRequest.UserName, StringComparison.CurrentCultureIgnoreCase))
                     {
                         _logger.Information("User {UserName} is assigned to inbox {QueueId}", trackingRecordRequest.UserName, workItemReference.QueueId);
-                        return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.UnAuthorized, $"User {trackingRecordRequest.UserName} is assigned to inbox {workItemReference.QueueId}");
+                        return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.Unauthorized, $"User {trackingRecordRequest.UserName} is assigned to inbox {workItemReference.QueueId}");
                     }
                 }
-                else if (eventDform.EventTypeId == (int)EventTypes.Process)
+                else if (eventDform.EventTypeId == (int)ATEventType.Queue)
                 {
                     var process = await _processRepository.FindAsync(process => process.ProcessId == workItemReference.WorkItem.ProcessId);
-                    var rightList = await _rightsRepository.ListUserRelatedRights(trackingRecordRequest.UserName, ObjectType.Process, ATRightAllowRight.Manage, new Guid[] { process.ObjectId });
+                    var rightList = await _rightsRepository.ListUserRelatedRights(trackingRecordRequest.UserName, ObjectType.Process, ATRightAllowRight.ViewTracking, new Guid[] { process.ObjectId });
 
                     if (rightList.Count == 0 && workItemReference.AssignedTo != trackingRecordRequest.UserName)
                     {
                         _logger.Warning("User {UserName} does not have rights to view tracking for WorkItemReferenceId {WorkItemReferenceId}", trackingRecordRequest.UserName, trackingRecordRequest.WorkItemReferenceId);
-                        return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.UnAuthorized, "User does not have rights to view tracking");
+                        return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.Unauthorized, "User does not have rights to view tracking");
                     }
                 }
                 else
                 {
                     _logger.Warning("EventTypeId {EventTypeId} for Event {EventName} is not recognized", eventDform.EventTypeId, eventDform.EventName);
-                    return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.ValidationFailed, "Event type is not recognized");
+                    return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.BadRequest, "Event type is not recognized");
                 }
                   
                 // Retrieve tracking records of the work item
@@ -94,7 +94,7 @@ namespace DORBENO.Services
                     TrackingRecordListItemDTO trackingRecordList = new TrackingRecordListItemDTO() { Id = trackingForm.Id, TrackingDate = trackingForm.TrackingDate, WorkItemId = trackingForm.WorkItemId, EventId = trackingForm.TrackingDefinition.EventId, UserName = trackingForm.UserName, LastAction = trackingForm.LastAction?.ButtonName, Message = trackingForm.Message, Description= trackingForm.TrackingDefinition.Description };
                     trackingRecordLists.Add(trackingRecordList);
                 }
-                return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.Success, data: trackingRecordLists);
+                return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.OK, data: trackingRecordLists);
             }
             catch (Exception ex)
             {

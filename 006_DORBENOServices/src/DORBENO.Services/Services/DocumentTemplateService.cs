@@ -159,8 +159,8 @@ namespace DORBENO.Services
             _logger.Information("Retrieving edit rights for User {UserName}", request.UserName);
             var editRights = await _rightsRepository.ListUserRelatedRights(
                 request.UserName,
-                objectType: Core.Enums.ObjectType.DOCUMENT_FIELD,
-                allowRights: Core.Enums.ATRightAllowRight.ALLOW_WRITE,
+                objectType: Core.Enums.ObjectType.DocumentField,
+                allowRights: Core.Enums.ATRightAllowRight.EditDocField,
                 objectIds: requestedFieldObjectIds);
 
             var fieldsAvailableToEdit = editRights.Select(right => right.ObjectGuid).ToArray();

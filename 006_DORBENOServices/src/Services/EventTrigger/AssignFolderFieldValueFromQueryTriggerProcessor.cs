@@ -42,13 +42,13 @@ public class AssignFolderFieldValueFromQueryTriggerProcessor : ITriggerProcessor
 
         switch (fieldType)
         {
-            case FieldInstanceType.Integer:
+            case FieldInstanceType.Number:
                 if (!decimal.TryParse(value, out decimal iValue))
                     return false;
                 return await fieldInstanceNumberRepository.UpdateOrInsertValueAsync(workItemId, model.FieldId, iValue);
             case FieldInstanceType.String:
                 return await fieldInstanceStringRepository.UpdateOrInsertValueAsync(workItemId, model.FieldId, value);
-            case FieldInstanceType.DateTime:
+            case FieldInstanceType.Date:
                 if (!DateTime.TryParse(value, out DateTime dtValue))
                     return false;
                 return await fieldInstanceDateRepository.UpdateOrInsertValueAsync(workItemId, model.FieldId, dtValue);

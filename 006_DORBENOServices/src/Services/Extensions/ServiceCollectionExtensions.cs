@@ -1,10 +1,12 @@
 using FluentValidation;
 using DORBENO.Core.EventTrigger;
+using DORBENO.Core.Helpers;
 using DORBENO.Core.Services;
 using DORBENO.Core.Services.IAdmin;
 using DORBENO.DatabaseAccess.Extensions;
 using DORBENO.LdapClient.Extensions;
 using DORBENO.Services.EventTrigger;
+using DORBENO.Services.Helpers;
 using DORBENO.Services.IAdminServices;
 using DORBENO.Services.Validators;
 using DORBENO.Services.Validators.IAdmin;
@@ -62,9 +64,11 @@ public static class ServiceCollectionExtensions
 
         // Trigger Processors
         services.AddKeyedTransient<ITriggerProcessor, EmailTriggerProcessor>(Core.Enums.ATTriggerAction.SendEmail);
-        services.AddKeyedTransient<ITriggerProcessor, MoveToEventTriggerProcessor>(Core.Enums.ATTriggerAction.MoveFromPortal);
-        services.AddKeyedTransient<ITriggerProcessor, MoveToProcessTriggerProcessor>(Core.Enums.ATTriggerAction.MoveToProcess);
-        services.AddKeyedTransient<ITriggerProcessor, AssignFolderFieldValueFromQueryTriggerProcessor>(Core.Enums.ATTriggerAction.AssignFolderFieldValueFromQuery);
+        services.AddKeyedTransient<ITriggerProcessor, MoveToEventTriggerProcessor>(Core.Enums.ATTriggerAction.SendToEvent);
+        services.AddKeyedTransient<ITriggerProcessor, MoveToProcessTriggerProcessor>(Core.Enums.ATTriggerAction.SendToProcess);
+        services.AddKeyedTransient<ITriggerProcessor, AssignFolderFieldValueFromQueryTriggerProcessor>(Core.Enums.ATTriggerAction.RunSqlQueryWithResultInFolderField);
+
+        services.AddTransient<IMessageProcessor, MessageProcessor>();
 
         services.AddHttpContextAccessor();
 

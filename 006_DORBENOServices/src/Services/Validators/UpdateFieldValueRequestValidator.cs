@@ -46,10 +46,10 @@ public class UpdateFieldValueRequestValidator : AbstractValidator<UpdateFolderFi
 			{
 				switch (request.InstanceType)
 				{
-					case FieldInstanceType.DateDdMmYY:
+					case FieldInstanceType.Date:
 						return DateTime.TryParse(newValue, out _);
 
-					case FieldInstanceType.Decimal:
+					case FieldInstanceType.Number:
 						if (!decimal.TryParse(newValue, out decimal value))
 						{
 							return false;
@@ -65,11 +65,11 @@ public class UpdateFieldValueRequestValidator : AbstractValidator<UpdateFolderFi
 
 						return validPrecision && validScale;
 
-					case FieldInstanceType.Lookup:
+					case FieldInstanceType.String:
 						// could be value or reference, so always validate.
 						return true;
 
-					case FieldInstanceType.TextListOfValues:
+					case FieldInstanceType.Option:
 						return true;
 
 					default:
@@ -81,7 +81,7 @@ public class UpdateFieldValueRequestValidator : AbstractValidator<UpdateFolderFi
 		this.RuleFor(x => x.NewValue)
 		.Must((request, newValue) =>
 		{
-			if (request.InstanceType != FieldInstanceType.TextListOfValues)
+			if (request.InstanceType != FieldInstanceType.Option)
 			{
 				return true;
 			}

@@ -84,7 +84,7 @@ public class WorkItemService : IWorkItemService
         {
             _logger.Error("No work item was found using queue ID {queueId} as parameter",
                          workItemByQueueRequest.QueueId);
-            return new CodeResponse<List<WorkItemListItemDTO>>(ResponseCode.Success,
+            return new CodeResponse<List<WorkItemListItemDTO>>(ResponseCode.OK,
                                                                $"No work item was found using queue ID {workItemByQueueRequest.QueueId} as parameter");
         }
 
@@ -100,7 +100,7 @@ public class WorkItemService : IWorkItemService
                            workItemListItems.Count,
                            workItemByQueueRequest.UserName);
 
-        return new CodeResponse<List<WorkItemListItemDTO>>(ResponseCode.Success,
+        return new CodeResponse<List<WorkItemListItemDTO>>(ResponseCode.OK,
                                                            string.Empty,
                                                            workItemListItems);
     }
@@ -128,7 +128,7 @@ public class WorkItemService : IWorkItemService
             if (allWorkItems == null || !allWorkItems.Any())
             {
                 _logger.Warning("No inbox work items found for user {UserName}", request.UserName);
-                return new CodeResponse<List<WorkItemInboxListItemDto>>(ResponseCode.Success, $"No inbox work items found for user {request.UserName}");
+                return new CodeResponse<List<WorkItemInboxListItemDto>>(ResponseCode.OK, $"No inbox work items found for user {request.UserName}");
             }
 
             List<WorkItemInboxListItemDto> workItemListItems = allWorkItems.Select(item => new WorkItemInboxListItemDto
@@ -151,7 +151,7 @@ public class WorkItemService : IWorkItemService
                                workItemListItems.Count,
                                request.UserName);
 
-            return new CodeResponse<List<WorkItemInboxListItemDto>>(ResponseCode.Success, "", workItemListItems);
+            return new CodeResponse<List<WorkItemInboxListItemDto>>(ResponseCode.OK, "", workItemListItems);
         }
         catch (Exception ex)
         {
@@ -169,7 +169,7 @@ public class WorkItemService : IWorkItemService
                                                                                    p => p.AtfieldDefinitions);
         List<Atright> userProcessReadRight = await _rightsRepository.ListUserRelatedRights(userName,
                                                                                            ObjectType.Process,
-                                                                                           ATRightAllowRight.Create,
+                                                                                           ATRightAllowRight.CreateWorkitem,
                                                                                            process.ObjectId);
 
         if (userProcessReadRight.Count == 0)
@@ -183,7 +183,7 @@ public class WorkItemService : IWorkItemService
         // If the work item has documents the user needs the right attach_document_from_template
         List<Atright> userAttachDocumentRight = await _rightsRepository.ListUserRelatedRights(userName,
                                                                                               ObjectType.Process,
-                                                                                              ATRightAllowRight.Attach_document_from_template,
+                                                                                              ATRightAllowRight.AttachDocument,
                                                                                               process.ObjectId);
 
         if (userAttachDocumentRight.Count == 0 && createWorkItemRequest.Documents.Any())
@@ -202,8 +202,8 @@ public class WorkItemService : IWorkItemService
                                           
 
             List<Atright> allowedToEditFieldRights = await _rightsRepository.ListUserRelatedRights(userName,
-                                                                                                   ObjectType.Field,
-                                                                                                   ATRightAllowRight.Write,
+                                                                                                   ObjectType.FolderField,
+                                                                                                   ATRightAllowRight.EditFolderField,
                                                                                                    fieldObjectIds);
 
             Guid[] allowedToEditFieldIds = allowedToEditFieldRights.Select(right => right.ObjectGuid).ToArray();
@@ -228,8 +228,8 @@ public class WorkItemService : IWorkItemService
 
 
             List<Atright> allowedToEditFieldRights = await _rightsRepository.ListUserRelatedRights(userName,
-                                                                                                   ObjectType.DocumentTemplateField,
-                                                                                                   ATRightAllowRight.Alter,
+                                                                                                   ObjectType.DocumentField,
+                                                                                                   ATRightAllowRight.EditDocField,
                                                                                                    fieldObjectIds);
 
             Guid[] allowedToEditDocumentFieldIds = allowedToEditFieldRights.Select(right => right.ObjectGuid).ToArray();
@@ -270,7 +270,7 @@ public class WorkItemService : IWorkItemService
         AtprocessDefinition process = await _processRepository.FindAsync(p => p.ProcessId == workItemReference.WorkItem.ProcessId);
 
         // check wheter user has Clone right
-        var rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.Process, ATRightAllowRight.Clone, process.ObjectId);
+        var rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.Process, ATRightAllowRight.CloneWorkitems, process.ObjectId);
 
         if (rights.Count == 0)
         {
@@ -286,7 +286,7 @@ public class WorkItemService : IWorkItemService
                                                                                                            userName,
                                                                                                            workItemReference));
 
-        return new CodeResponse<WorkItemListItemDTO>(ResponseCode.Success,
+        return new CodeResponse<WorkItemListItemDTO>(ResponseCode.OK,
                                                      null,
                                                      workItemListItem);
     }
@@ -304,10 +304,10 @@ public class WorkItemService : IWorkItemService
                 throw new InvalidOperationException("Failed to lock the work item, workItemId does not exist.");
             }
 
-            List<AteventTriggerDefinition> triggers = await _triggerDefinitionRepository.ListTriggerDefinitionsByWorkItemIdAsync(workItem.WorkItemId, ATTriggerHook.When_locked);
+            List<AteventTriggerDefinition> triggers = await _triggerDefinitionRepository.ListTriggerDefinitionsByWorkItemIdAsync(workItem.WorkItemId, ATTriggerHook.OnOpenWorkItem);
 
             //Send trigger if requred
-            foreach (var trigger in triggers.Where(trigger => trigger.ActionId != (int)ATTriggerAction.Set_folder_field && trigger.ActionId != (int)ATTriggerAction.Step_into_this_queue))
+            foreach (var trigger in triggers.Where(trigger => trigger.ActionId != (int)ATTriggerAction.RunSqlQueryWithResultInFolderField && trigger.ActionId != (int)ATTriggerAction.SendToEvent))
             {
                 ITriggerProcessor processor = _serviceProvider.GetKeyedService<ITriggerProcessor>((ATTriggerAction)trigger.ActionId);
                 if(processor is EmailTriggerProcessor emailProcessor)
@@ -402,20 +402,20 @@ public class WorkItemService : IWorkItemService
         Atqueue queue = await _queueRepository.FindAsync(q => q.Id == forwardWorkItemRequest.RelatedQueueId);
 
         //find an event in which user clicked the button or wants to forward to next queue incase they use auto_dispatch.
-        AteventDefinition clickedFromEvent = await _eventDefinitionRepository.FindAsync(atEvent => atEvent.EventId == queue.EventId && (atEvent.EventTypeId == (int)ATEventType.Generation || atEvent.EventTypeId == (int)ATEventType.Completion));
+        AteventDefinition clickedFromEvent = await _eventDefinitionRepository.FindAsync(atEvent => atEvent.EventId == queue.EventId && (atEvent.EventTypeId == (int)ATEventType.User || atEvent.EventTypeId == (int)ATEventType.Queue));
 
         //This should use the WorkItemReferenceId
         AtworkItemReference workItemReference = await _workItemReferenceRepository.FindAsync(wir => wir.WorkItemReferenceId == forwardWorkItemRequest.WorkItemReferenceId);
 
         switch((ATEventType)clickedFromEvent.EventTypeId)
         {
-            case ATEventType.Completion:
+            case ATEventType.Queue:
                 Atbutton button = await _buttonRepository.FindAsync(button => button.ButtonName == forwardWorkItemRequest.ActionFromDropDown &&
                                                                               button.Queue.Id == forwardWorkItemRequest.RelatedQueueId);
                 //load rights
                 List<Atright> buttonRights = await _rightsRepository.ListUserRelatedRights(userName,
                                                                                      ObjectType.Button,
-                                                                                       ATRightAllowRight.Click,
+                                                                                       ATRightAllowRight.ClickButton,
                                                                                        button.ObjectId);
                 //check rights
                 if (buttonRights.Count == 0)
@@ -428,7 +428,7 @@ public class WorkItemService : IWorkItemService
                                                                 $"User {userName} is not allowed to click button {forwardWorkItemRequest.ActionFromDropDown}");
                 }
                 break;
-            case ATEventType.Generation:
+            case ATEventType.User:
                 if(string.IsNullOrEmpty(workItemReference.AssignedTo) || workItemReference.AssignedTo.ToLower() != userName.ToLower())
                 {
                     _logger.Error("User {UserName} is not assigned to work item {WorkItemReferenceId}", userName, forwardWorkItemRequest.WorkItemReferenceId);
@@ -443,7 +443,7 @@ public class WorkItemService : IWorkItemService
 
         //load & process triggers
         List<AteventTriggerDefinition> triggers = await _triggerDefinitionRepository.ListTriggerDefinitionsByWorkItemIdAsync(workItemReference.WorkItemId,
-                                                                                                                             ATTriggerHook.After_completion);
+                                                                                                                             ATTriggerHook.OnForwardWorkItem);
 
         foreach (var trigger in triggers)
         {
@@ -466,7 +466,7 @@ public class WorkItemService : IWorkItemService
             }
             if (isMailProccessed)
             {
-                if (triggerAction is ATTriggerAction.Set_folder_field or ATTriggerAction.Step_into_this_queue)
+                if (triggerAction is ATTriggerAction.RunSqlQueryWithResultInFolderField or ATTriggerAction.SendToEvent)
                 {
                     // The trigger will update work items, this easier to the the query again from database compararet to updating locally.
                     workItemReference = await _workItemReferenceRepository.FindAsync(wir => wir.WorkItemReferenceId == forwardWorkItemRequest.WorkItemReferenceId,
@@ -474,7 +474,7 @@ public class WorkItemService : IWorkItemService
 
                     var workItemDto = MapAtWorkItemReferenceDTO(workItemReference);
 
-                    return new CodeResponse<WorkItemListItemDTO>(ResponseCode.Success, null, workItemDto);
+                    return new CodeResponse<WorkItemListItemDTO>(ResponseCode.OK, null, workItemDto);
                 }
 
             }
@@ -490,7 +490,7 @@ public class WorkItemService : IWorkItemService
         //Return DTO
         WorkItemListItemDTO workItemListItem = MapAtWorkItemReferenceDTO(forwardFromQueue);
 
-        return new CodeResponse<WorkItemListItemDTO>(ResponseCode.Success,
+        return new CodeResponse<WorkItemListItemDTO>(ResponseCode.OK,
                                                      null,
                                                      workItemListItem);
     }
@@ -520,18 +520,18 @@ public class WorkItemService : IWorkItemService
             {
                 int? fieldInstanceId = fDefinition.DataType switch
                 {
-                    (int)FieldDataType.DateTime => fDefinition.AtfieldInstanceDates.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
+                    (int)FieldDataType.Date => fDefinition.AtfieldInstanceDates.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
                     (int)FieldDataType.Number => fDefinition.AtfieldInstanceNumbers.FirstOrDefault(fin => fin.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
-                    (int)FieldDataType.Text => fDefinition.AtfieldInstanceStrings.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
+                    (int)FieldDataType.String => fDefinition.AtfieldInstanceStrings.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
                     (int)FieldDataType.Option => fDefinition.AtfieldInstanceOptions.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
                     _ => null
                 };
 
                 string? fieldInstanceValue = fDefinition.DataType switch
                 {
-                    (int)FieldDataType.DateTime => fDefinition.AtfieldInstanceDates.FirstOrDefault(fis => fis.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
+                    (int)FieldDataType.Date => fDefinition.AtfieldInstanceDates.FirstOrDefault(fis => fis.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
                     (int)FieldDataType.Number => fDefinition.AtfieldInstanceNumbers.FirstOrDefault(fin => fin.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
-                    (int)FieldDataType.Text => fDefinition.AtfieldInstanceStrings.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
+                    (int)FieldDataType.String => fDefinition.AtfieldInstanceStrings.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
                     (int)FieldDataType.Option => fDefinition.AtfieldInstanceOptions.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
                     _ => null
                 };

@@ -96,7 +96,7 @@ namespace DORBENO.Services
             Logger.Information("Processing rights specific logic");
             var processRights = rights
                 .Where(right =>
-                    right.ObjectType == (int)ATRightObjectType.Process &&
+                    right.ObjectType == (int)ObjectType.Process &&
                     right.ObjectGuid == process.ObjectId
                 )
                 .Select(right => (ATRightAllowRight)right.AllowRights) //This service is expecting many atright records as each user will have more than one right for the same object
@@ -111,13 +111,13 @@ namespace DORBENO.Services
                     field.ObjectId,
                     field.FieldName,
                     rights.Any(
-                        right => right.ObjectType == (int)ATRightObjectType.FolderField && 
+                        right => right.ObjectType == (int)ObjectType.FolderField && 
                             right.ObjectGuid == field.ObjectId && 
-                            right.AllowRights == (int)ATRightAllowRight.FolderFieldView),
+                            right.AllowRights == (int)ATRightAllowRight.ViewFolderField),
                     rights.Any(
-                        right => right.ObjectType == (int)ATRightObjectType.FolderField && 
+                        right => right.ObjectType == (int)ObjectType.FolderField && 
                             right.ObjectGuid == field.ObjectId && 
-                            right.AllowRights == (int)ATRightAllowRight.FolderFieldModify)
+                            right.AllowRights == (int)ATRightAllowRight.EditFolderField)
                     ))
                 .ToList()
                 .AsReadOnly();
@@ -137,14 +137,14 @@ namespace DORBENO.Services
                     cabinetDef.ObjectId,
                     cabinetDef.FieldName,
                     rights.Any(
-                        right => right.ObjectType == (int)ATRightObjectType.DocumentCabinetField &&
+                        right => right.ObjectType == (int)ObjectType.DocumentField &&
                             right.ObjectGuid == cabinetDef.ObjectId &&
-                            right.AllowRights == (int)ATRightAllowRight.DocumentCabinetFieldView
+                            right.AllowRights == (int)ATRightAllowRight.ViewDocField
                     ),
                     rights.Any(
-                        right => right.ObjectType == (int)ATRightObjectType.DocumentCabinetField && 
+                        right => right.ObjectType == (int)ObjectType.DocumentField && 
                             right.ObjectGuid == cabinetDef.ObjectId && 
-                            right.AllowRights == (int)ATRightAllowRight.DocumentCabinetFieldModify)))
+                            right.AllowRights == (int)ATRightAllowRight.EditDocField)))
                 .ToList();
 
             // Create the result DTO
@@ -194,7 +194,7 @@ namespace DORBENO.Services
             Logger.Information("Processing queue rights specific logic");
             var queueRights = rights
                     .Where(right =>
-                        right.ObjectType == (int)ATRightObjectType.Queue &&
+                        right.ObjectType == (int)ObjectType.Queue &&
                         right.ObjectGuid == queue.ObjectId
                     )
                     .Select(right => (ATRightAllowRight)right.AllowRights) //This service is expecting many atright records as each user will have more than one right for the same object
@@ -208,12 +208,12 @@ namespace DORBENO.Services
                     ButtonObjectId = button.ObjectId,
                     ButtonName = button.ButtonName,
                     AllowedToView = rights.Any(
-                        right => right.ObjectType == (int)ATRightObjectType.Button && right.ObjectGuid == button.ObjectId &&
-                            right.AllowRights == (int)ATRightAllowRight.ButtonView
+                        right => right.ObjectType == (int)ObjectType.Button && right.ObjectGuid == button.ObjectId &&
+                            right.AllowRights == (int)ATRightAllowRight.ViewButton
                     ),
                     AllowedToClick = rights.Any(
-                        right => right.ObjectType == (int)ATRightObjectType.Button && right.ObjectGuid == button.ObjectId &&
-                            right.AllowRights == (int)ATRightAllowRight.ButtonClick
+                        right => right.ObjectType == (int)ObjectType.Button && right.ObjectGuid == button.ObjectId &&
+                            right.AllowRights == (int)ATRightAllowRight.ClickButton
                     )
                 })
                 .ToArray();

@@ -13,6 +13,11 @@ namespace DORBENO.DatabaseAccess.Repositories.IAdmin
     {
         private readonly GalveVik2015Context _context;
 
+        public ReportRepository(GalveVik2015Context context) : base(context)
+        {
+            _context = context;
+        }
+
         /// <summary>
         /// Lists all reports, sorted by name.
         /// Returns: List of Atreport entities.
@@ -71,7 +76,7 @@ namespace DORBENO.DatabaseAccess.Repositories.IAdmin
         /// Executes a SELECT-only SQL query and returns columns and rows.
         /// Returns: (columns, rows) as lists of strings and object[].
         /// </summary>
-        public async Task<(List<string> columns, List<object[]> rows)> ExecuteReportQueryAsync(string sql)
+        public async Task<(List<string> Headers, List<object[]> Rows)> ExecuteReportQueryAsync(string sql)
         {
             if (!sql.TrimStart().StartsWith("SELECT", StringComparison.OrdinalIgnoreCase))
                 throw new InvalidOperationException("Only SELECT statements are allowed.");

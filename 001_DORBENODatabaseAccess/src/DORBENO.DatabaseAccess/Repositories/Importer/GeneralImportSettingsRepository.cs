@@ -14,6 +14,11 @@ namespace DORBENO.DatabaseAccess.Repositories.Importer
     {
         private GalveVik2015Context _fenvozoDataContext;
 
+        public GeneralImportSettingsRepository(GalveVik2015Context context) : base(context)
+        {
+            _fenvozoDataContext = context;
+        }
+
         public async Task<GeneralImportSettingsDto?> GetGeneralSettingsAsync()
         {
             var config = await _fenvozoDataContext.AtimporterConfigurations

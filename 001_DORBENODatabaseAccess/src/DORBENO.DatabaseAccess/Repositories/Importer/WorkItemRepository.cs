@@ -89,7 +89,7 @@ namespace DORBENO.DatabaseAccess.Repositories.Importer
                             {
                                 switch (folderField.FolderFieldType)
                                 {
-                                    case FieldInstanceType.FIELD_NUMBER:
+                                    case FieldInstanceType.Number:
                                         var numberField = new AtfieldInstanceNumber
                                         {
                                             FieldId = folderField.FolderFieldId,
@@ -99,7 +99,7 @@ namespace DORBENO.DatabaseAccess.Repositories.Importer
                                         };
                                         context.AtfieldInstanceNumbers.Add(numberField);
                                         break;
-                                    case FieldInstanceType.FIELD_DATE:
+                                    case FieldInstanceType.Date:
                                         var dateField = new AtfieldInstanceDate
                                         {
                                             FieldId = folderField.FolderFieldId,
@@ -109,7 +109,7 @@ namespace DORBENO.DatabaseAccess.Repositories.Importer
                                         };
                                         context.AtfieldInstanceDates.Add(dateField);
                                         break;
-                                    case FieldInstanceType.FIELD_STRING:
+                                    case FieldInstanceType.String:
                                         var stringField = new AtfieldInstanceString
                                         {
                                             FieldId = folderField.FolderFieldId,

@@ -29,7 +29,7 @@ namespace DORBENO.Core.Helpers
                 _ => "NVARCHAR(MAX)" 
             };
         
-        public static bool IsParsable(ATDocumentFieldType fieldInstanceType, string fieldValue)
+        public static bool IsParsable(this ATDocumentFieldType fieldInstanceType, string fieldValue)
         {
             try
             {

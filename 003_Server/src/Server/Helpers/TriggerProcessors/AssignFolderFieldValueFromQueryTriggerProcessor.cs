@@ -46,7 +46,7 @@ public class AssignFolderFieldValueFromQueryTriggerProcessor : ITriggerProcessor
 
         switch (fieldInstanceType)
         {
-            case FieldInstanceType.DateTime:
+            case FieldInstanceType.Date:
                 if (DateTime.TryParse(newFieldValue, out DateTime parsedDate))
                 {
                     UpdateDateFieldValue(sqlConnection, workItemId, action.FieldId, parsedDate);

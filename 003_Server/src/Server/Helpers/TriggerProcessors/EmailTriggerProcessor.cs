@@ -3,7 +3,7 @@ using System.Net.Mail;
 using DORBENO.Core.Helpers;
 using DORBENO.Core.Models;
 using DORBENO.Core.Models.TriggerAction;
-using DORBENO.Server.Utils;
+using DORBENO.Services.Helpers;
 using Microsoft.Data.SqlClient;
 using Newtonsoft.Json;
 using IxnoNex.Helpers.TriggerProcessors;

@@ -34,7 +34,7 @@ namespace DORBENO.Services.Validators
                 .WithMessage("FolderFieldValue should be parsable to the type mentioned in FolderFieldType.");
 
             RuleFor(x => x.FolderFieldValue)
-                .Must((request, folderFieldValue) => request.FolderFieldType != FieldInstanceType.SelectionList || fieldDefinitionRepository.ListFieldOptionsByFieldIdAsync(request.FolderFieldId).Result.Contains(folderFieldValue))
+                .Must((request, folderFieldValue) => request.FolderFieldType != FieldInstanceType.Option || fieldDefinitionRepository.ListFieldOptionsByFieldIdAsync(request.FolderFieldId).Result.Contains(folderFieldValue))
                 .WithMessage(request => $"FolderFieldValue {request.FolderFieldValue} is not a valid option based on the field definition's evaluated SQL query.");
         }
 
@@ -42,17 +42,17 @@ namespace DORBENO.Services.Validators
         {
             switch (type)
             {
-                case FieldInstanceType.Integer:
+                case FieldInstanceType.Number:
                     return decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal parsedValue)
                         && parsedValue >= -10000000000000000000000000.000m && parsedValue <= 10000000000000000000000000.000m;
 
-                case FieldInstanceType.DateTime:
+                case FieldInstanceType.Date:
                     return DateTime.TryParse(value, out _);
 
                 case FieldInstanceType.String:
                     return true;
 
-                case FieldInstanceType.SelectionList:
+                case FieldInstanceType.Option:
                     return true;
         
                 default:

@@ -66,7 +66,7 @@ public class FolderFieldService(
             .ListFieldDefinitionsAndInstancesByWorkItemReferenceIdAsync(folderFieldRequest.WorkItemReferenceId,
                 folderFieldRequest.UserName);
         
-        var allowedRightsToEditFields = await _rightsRepository.ListUserRelatedRights(folderFieldRequest.UserName, ObjectType.Field, ATRightAllowRight.View, ATRightAllowRight.Edit);
+        var allowedRightsToEditFields = await _rightsRepository.ListUserRelatedRights(folderFieldRequest.UserName, ObjectType.FolderField, ATRightAllowRight.ViewFolderField, ATRightAllowRight.EditFolderField);
         HashSet<Guid> allowedToEditFields = allowedRightsToEditFields
             .Where(right => right.AllowRights == 2)
             .Select(right => right.ObjectGuid)
@@ -129,7 +129,7 @@ public class FolderFieldService(
             folderFieldListDto.FieldList.Length, folderFieldRequest.UserName);
 
         return new CodeResponse<FolderFieldListDTO>(
-            responseCode: ResponseCode.Success,
+            responseCode: ResponseCode.OK,
             message: "",
             data: folderFieldListDto);
     }
@@ -138,7 +138,7 @@ public class FolderFieldService(
     {
         _logger.Information("Starting ListFolderFieldItems for User {UserName} with ProcessId {ProcessId}", request.UserName, request.ProcessId);
 
-        var rightsToView = await _rightsRepository.ListUserRelatedRights(request.UserName, ObjectType.Field, ATRightAllowRight.View, ATRightAllowRight.Edit);
+        var rightsToView = await _rightsRepository.ListUserRelatedRights(request.UserName, ObjectType.FolderField, ATRightAllowRight.ViewFolderField, ATRightAllowRight.EditFolderField);
         HashSet<Guid> allowedToViewFields = rightsToView
             .Where(right => right.AllowRights == 1)
             .Select(right => right.ObjectGuid)
@@ -188,7 +188,7 @@ public class FolderFieldService(
             folderFieldItems.Count, request.UserName);
 
         return new CodeResponse<List<FolderFieldItem>>(
-            responseCode: ResponseCode.Success,
+            responseCode: ResponseCode.OK,
             message: "",
             data: folderFieldItems);
     }
@@ -216,7 +216,7 @@ public class FolderFieldService(
         var fieldDefinitions =
             await _fieldDefinitionRepository.ListAsync(fieldDefinition => fieldIds.Contains(fieldDefinition.FieldId));
         
-        var rightsOfFieldDefinitions = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.Field, ATRightAllowRight.Edit, fieldDefinitions.Select(f => f.ObjectId).ToArray());
+        var rightsOfFieldDefinitions = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.FolderField, ATRightAllowRight.EditFolderField, fieldDefinitions.Select(f => f.ObjectId).ToArray());
         var rightIds = rightsOfFieldDefinitions.Select(right => right.ObjectGuid).Distinct().ToArray();
         var defsWithoutRights = fieldDefinitions.Where(fieldDefinition => !rightIds.Contains(fieldDefinition.ObjectId)).ToList();
 
@@ -257,7 +257,7 @@ public class FolderFieldService(
         var successMessage = $"Successfully updated {result} field values for WorkItemId {updateFieldListOfValuesRequest.WorkItemId}";
         _logger.Information(successMessage);
         return new CodeResponse<string>(
-            responseCode: ResponseCode.Success,
+            responseCode: ResponseCode.OK,
             message: null,
             additionalData: successMessage);
     }

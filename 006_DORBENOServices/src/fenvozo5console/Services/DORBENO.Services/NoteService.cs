@@ -105,8 +105,8 @@ public class NoteService : INoteService
 
         var processRights = await _rightsRepository.ListUserRelatedRights(
             request.UserName,
-            alType: Core.Enums.ObjectType.ProcessDefinition,
-            alRightsmask: Core.Enums.ATRightAllowRight.LET_READWRITE_ON_PROCESS_NOTES,
+            alType: Core.Enums.ObjectType.Process,
+            alRightsmask: Core.Enums.ATRightAllowRight.AddNote,
             processDefinition: process.ObjectId);
 
         if (processRights.Count == 0)

@@ -34,7 +34,7 @@ public class QueueService : IQueueService
         if (queues.Count == 0)
         {
             _logger.Error("No queues found for User {UserName}", listQueuesRequest.UserName);
-            return new CodeResponse<ListQueuesResponseDTO>(ResponseCode.Success, null);
+            return new CodeResponse<ListQueuesResponseDTO>(ResponseCode.OK, null);
         }
 
         var processDefinition = queues.Select(queue => queue.Process).FirstOrDefault();
@@ -54,6 +54,6 @@ public class QueueService : IQueueService
 
         _logger.Information("Successfully retrieved queues for User {UserName}", listQueuesRequest.UserName);
 
-        return new CodeResponse<ListQueuesResponseDTO>(ResponseCode.Success, null, queueListItem);
+        return new CodeResponse<ListQueuesResponseDTO>(ResponseCode.OK, null, queueListItem);
     }
 }

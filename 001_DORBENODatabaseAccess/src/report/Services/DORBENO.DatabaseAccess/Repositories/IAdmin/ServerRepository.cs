@@ -9,6 +9,11 @@ namespace DORBENO.DatabaseAccess.Repositories.IAdmin
     {
         private readonly GalveVik2015Context _context;
 
+        public ServerRepository(GalveVik2015Context context) : base(context)
+        {
+            _context = context;
+        }
+
         public async Task<List<Atserver>> ListAsync()
         {
             return await _context.Atservers

@@ -1,14 +1,14 @@
 #pragma warning disable SYSLIB0014
-namespace DORBENO.Server.Utils;
+namespace DORBENO.Services.Helpers;
 
 using System;
 using System.Net;
 using System.Net.Mail;
 using Core.Models;
 
-internal static class MailSender
+public static class MailSender
 {
-    internal static bool SendEmail(MailTask mailTask, string host, string userName, string password)
+    public static bool SendEmail(MailTask mailTask, string host, string userName, string password)
     {
         // Check for port number in host name
         string[] s1 = host.Split(':');

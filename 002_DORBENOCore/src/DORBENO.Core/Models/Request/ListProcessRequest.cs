@@ -1,0 +1,5 @@
+namespace DORBENO.Core.Models.Request;
+
+public class ListProcessRequest : BaseRequest
+{
+}

@@ -1,0 +1,6 @@
+namespace DORBENO.Core.Models.TemplateModels;
+
+public class ExceptionNoteModel
+{
+    public string ExceptionNote { get; set; }
+}
