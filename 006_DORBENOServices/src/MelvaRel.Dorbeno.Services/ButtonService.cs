@@ -55,8 +55,8 @@ public class ButtonService : IButtonService
         {
             var allowedButtons = await _buttonRepository.GetButtonsAndRights(buttonRequest);
             
-            var response1 = allowedButtons.atButtons.Select(button => new ButtonListItemDTO(button.ButtonName, button.ButtonValue, 
-                allowedButtons.atRights.Any(r => r.ObjectGuid == button.ObjectId && r.AllowRights == 22), 
+            var response1 = allowedButtons.buttons.Select(button => new ButtonListItemDTO(button.ButtonName, button.ButtonValue, 
+                allowedButtons.acRights.Any(r => r.ObjectGuid == button.ObjectId && r.AllowRights == 22), 
                 button.ButtonIndex)).ToList();
         
             return new CodeResponse<List<ButtonListItemDTO>>(ResponseCode.OK, data: response1);

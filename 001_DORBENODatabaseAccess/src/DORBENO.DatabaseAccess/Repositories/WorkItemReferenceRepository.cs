@@ -373,7 +373,7 @@ namespace DORBENO.DatabaseAccess.Repositories
 
                 // Clone Notes
                 var workItemNotes = await _galveVik2015Context.Atnotes
-                    .Where(n => n.WorkItemId == originalWorkItemReference.WorkItemId)
+                    .Where(n => n.WorkItemId == originalWorkItemReference.WorkItemId && n.DocumentId == null)
                     .ToListAsync();
                 foreach (var note in workItemNotes)
                 {
@@ -439,6 +439,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                     {
                         var documentNote = new Atnote
                         {
+                            WorkItemId = newWorkItem.WorkItemId,
                             DocumentId = newDocument.DocumentId,
                             Submitter = note.Submitter,
                             SubmitDate = note.SubmitDate,

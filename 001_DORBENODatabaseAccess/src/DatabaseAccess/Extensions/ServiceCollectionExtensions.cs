@@ -54,5 +54,19 @@ public static class ServiceCollectionExtensions
         services.AddScoped<IScheduleRepository, ScheduleRepository>();
         services.AddScoped<IScheduleTaskRepository, ScheduleTaskRepository>();
         services.AddScoped<IServerRepository, ServerRepository>();
+
+        // the importer's repositories make their own contexts from a factory
+        services.AddDbContextFactory<GalveVik2015Context>(options =>
+                options.UseSqlServer(
+                    configuration.GetConnectionString("GalveVik"),
+                    o => o.UseCompatibilityLevel(100)),
+            ServiceLifetime.Scoped);
+        services.AddScoped<Interfaces.Importer.IProcessRepository, Repositories.Importer.ProcessRepository>();
+        services.AddScoped<Interfaces.Importer.IDocumentCabinetRepository, Repositories.Importer.DocumentCabinetRepository>();
+        services.AddScoped<Interfaces.Importer.IDocumentFieldRepository, Repositories.Importer.DocumentFieldRepository>();
+        services.AddScoped<Interfaces.Importer.IFolderFieldRepository, Repositories.Importer.FolderFieldRepository>();
+        services.AddScoped<Interfaces.Importer.IProcessImportRuleRepository, Repositories.Importer.ProcessImportRuleRepository>();
+        services.AddScoped<Interfaces.Importer.IWorkItemRepository, Repositories.Importer.WorkItemRepository>();
+        services.AddScoped<Importer.Abstractions.Interfaces.IGeneralImportSettingsRepository, Repositories.Importer.GeneralImportSettingsRepository>();
     }
 }

@@ -740,6 +740,13 @@ public partial class GalveVik2015Context : DbContext
             entity.Property(e => e.TrackingRecordId).ValueGeneratedNever();
         });
 
+        // the ATUserGroup join columns hold the users' ObjectId (a Guid), not their UserName key
+        modelBuilder.SharedTypeEntity<Dictionary<string, object>>("AtuserGroup", j =>
+        {
+            j.IndexerProperty<Guid>("ObjectId");
+            j.IndexerProperty<Guid>("ParentId");
+        });
+
         modelBuilder.Entity<Atuser>(entity =>
         {
             entity.HasKey(e => e.UserName).HasName("PK_User").IsClustered(false);

@@ -25,40 +25,21 @@ namespace DORBENO.DatabaseAccess.Repositories
         {
             String SQLStatement =
                 @"
-declare @ID as int
-    set @ID = (select work_item_reference_id from atwork_item_reference where work_item_reference = @WorkItemReference)
-SELECT[DOCUMENT_ID]
-      ,[DOCUMENT_NAME]
-      ,[REVIEW_STATUS_ID]
-      ,[REVIEW_NUMBER]
-      ,[WORK_ITEM_ID]
-      ,[DOCUMENT_SIZE]
-      ,[DOCUMENT]
-      ,[DOCUMENT_LINK]
-      ,[USER_NAME]
-      ,[LAST_MODIFIED]
-      ,[CABINET_ID]
-      ,[DOCUMENT_IDEN1]
-      ,[DOCUMENT_IDEN2]
-	  , DISPLAY_ORDER
-      ,[SUB_GROUP_ORDER]
-      ,[VERSION]
-	, (select doc_def_id from atdocument_cabinet_def c where c.CABINET_ID = d.CABINET_ID and doc_def_name = 'talderelcategory') as talderelcategoryid
-	  , (select doc_def_id from atdocument_cabinet_def c where c.CABINET_ID = d.CABINET_ID and doc_def_name = 'imgcat') as erickstratcategoryid
-FROM atdocument d
-where WORK_ITEM_ID = @ID
+SELECT d.*
+FROM ATDocument d
+where d.WorkItemId = (select WorkItemId from ATWorkItemReference where WorkItemReferenceId = @WorkItemReference)
 ";
 
 
             if (documentRequest.ReviewStatusIds != null && documentRequest.ReviewStatusIds.Length > 0)
             {
-                SQLStatement += "and REVIEW_STATUS_ID in (" + string.Join(",", documentRequest.ReviewStatusIds) + ") ";
+                SQLStatement += "and d.ReviewStatusId in (" + string.Join(",", documentRequest.ReviewStatusIds) + ") ";
             }
 
-            SQLStatement += " Order by DISPLAY_ORDER";  // add this just so it is consistent when viewing in the debugger.   the re-ordering still occurs.   
-
             var myDocList = await _context.Atdocuments
-                .FromSqlRaw(SQLStatement, new SqlParameter("@WorkItemReference", documentRequest.RepairOrderNumber.ToString()))
+                .FromSqlRaw(SQLStatement, new SqlParameter("@WorkItemReference", documentRequest.WorkItemReferenceId))
+                .Include(d => d.Cabinet).ThenInclude(c => c.AtdocumentCabinetDefs)
+                .OrderBy(d => d.DisplayOrder)  // add this just so it is consistent when viewing in the debugger.   the re-ordering still occurs.
                 .ToListAsync();
 
             return myDocList;

@@ -160,7 +160,7 @@ namespace DORBENO.Services
             var editRights = await _rightsRepository.ListUserRelatedRights(
                 request.UserName,
                 objectType: Core.Enums.ObjectType.DocumentField,
-                allowRights: Core.Enums.ATRightAllowRight.EditDocField,
+                allowRight: Core.Enums.ATRightAllowRight.EditDocField,
                 objectIds: requestedFieldObjectIds);
 
             var fieldsAvailableToEdit = editRights.Select(right => right.ObjectGuid).ToArray();

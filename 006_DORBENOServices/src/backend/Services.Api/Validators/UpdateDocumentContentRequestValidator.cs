@@ -1,7 +1,6 @@
 #region using
 using FluentValidation;
 using DORBENO.Core.Models.Request;
-using DORBENO.Core.Models.Results;
 using DORBENO.DatabaseAccess.Interfaces;
 using System.Linq;
 #endregion

@@ -1,7 +1,6 @@
 using FluentValidation;
 using DORBENO.Core.Helpers;
 using DORBENO.Core.Models.Request;
-using DORBENO.Core.Models.Results;
 using DORBENO.DatabaseAccess.Interfaces;
 using System.Linq;
 

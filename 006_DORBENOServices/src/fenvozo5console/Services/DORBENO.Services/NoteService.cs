@@ -105,9 +105,9 @@ public class NoteService : INoteService
 
         var processRights = await _rightsRepository.ListUserRelatedRights(
             request.UserName,
-            alType: Core.Enums.ObjectType.Process,
-            alRightsmask: Core.Enums.ATRightAllowRight.AddNote,
-            processDefinition: process.ObjectId);
+            objectType: Core.Enums.ObjectType.Process,
+            allowRight: Core.Enums.ATRightAllowRight.AddNote,
+            objectIds: process.ObjectId);
 
         if (processRights.Count == 0)
         {

@@ -6,7 +6,6 @@ using DORBENO.Core.Models;
 using DORBENO.Core.Models.Request;
 using DORBENO.Core.Models.Request.Process;
 using DORBENO.Core.Services;
-using DORBENO.Core.Validators;
 using DORBENO.DatabaseAccess.Interfaces;
 using Microsoft.Data.SqlClient;
 using Serilog;
