@@ -20,7 +20,7 @@ internal static class TSql
         { "NOLOCK", "NOWAIT", "READPAST", "READUNCOMMITTED", "READCOMMITTED", "ROWLOCK", "PAGLOCK", "TABLOCK", "TABLOCKX", "UPDLOCK", "HOLDLOCK", "XLOCK", "SERIALIZABLE", "REPEATABLEREAD" };
 
     private static readonly HashSet<string> SessionSettings = new(StringComparer.OrdinalIgnoreCase)
-        { "NOCOUNT", "ANSI_NULLS", "QUOTED_IDENTIFIER", "XACT_ABORT", "ANSI_PADDING", "ARITHABORT", "IDENTITY_INSERT", "ANSI_WARNINGS", "CONCAT_NULL_YIELDS_NULL" };
+        { "NOCOUNT", "IDENTITY_INSERT" };
 
     private static readonly HashSet<string> StringTypes = new(StringComparer.OrdinalIgnoreCase)
         { "nvarchar", "varchar", "nchar", "char", "ntext", "text", "sysname" };
@@ -55,13 +55,6 @@ internal static class TSql
         var first = sig[0];
 
         if (first.Is("SET") && sig.Count > 1 && SessionSettings.Contains(sig[1].Text)) return "";
-        if (first.Is("IF") && sig.Count > 1 && sig[1].Is("SCHEMA_ID")) return "";
-        if (first.Is("EXEC") || first.Is("EXECUTE"))
-        {
-            // EXEC(N'...') runs the statement held in the string; sp_addextendedproperty (comments) has no counterpart
-            if (sig.Count >= 4 && sig[1].Is("(") && sig[2].Kind == Kind.Str) return Rewrite(Unquote(sig[2].Text));
-            if (sig.Count >= 2 && sig[1].Text.StartsWith("sp_addextendedproperty", StringComparison.OrdinalIgnoreCase)) return "";
-        }
         if (first.Is("ALTER") && sig.Count > 5 && sig[1].Is("TABLE") && sig.Any(t => t.Is("FOREIGN")) && sig.Any(t => t.Is("CONSTRAINT")))
             return ""; // SQLite keeps foreign keys only inside CREATE TABLE (the script runner moves them there)
 
@@ -75,7 +68,7 @@ internal static class TSql
         return Render(Top(tokens));
     }
 
-    /// <summary>[dbo]., N'..' (done by the tokenizer), (max), table hints, ISNULL, SCOPE_IDENTITY.</summary>
+    /// <summary>[dbo]., N'..' (done by the tokenizer), (max), table hints, ISNULL.</summary>
     private static List<Token> GeneralRewrite(List<Token> tokens)
     {
         var result = new List<Token>(tokens.Count);
@@ -104,10 +97,9 @@ internal static class TSql
                 i = close;
                 continue;
             }
-            if (t.Kind == Kind.Word && t.Is("ISNULL") && NextSignificant(tokens, i, out var p) && tokens[p].Is("("))
+            // ISNULL(a, b): SQLite reads ISNULL as the postfix operator
+            if (t.Is("ISNULL") && NextSignificant(tokens, i, out var p) && tokens[p].Is("("))
                 t = t with { Text = "IFNULL" };
-            else if (t.Kind == Kind.Word && t.Is("SCOPE_IDENTITY"))
-                t = t with { Text = "last_insert_rowid" };
             result.Add(t);
         }
         return result;
@@ -194,7 +186,7 @@ internal static class TSql
     }
 
     /// <summary>CREATE TABLE: an IDENTITY column that is the primary key becomes INTEGER PRIMARY KEY AUTOINCREMENT (SQLite's row id),
-    /// CLUSTERED/NONCLUSTERED and storage options go, text columns compare case-insensitively as under SQL Server's default collation.</summary>
+    /// CLUSTERED/NONCLUSTERED go, text columns compare case-insensitively as under SQL Server's default collation.</summary>
     private static string CreateTable(List<Token> tokens)
     {
         var open = tokens.FindIndex(t => t.Is("("));
@@ -247,13 +239,6 @@ internal static class TSql
                 if (NextSignificant(item, i, out var open) && item[open].Is("(")) i = Matching(item, open);
                 continue;
             }
-            if (t.Is("COLLATE") && NextSignificant(item, i, out var collation))
-            {
-                isText = false;
-                result.Add(new Token(Kind.Word, "COLLATE " + (item[collation].Text.Contains("_CS", StringComparison.OrdinalIgnoreCase) ? "BINARY" : "NOCASE")));
-                i = collation;
-                continue;
-            }
             // DEFAULT CAST(1 AS bit): SQLite takes a function call as default only in parentheses
             if (t.Is("DEFAULT") && NextSignificant(item, i, out var call) && item[call].Kind == Kind.Word
                 && NextSignificant(item, call, out var args) && item[args].Is("("))
@@ -263,34 +248,12 @@ internal static class TSql
                 i = end;
                 continue;
             }
-            if (t.Is("PERSISTED")) t = t with { Text = "STORED" };
-            if (t.Is("ROWGUIDCOL") || t.Is("SPARSE")) continue;
             result.Add(t);
         }
         return Render(result).Trim() + (isText ? " COLLATE NOCASE" : "");
     }
 
-    private static string CreateIndex(List<Token> tokens)
-    {
-        var result = new List<Token>();
-        for (var i = 0; i < tokens.Count; i++)
-        {
-            var t = tokens[i];
-            if (t.Is("CLUSTERED") || t.Is("NONCLUSTERED")) continue;
-            if ((t.Is("INCLUDE") || t.Is("WITH")) && NextSignificant(tokens, i, out var open) && tokens[open].Is("("))
-            {
-                i = Matching(tokens, open);
-                continue;
-            }
-            if (t.Is("ON") && NextSignificant(tokens, i, out var fg) && tokens[fg].Kind == Kind.Ident && tokens[fg].Name.Equals("PRIMARY", StringComparison.OrdinalIgnoreCase))
-            {
-                i = fg;
-                continue;
-            }
-            result.Add(t);
-        }
-        return Render(result);
-    }
+    private static string CreateIndex(List<Token> tokens) => Render(tokens.Where(t => !t.Is("CLUSTERED") && !t.Is("NONCLUSTERED")));
 
     private static bool IsConstraint(List<Token> item)
     {
@@ -529,6 +492,4 @@ internal static class TSql
             if (tokens[i].Significant) return tokens[i];
         return default;
     }
-
-    private static string Unquote(string literal) => literal[1..^1].Replace("''", "'");
 }
