@@ -90,6 +90,7 @@ namespace DORBENO.Services.IAdminServices
             AtscheduledItem entity = new AtscheduledItem
             {
                 Name = request.Name,
+                ServerHost = request.ServerHost,
                 Description = request.Description,
                 Enabled = request.Enabled,
                 WaitForCompletion = request.WaitForCompletion,
