@@ -164,6 +164,10 @@ namespace DORBENO.Server
                     {
                         {"@eventId", workItem.CurrentEventId}
                     }));
+
+                    //The work item moves to that version's process (its tracking definitions and ATWorkItem.ProcessId)
+                    workItem.CurrentProcessId = Convert.ToInt32(await GetRecordValueAsync("SELECT ProcessID FROM ATEventDefinition WHERE EventID = @eventId",
+                        new Dictionary<string, object> { {"@eventId", workItem.CurrentEventId} }));
                 }                
             }
 
@@ -404,7 +408,7 @@ namespace DORBENO.Server
                     if (eventModel.CurrentEventType == ATEventType.Timer)
                     {
                         //Get a count of Timer records for the current event In Timer - if there are any then stop we only want to add one record
-                        sqlStr = "Select count(1) as recCnt from ATTimer WHERE workItemId = @workItemId AND ProcessId = @processId AND EventId = @eventId";
+                        sqlStr = "Select count(1) as recCnt from ATWorkItemReference WHERE WorkItemId = @workItemId AND PendEventId = @eventId";
 
                         var timerRecCnt = await GetRecordValueAsync(sqlStr, new Dictionary<string, object>
                         {
