@@ -1,6 +1,7 @@
 using Microsoft.Data.SqlClient;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Configuration;
+using System.Runtime.CompilerServices;
 using SqlServerStandIn;
 
 namespace DORBENO.Tests;
@@ -48,11 +49,7 @@ public sealed class TestDatabase : IDisposable
         return path;
     }
 
-    private static string FindRepositoryRoot()
-    {
-        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            if (File.Exists(Path.Combine(dir.FullName, "Backend.sln")))
-                return dir.FullName;
-        throw new InvalidOperationException("Backend.sln not found above " + AppContext.BaseDirectory);
-    }
+    // the folder two above this file's source: tests/DORBENO.Tests/TestDatabase.cs
+    private static string FindRepositoryRoot([CallerFilePath] string source = "") =>
+        Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source)!, "..", ".."));
 }

@@ -49,7 +49,7 @@ namespace DORBENO.Signature
             {
                 // Знаходження WorkItemReference
                 var workItem = await _workItemReferenceRepository
-                    .FindAsync(wReference => wReference.WorkItemReferenceId == workitemRefId, wRef => wRef.WorkItem);
+                    .FindAsync(wReference => wReference.WorkItemReferenceId == workitemRefId, wRef => wRef.WorkItem, wRef => wRef.Queue);
                 if (!string.IsNullOrEmpty(workItem.WorkItem.LockedBy) && workItem.WorkItem.LockedBy != userName)
                 {
                     _logger.Error("User {UserName} is not allowed to sign documents for WorkItemId {WorkItemId} because it is locked",
