@@ -13,10 +13,6 @@ public class SqlCommand : SqliteCommand
     private string _commandText;
     private string[] _parameterNames = [];
 
-    public SqlCommand()
-    {
-    }
-
     public SqlCommand(string cmdText, SqlConnection connection) : base(cmdText, connection)
     {
     }

@@ -41,7 +41,7 @@ public sealed class SqlParameterCollection
 
     public SqlParameter Add(string parameterName, SqlDbType sqlDbType, int size) => Add(new SqlParameter(parameterName, sqlDbType, size));
 
-    public SqlParameter Add(SqlParameter parameter)
+    private SqlParameter Add(SqlParameter parameter)
     {
         _parameters.Add(parameter);
         return parameter;

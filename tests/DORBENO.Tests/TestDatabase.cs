@@ -49,7 +49,12 @@ public sealed class TestDatabase : IDisposable
         return path;
     }
 
-    // the folder two above this file's source: tests/DORBENO.Tests/TestDatabase.cs
-    private static string FindRepositoryRoot([CallerFilePath] string source = "") =>
-        Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source)!, "..", ".."));
+    // the folder holding Backend.sln: two above this file's source, else above the test binaries
+    private static string FindRepositoryRoot([CallerFilePath] string source = "")
+    {
+        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            if (File.Exists(Path.Combine(dir.FullName, "Backend.sln")))
+                return dir.FullName;
+        return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source)!, "..", ".."));
+    }
 }

@@ -84,7 +84,7 @@ where d.WorkItemId = (select WorkItemId from ATWorkItemReference where WorkItemR
         public async Task<Atdocument> RenameDocumentAsync(string userName, RenameDocumentRequest renameDocumentRequest)
         {
             //get the doc from the database
-            var document = await _context.Atdocuments.FirstOrDefaultAsync(d => d.DocumentId == renameDocumentRequest.DocumentId);
+            var document = await _context.Atdocuments.Include(d => d.Cabinet).FirstOrDefaultAsync(d => d.DocumentId == renameDocumentRequest.DocumentId);
 
             //check the doc was returned
             if (document == null)
@@ -93,15 +93,16 @@ where d.WorkItemId = (select WorkItemId from ATWorkItemReference where WorkItemR
             }
 
             //check the workItempReferenceIds matches what was sent in the request
-            if (document.WorkItemId != renameDocumentRequest.WorkItemReferenceId)
+            var workitem = await _context.AtworkItemReferences.FirstOrDefaultAsync(wi => wi.WorkItemReferenceId == renameDocumentRequest.WorkItemReferenceId);
+            if (document.WorkItemId != workitem?.WorkItemId)
             {
-                throw new InvalidOperationException($"Document's WorkItemId {document.WorkItemId} does not match WorkItemId {renameDocumentRequest.WorkItemReferenceId}.");
+                throw new InvalidOperationException($"Document's WorkItemId {document.WorkItemId} does not match WorkItemId {workitem?.WorkItemId}.");
             }
 
             //update the document fields
             document.UserName = userName;
             document.LastModified = DateTime.Now;
-            document.DocumentName = renameDocumentRequest.DocumentName;
+            document.DocumentName = renameDocumentRequest.NewName;
 
             //Update the database
             _context.Atdocuments.Update(document);

@@ -7,9 +7,9 @@ namespace DORBENO.Server.DataAccess;
 public static class FolderFieldRepository
 {
     /// <summary>
-    /// Gets the folder fields of a process with the work item's value of each (empty when it has none).
+    /// Gets the folder fields of a process with the work item's value of each (empty when it has none), within the connection's pending transaction where given.
     /// </summary>
-    internal static List<FolderField> GetFolderFields(SqlConnection connection, int workItemId, int processId)
+    internal static List<FolderField> GetFolderFields(SqlConnection connection, int workItemId, int processId, SqlTransaction transaction = null)
     {
         var selectFolderFields = @"SELECT fd.FieldName, s.FieldValue AS StringValue, n.FieldValue AS NumberValue, d.FieldValue AS DateValue, o.FieldValue AS OptionValue
               FROM ATFieldDefinition fd
@@ -20,7 +20,7 @@ public static class FolderFieldRepository
               WHERE fd.ProcessID = @processId
               ORDER BY fd.[Index], fd.FieldID";
 
-        var command = new SqlCommand(selectFolderFields, connection);
+        var command = new SqlCommand(selectFolderFields, connection, transaction);
         command.Parameters.AddWithValue("@workItemId", workItemId);
         command.Parameters.AddWithValue("@processId", processId);
 

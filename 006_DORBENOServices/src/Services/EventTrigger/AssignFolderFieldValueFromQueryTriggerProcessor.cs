@@ -45,13 +45,13 @@ public class AssignFolderFieldValueFromQueryTriggerProcessor : ITriggerProcessor
             case FieldInstanceType.Number:
                 if (!decimal.TryParse(value, out decimal iValue))
                     return false;
-                return await fieldInstanceNumberRepository.UpdateOrInsertValueAsync(workItemId, model.FieldId, iValue);
+                return await fieldInstanceNumberRepository.UpdateOrInsertValueAsync(model.FieldId, workItemId, iValue);
             case FieldInstanceType.String:
-                return await fieldInstanceStringRepository.UpdateOrInsertValueAsync(workItemId, model.FieldId, value);
+                return await fieldInstanceStringRepository.UpdateOrInsertValueAsync(model.FieldId, workItemId, value);
             case FieldInstanceType.Date:
                 if (!DateTime.TryParse(value, out DateTime dtValue))
                     return false;
-                return await fieldInstanceDateRepository.UpdateOrInsertValueAsync(workItemId, model.FieldId, dtValue);
+                return await fieldInstanceDateRepository.UpdateOrInsertValueAsync(model.FieldId, workItemId, dtValue);
             default:
                 return false;
         }

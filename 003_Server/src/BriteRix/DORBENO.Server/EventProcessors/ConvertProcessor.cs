@@ -91,7 +91,7 @@ namespace DORBENO.Server.EventProcessors
                             {
                                 WorkItemId = eventData.WorkItemId,
                                 WorkItemName = eventData.WorkItemName,
-                                FolderFields = FolderFieldRepository.GetFolderFields(sqlConnection, eventData.WorkItemId, processId)
+                                FolderFields = FolderFieldRepository.GetFolderFields(sqlConnection, eventData.WorkItemId, processId, transaction)
                             };
                         }
 
