@@ -1,8 +1,0 @@
-namespace DORBENO.Server.Models.TriggerActionModels;
-
-public class AssignFolderFieldValueFromQueryTriggerAction
-{
-    public string SqlQuery { get; set; }
-    public int ProcessId { get; set; }
-    public int FieldId { get; set; }
-}

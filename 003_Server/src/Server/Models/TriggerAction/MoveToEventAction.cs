@@ -1,6 +1,0 @@
-namespace DORBENO.Server.Models.TriggerActionModels;
-
-internal class MoveToEventTriggerAction
-{
-    public int EventId { get; set; }
-}
