@@ -1,4 +1,3 @@
-using DORBENO.Core.Models.Processing;
 using Microsoft.Data.SqlClient;
 using System.Data;
 
@@ -44,35 +43,5 @@ public static class Repository
 
         var value = command.ExecuteScalar();
         return value == null || value == DBNull.Value ? null : value.ToString();
-    }
-
-    /// <summary>
-    /// Moves the work item reference on as the request says.
-    /// </summary>
-    internal static async Task ForwardWorkItemAsync(SqlConnection connection, ForwardWorkItemServerRequest request)
-    {
-        await using var command = new SqlCommand("""
-            UPDATE ATWorkItemReference
-            SET EventID = @eventId,
-                PendEventId = @pendEventId,
-                PendQueueId = @pendQueueId,
-                PendExpirationTime = NULL,
-                ServerRequest = @serverRequest,
-                ServerRequestParam = @serverRequestParam,
-                LastActionDate = @lastActionDate
-            WHERE WorkItemID = @workItemId
-            """, connection);
-        command.Parameters.AddWithValue("@eventId", (object)request.EventId ?? DBNull.Value);
-        command.Parameters.AddWithValue("@pendEventId", (object)request.PendEventId ?? DBNull.Value);
-        command.Parameters.AddWithValue("@pendQueueId", (object)request.PendingQueueId ?? DBNull.Value);
-        command.Parameters.AddWithValue("@serverRequest", (int)request.ServerRequest);
-        command.Parameters.AddWithValue("@serverRequestParam", (object)request.ServerRequestParam ?? DBNull.Value);
-        command.Parameters.AddWithValue("@lastActionDate", (object)request.LastActionDate ?? DBNull.Value);
-        command.Parameters.AddWithValue("@workItemId", request.WorkItemId);
-
-        if (connection.State != ConnectionState.Open)
-            await connection.OpenAsync();
-
-        await command.ExecuteNonQueryAsync();
     }
 }

@@ -3,6 +3,7 @@ using DORBENO.Core.Enums;
 using DORBENO.Core.Helpers;
 using DORBENO.Core.Models;
 using DORBENO.Core.Models.Processing;
+using DORBENO.DatabaseAccess.Interfaces;
 using DORBENO.Server.DataAccess;
 using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
@@ -14,7 +15,7 @@ namespace DORBENO.Server.EventProcessors;
 /// Rule event: compares its ATRule values (Value1 Compare Value2) and, as the decision event does with
 /// the chosen action, moves the work item to the event of the same name whose Action is the result (true/false).
 /// </summary>
-public class RuleProcessor(ILogger logger, IConfiguration configuration, IMessageProcessor messageProcessor)
+public class RuleProcessor(ILogger logger, IConfiguration configuration, IMessageProcessor messageProcessor, IWorkItemReferenceRepository workItemReferenceRepository)
     : EventProcessor(logger, configuration)
 {
     public override async Task<bool> ProcessEventAsync(EventModel eventData, int processId)
@@ -57,16 +58,8 @@ public class RuleProcessor(ILogger logger, IConfiguration configuration, IMessag
                 { "@result", result }
             }) ?? throw new InvalidOperationException($"No next event defined for rule result '{result}' in event '{eventData.CurrentEventName}'");
 
-        await Repository.ForwardWorkItemAsync(sqlConnection, new ForwardWorkItemServerRequest
-        {
-            WorkItemId = eventData.WorkItemId,
-            EventId = int.Parse(nextEventId),
-            PendEventId = 0,
-            PendingQueueId = null,
-            ServerRequest = ServerRequest.ForwardExistingWorkItem,
-            ServerRequestParam = null,
-            LastActionDate = DateTime.Now
-        });
+        await workItemReferenceRepository.ForwardWorkItemAsync(new ForwardWorkItemServerRequest
+            { WorkItemId = eventData.WorkItemId, EventId = int.Parse(nextEventId), PendEventId = 0, ServerRequest = ServerRequest.ForwardExistingWorkItem });
 
         Logger.Information("Rule of work item {WorkItemId} is {Result}, moved to EventId: {NextEventId}", eventData.WorkItemId, result, nextEventId);
         return true;

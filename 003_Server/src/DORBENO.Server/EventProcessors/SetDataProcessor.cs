@@ -2,6 +2,7 @@ using System.Data;
 using DORBENO.Core.Enums;
 using DORBENO.Core.Helpers;
 using DORBENO.Core.Models.Processing;
+using DORBENO.DatabaseAccess.Interfaces;
 using DORBENO.Server.DataAccess;
 using DORBENO.Server.Helpers.TriggerProcessors;
 using Microsoft.Data.SqlClient;
@@ -15,7 +16,7 @@ namespace DORBENO.Server.EventProcessors;
 /// Set data event: sets each folder field its ATSetData rows name (Variable) to the value they give
 /// (FromType/Value, as RuleProcessor reads values), then moves the work item on to the next event.
 /// </summary>
-public class SetDataProcessor(ILogger logger, IConfiguration configuration, IMessageProcessor messageProcessor)
+public class SetDataProcessor(ILogger logger, IConfiguration configuration, IMessageProcessor messageProcessor, IWorkItemReferenceRepository workItemReferenceRepository)
     : EventProcessor(logger, configuration)
 {
     public override async Task<bool> ProcessEventAsync(EventModel eventData, int processId)
@@ -55,16 +56,8 @@ public class SetDataProcessor(ILogger logger, IConfiguration configuration, IMes
             Logger.Debug("Set folder field {FieldName} to '{Value}' for WorkItemId: {WorkItemId}", fieldName, value, eventData.WorkItemId);
         }
 
-        await Repository.ForwardWorkItemAsync(sqlConnection, new ForwardWorkItemServerRequest
-        {
-            WorkItemId = eventData.WorkItemId,
-            EventId = eventData.NextEventId,
-            PendEventId = 0,
-            PendingQueueId = null,
-            ServerRequest = ServerRequest.ForwardExistingWorkItem,
-            ServerRequestParam = null,
-            LastActionDate = DateTime.Now
-        });
+        await workItemReferenceRepository.ForwardWorkItemAsync(new ForwardWorkItemServerRequest
+            { WorkItemId = eventData.WorkItemId, EventId = eventData.NextEventId, PendEventId = 0, ServerRequest = ServerRequest.ForwardExistingWorkItem });
 
         Logger.Information("Set {Count} folder field(s) for work item {WorkItemId}, moved to EventId: {NextEventId}",
             setData.Rows.Count, eventData.WorkItemId, eventData.NextEventId);

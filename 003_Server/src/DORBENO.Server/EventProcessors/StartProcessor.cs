@@ -1,5 +1,6 @@
 using DORBENO.Core.Enums;
 using DORBENO.Core.Models.Processing;
+using DORBENO.DatabaseAccess.Interfaces;
 using DORBENO.Server.DataAccess;
 using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
@@ -10,7 +11,7 @@ namespace DORBENO.Server.EventProcessors;
 /// <summary>
 /// Start event: moves a new work item on from the start event (of the latest process version) to its next event.
 /// </summary>
-public class StartProcessor(ILogger logger, IConfiguration configuration)
+public class StartProcessor(ILogger logger, IConfiguration configuration, IWorkItemReferenceRepository workItemReferenceRepository)
     : EventProcessor(logger, configuration)
 {
     public override async Task<bool> ProcessEventAsync(EventModel eventData, int processId)
@@ -26,16 +27,8 @@ public class StartProcessor(ILogger logger, IConfiguration configuration)
             new Dictionary<string, object> { { "@eventId", eventData.CurrentEventId } })
             ?? throw new InvalidOperationException($"No next event defined for start event {eventData.CurrentEventId}");
 
-        await Repository.ForwardWorkItemAsync(sqlConnection, new ForwardWorkItemServerRequest
-        {
-            WorkItemId = eventData.WorkItemId,
-            EventId = int.Parse(nextEventId),
-            PendEventId = 0,
-            PendingQueueId = null,
-            ServerRequest = ServerRequest.ForwardExistingWorkItem,
-            ServerRequestParam = null,
-            LastActionDate = DateTime.Now
-        });
+        await workItemReferenceRepository.ForwardWorkItemAsync(new ForwardWorkItemServerRequest
+            { WorkItemId = eventData.WorkItemId, EventId = int.Parse(nextEventId), PendEventId = 0, ServerRequest = ServerRequest.ForwardExistingWorkItem });
 
         Logger.Information("Work item {WorkItemId} started, moved to EventId: {NextEventId}", eventData.WorkItemId, nextEventId);
         return true;

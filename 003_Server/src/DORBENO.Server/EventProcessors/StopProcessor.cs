@@ -1,7 +1,6 @@
 using DORBENO.Core.Enums;
 using DORBENO.Core.Models.Processing;
-using DORBENO.Server.DataAccess;
-using Microsoft.Data.SqlClient;
+using DORBENO.DatabaseAccess.Interfaces;
 using Microsoft.Extensions.Configuration;
 using Serilog;
 
@@ -10,7 +9,7 @@ namespace DORBENO.Server.EventProcessors;
 /// <summary>
 /// Stop event: finishes the work item; it stays on the stop event and is no longer picked up.
 /// </summary>
-public class StopProcessor(ILogger logger, IConfiguration configuration)
+public class StopProcessor(ILogger logger, IConfiguration configuration, IWorkItemReferenceRepository workItemReferenceRepository)
     : EventProcessor(logger, configuration)
 {
     public override async Task<bool> ProcessEventAsync(EventModel eventData, int processId)
@@ -18,19 +17,8 @@ public class StopProcessor(ILogger logger, IConfiguration configuration)
         Logger.Information("Starting stop event processing for WorkItemId: {WorkItemId}, EventId: {EventId}",
             eventData.WorkItemId, eventData.CurrentEventId);
 
-        await using SqlConnection sqlConnection = new(ConnectionString);
-        await sqlConnection.OpenAsync();
-
-        await Repository.ForwardWorkItemAsync(sqlConnection, new ForwardWorkItemServerRequest
-        {
-            WorkItemId = eventData.WorkItemId,
-            EventId = eventData.CurrentEventId,
-            PendEventId = 0,
-            PendingQueueId = null,
-            ServerRequest = ServerRequest.FinishWorkItem,
-            ServerRequestParam = null,
-            LastActionDate = DateTime.Now
-        });
+        await workItemReferenceRepository.ForwardWorkItemAsync(new ForwardWorkItemServerRequest
+            { WorkItemId = eventData.WorkItemId, EventId = eventData.CurrentEventId, PendEventId = 0, ServerRequest = ServerRequest.FinishWorkItem });
 
         Logger.Information("Work item {WorkItemId} finished", eventData.WorkItemId);
         return true;

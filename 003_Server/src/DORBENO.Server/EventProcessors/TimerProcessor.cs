@@ -1,6 +1,7 @@
 using System.Data;
 using DORBENO.Core.Enums;
 using DORBENO.Core.Models.Processing;
+using DORBENO.DatabaseAccess.Interfaces;
 using DORBENO.Server.DataAccess;
 using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
@@ -12,7 +13,7 @@ namespace DORBENO.Server.EventProcessors;
 /// Timer event: on arrival the work item is held (PendEventId/PendExpirationTime) for the ATTimer time
 /// of the event; once that time has passed it is moved on to the next event.
 /// </summary>
-public class TimerProcessor(ILogger logger, IConfiguration configuration)
+public class TimerProcessor(ILogger logger, IConfiguration configuration, IWorkItemReferenceRepository workItemReferenceRepository)
     : EventProcessor(logger, configuration)
 {
     public override async Task<bool> ProcessEventAsync(EventModel eventData, int processId)
@@ -61,16 +62,8 @@ public class TimerProcessor(ILogger logger, IConfiguration configuration)
             return true;
         }
 
-        await Repository.ForwardWorkItemAsync(sqlConnection, new ForwardWorkItemServerRequest
-        {
-            WorkItemId = eventData.WorkItemId,
-            EventId = eventData.NextEventId,
-            PendEventId = 0,
-            PendingQueueId = null,
-            ServerRequest = ServerRequest.ForwardExistingWorkItem,
-            ServerRequestParam = null,
-            LastActionDate = DateTime.Now
-        });
+        await workItemReferenceRepository.ForwardWorkItemAsync(new ForwardWorkItemServerRequest
+            { WorkItemId = eventData.WorkItemId, EventId = eventData.NextEventId, PendEventId = 0, ServerRequest = ServerRequest.ForwardExistingWorkItem });
 
         Logger.Information("Timer elapsed for work item {WorkItemId}, moved to EventId: {NextEventId}", eventData.WorkItemId, eventData.NextEventId);
         return true;

@@ -1,7 +1,6 @@
 using DORBENO.Core.Enums;
 using DORBENO.Core.Models.Processing;
-using DORBENO.Server.DataAccess;
-using Microsoft.Data.SqlClient;
+using DORBENO.DatabaseAccess.Interfaces;
 using Microsoft.Extensions.Configuration;
 using Serilog;
 
@@ -11,7 +10,7 @@ namespace DORBENO.Server.EventProcessors;
 /// Tracking event: its tracking record is written by the worker on arrival (as for every event
 /// with a tracking definition); the processor moves the work item on to the next event.
 /// </summary>
-public class TrackingProcessor(ILogger logger, IConfiguration configuration)
+public class TrackingProcessor(ILogger logger, IConfiguration configuration, IWorkItemReferenceRepository workItemReferenceRepository)
     : EventProcessor(logger, configuration)
 {
     public override async Task<bool> ProcessEventAsync(EventModel eventData, int processId)
@@ -19,19 +18,8 @@ public class TrackingProcessor(ILogger logger, IConfiguration configuration)
         Logger.Information("Starting tracking event processing for WorkItemId: {WorkItemId}, EventId: {EventId}",
             eventData.WorkItemId, eventData.CurrentEventId);
 
-        await using SqlConnection sqlConnection = new(ConnectionString);
-        await sqlConnection.OpenAsync();
-
-        await Repository.ForwardWorkItemAsync(sqlConnection, new ForwardWorkItemServerRequest
-        {
-            WorkItemId = eventData.WorkItemId,
-            EventId = eventData.NextEventId,
-            PendEventId = 0,
-            PendingQueueId = null,
-            ServerRequest = ServerRequest.ForwardExistingWorkItem,
-            ServerRequestParam = null,
-            LastActionDate = DateTime.Now
-        });
+        await workItemReferenceRepository.ForwardWorkItemAsync(new ForwardWorkItemServerRequest
+            { WorkItemId = eventData.WorkItemId, EventId = eventData.NextEventId, PendEventId = 0, ServerRequest = ServerRequest.ForwardExistingWorkItem });
 
         Logger.Information("Work item {WorkItemId} moved to EventId: {NextEventId}", eventData.WorkItemId, eventData.NextEventId);
         return true;
