@@ -3,10 +3,7 @@ using DORBENO.Core.Enums;
 using DORBENO.Core.Models.Request;
 using DORBENO.DatabaseAccess.Interfaces;
 using DORBENO.Server;
-using DORBENO.Server.Configuration;
-using DORBENO.Server.Extensions;
 using Microsoft.Data.SqlClient;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Serilog;
@@ -22,18 +19,7 @@ public sealed class WorkerTests : IDisposable
 
     public WorkerTests()
     {
-        SqlScript.RunFile(_db.ConnectionString, Path.Combine(TestDatabase.RepositoryRoot, "tests", "DORBENO.Tests", "Agent", "process.sql"));
-        var builder = Host.CreateApplicationBuilder();
-        builder.Configuration.AddInMemoryCollection(new Dictionary<string, string>
-        {
-            ["ConnectionStrings:GalveVik"] = _db.ConnectionString,
-            ["ProcessAgent:HostName"] = "localhost"
-        });
-        builder.Services.AddSingleton<Serilog.ILogger>(new LoggerConfiguration().CreateLogger());
-        builder.Services.Configure<ProcessAgent>(builder.Configuration.GetSection("ProcessAgent"));
-        builder.Services.AddHostedService<Worker>();
-        builder.Services.RegisterDependencies(builder.Configuration);
-        _host = builder.Build();
+        _host = AgentHost.Build(_db, Path.Combine("Agent", "process.sql"), new LoggerConfiguration().CreateLogger());
     }
 
     public void Dispose()

@@ -2,17 +2,13 @@ using System.Reflection;
 using System.Text;
 using DORBENO.Core.Enums;
 using DORBENO.Server;
-using DORBENO.Server.Configuration;
-using DORBENO.Server.Extensions;
 using Microsoft.Data.SqlClient;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Newtonsoft.Json;
 using Serilog;
 using Serilog.Core;
 using Serilog.Events;
-using SqlServerStandIn;
 
 namespace DORBENO.Tests.Events;
 
@@ -25,18 +21,7 @@ public sealed class EventTests : IDisposable, ILogEventSink
 
     public EventTests()
     {
-        SqlScript.RunFile(_db.ConnectionString, Path.Combine(TestDatabase.RepositoryRoot, "tests", "DORBENO.Tests", "Events", "events.sql"));
-        var builder = Host.CreateApplicationBuilder();
-        builder.Configuration.AddInMemoryCollection(new Dictionary<string, string>
-        {
-            ["ConnectionStrings:GalveVik"] = _db.ConnectionString,
-            ["ProcessAgent:HostName"] = "localhost"
-        });
-        builder.Services.AddSingleton<ILogger>(new LoggerConfiguration().WriteTo.Sink(this).CreateLogger());
-        builder.Services.Configure<ProcessAgent>(builder.Configuration.GetSection("ProcessAgent"));
-        builder.Services.AddHostedService<Worker>();
-        builder.Services.RegisterDependencies(builder.Configuration);
-        _host = builder.Build();
+        _host = AgentHost.Build(_db, Path.Combine("Events", "events.sql"), new LoggerConfiguration().WriteTo.Sink(this).CreateLogger());
     }
 
     public void Emit(LogEvent logEvent)
