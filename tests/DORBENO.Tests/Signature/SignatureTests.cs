@@ -36,13 +36,13 @@ public sealed class SignatureTests : IDisposable
             INSERT INTO ATDocumenctReviewStatus (Name) VALUES (N'New');
             INSERT INTO ATDocumentCabinet (CabinetName) VALUES (N'Documents');
             INSERT INTO ATProcessDefinition (ProcessName, ProcessVersion, Status, ProcessType, ObjectId) VALUES (N'Contracts', 1, 1, 0, NEWID());
-            INSERT INTO ATWorkItem (WorkItemName, Priority, ProcessID) VALUES (N'Contract 1', 0, 1);
+            INSERT INTO ATWorkItem (WorkItemName, Priority, ProcessID) VALUES (N'Contract 1', 0, 1), (N'Contract 2', 0, 1);
             INSERT INTO ATEventType (Description) VALUES (N'Queue');
             INSERT INTO ATEventDefinition (ProcessID, EventName, EventTypeID, ProcessAtServer) VALUES (1, N'Sign', 1, 0);
             INSERT INTO ATQueue (Queue, EventId, ProcessId, SortType, Type, ObjectId, Signable) VALUES (N'Sign', 1, 1, 0, 0, NEWID(), 1);
             INSERT INTO ATButton (ButtonName, ButtonIndex, QueueId, ObjectId, EventId) VALUES (N'Approve', 0, 1, NEWID(), 1);
-            INSERT INTO ATWorkItemReference (WorkItemId, QueueId, EventID, Expired, Status) VALUES (1, 1, 1, 0, 0);
-            INSERT INTO ATDocument (DocumentName, CabinetId, WorkItemId, DocumentSize, Document) VALUES (N'contract.pdf', 1, 1, @size, @pdf);
+            INSERT INTO ATWorkItemReference (WorkItemId, QueueId, EventID, Expired, Status) VALUES (1, 1, 1, 0, 0), (2, 1, 1, 0, 0);
+            INSERT INTO ATDocument (DocumentName, CabinetId, WorkItemId, DocumentSize, Document) VALUES (N'contract.pdf', 1, 1, @size, @pdf), (N'contract 2.pdf', 1, 2, @size, @pdf);
             """, connection);
         seed.Parameters.AddWithValue("@size", _pdf.Length);
         seed.Parameters.AddWithValue("@pdf", _pdf);
@@ -59,15 +59,17 @@ public sealed class SignatureTests : IDisposable
     }
 
     private static SignWorkitemListRequest Request(string password) =>
-        new() { WorkItemIds = new[] { 1 }, FileBytes = Key("key-pass"), Password = password, issuer = "DORBENO Test CA" };
+        new() { WorkItemIds = new[] { 1, 2 }, FileBytes = Key("key-pass"), Password = password, issuer = "DORBENO Test CA" };
 
-    private (byte[] Document, string SignedBy, string LastAction, object SourceQueueId) Stored()
+    private List<(byte[] Document, string SignedBy, string LastAction, object SourceQueueId, object QueueId, object ServerRequest)> Stored()
     {
         using var connection = new SqlConnection(_db.ConnectionString);
         connection.Open();
-        using var reader = new SqlCommand("SELECT d.Document, d.SignedBy, r.LastAction, r.SourceQueueId FROM ATDocument d JOIN ATWorkItemReference r ON r.WorkItemId = d.WorkItemId", connection).ExecuteReader();
-        reader.Read();
-        return ((byte[])reader[0], reader[1] as string, reader[2] as string, reader[3]);
+        using var reader = new SqlCommand("SELECT d.Document, d.SignedBy, r.LastAction, r.SourceQueueId, r.QueueId, r.ServerRequest FROM ATDocument d JOIN ATWorkItemReference r ON r.WorkItemId = d.WorkItemId ORDER BY d.WorkItemId", connection).ExecuteReader();
+        var rows = new List<(byte[], string, string, object, object, object)>();
+        while (reader.Read())
+            rows.Add(((byte[])reader[0], reader[1] as string, reader[2] as string, reader[3], reader[4], reader[5]));
+        return rows;
     }
 
     [Fact]
@@ -76,12 +78,18 @@ public sealed class SignatureTests : IDisposable
         using var scope = _services.CreateScope();
         var result = await scope.ServiceProvider.GetRequiredService<ISignatureService>().SignWorkItemList(Request("key-pass"), "signer");
 
-        Assert.Equal(new[] { 1 }, result.Data.SignedWorkItems);
-        var (document, signedBy, lastAction, sourceQueueId) = Stored();
-        Assert.Equal("signer", signedBy);
-        // forwarded from its queue by the queue's first button
-        Assert.Equal("signer:Approve", lastAction);
-        Assert.Equal(1L, Convert.ToInt64(sourceQueueId));
+        // two work items of one queue, signed and forwarded from it by the queue's first button
+        Assert.Equal(new[] { 1, 2 }, result.Data.SignedWorkItems);
+        var stored = Stored();
+        Assert.All(stored, row =>
+        {
+            Assert.Equal("signer", row.SignedBy);
+            Assert.Equal("signer:Approve", row.LastAction);
+            Assert.Equal(1L, Convert.ToInt64(row.SourceQueueId));
+            Assert.Equal(DBNull.Value, row.QueueId);
+            Assert.Equal(9L, Convert.ToInt64(row.ServerRequest));
+        });
+        var document = stored[0].Document;
         // the CMS placed in the saved PDF is the detached signature of the document as it was signed
         var contents = Regex.Match(Encoding.Latin1.GetString(document), @"/Type\s*/Sig.*?/Contents\s*<([0-9A-Fa-f]+)>", RegexOptions.Singleline).Groups[1].Value;
         var cms = new SignedCms(new ContentInfo(_pdf), true);
@@ -112,7 +120,7 @@ public sealed class SignatureTests : IDisposable
 
         await Assert.ThrowsAsync<EUSignCP.IEUSignCP.EUSignCPException>(() =>
             scope.ServiceProvider.GetRequiredService<ISignatureService>().SignWorkItemList(Request("wrong-pass"), "signer"));
-        Assert.Equal(_pdf, Stored().Document);
+        Assert.All(Stored(), row => Assert.Equal(_pdf, row.Document));
     }
 
     public void Dispose()

@@ -613,7 +613,8 @@ namespace DORBENO.DatabaseAccess.Repositories
         {
             foreach (var workItemReference in atworkItems)
             {
-                workItemReference.SourceQueue = workItemReference.Queue;
+                workItemReference.SourceQueueId = workItemReference.QueueId;
+                workItemReference.QueueId = null;
                 workItemReference.Queue = null!;
                 workItemReference.SourceUser = userName;
                 workItemReference.ServerRequest = 9;
