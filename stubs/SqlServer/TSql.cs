@@ -194,8 +194,8 @@ internal static class TSql
         var close = Matching(tokens, open);
         var items = SplitItems(tokens, open + 1, close);
 
-        var identity = items.Where(item => !IsConstraint(item) && item.Any(t => t.Is("IDENTITY")))
-            .Select(item => item.First(t => t.Significant).Name).FirstOrDefault();
+        var identityColumn = items.FirstOrDefault(item => !IsConstraint(item) && item.Any(t => t.Is("IDENTITY")));
+        var identity = identityColumn?.First(t => t.Significant).Name;
         List<Token> identityKey = null;
         foreach (var item in items.Where(item => identity != null && IsConstraint(item) && item.Any(t => t.Is("PRIMARY"))))
         {
@@ -204,8 +204,8 @@ internal static class TSql
             if (keyColumns.Count == 1 && keyColumns[0].Name.Equals(identity, StringComparison.OrdinalIgnoreCase)) identityKey = item;
         }
 
-        // an IDENTITY column of a table without a primary key becomes its row id all the same
-        var keyless = identity != null && !items.Any(item => item.Any(t => t.Is("PRIMARY")));
+        // an IDENTITY column of a table without a primary key, or keyed on that column inline, becomes its row id all the same
+        var keyless = identity != null && !items.Any(item => item != identityColumn && item.Any(t => t.Is("PRIMARY")));
 
         var definitions = new List<string>();
         foreach (var item in items)

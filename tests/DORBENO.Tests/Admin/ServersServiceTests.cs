@@ -20,10 +20,13 @@ public class ServersServiceTests
         Assert.Equal(new[] { "AGENT", "OTHER" }, (await servers.GetServersAsync()).Data.Select(s => s.HostName));
 
         // the agent's schedule and event, and the agent marking its own row at start (Worker.ExecuteAsync)
-        Sql(db, ScheduleTypes + Process + "INSERT INTO ATScheduledItem (ServerHost, Name, WaitForCompletion) VALUES ('AGENT', 'Nightly', 0)");
+        Sql(db, ScheduleTypes + Process + "INSERT INTO ATScheduledItem (ServerHost, Name, WaitForCompletion) VALUES ('AGENT', 'Nightly', 0);"
+            + "INSERT INTO ATScheduledTask (ScheduleId, TaskName, TaskTypeId, SortOrder) VALUES (1, 'Export', 2, 0)");
         Sql(db, "Update ATServer Set Status = @agentStatus Where HostName = @processAgent", ("@processAgent", "AGENT"), ("@agentStatus", "Running"));
         var agent = (await sp.CreateScope().ServiceProvider.GetRequiredService<IServersService>().GetServerDetailsAsync("AGENT")).Data;
         Assert.Equal(("Running", (int?)20, "Nightly", "Start"), (agent.Status, agent.Limit, Assert.Single(agent.Schedules).Name, Assert.Single(agent.Events).EventName));
+        // the schedule with its type and tasks, as the schedule's own details show them
+        Assert.Equal(("OneTime", "Export", "SqlScript"), (agent.Schedules[0].ScheduleType, Assert.Single(agent.Schedules[0].Tasks).TaskName, agent.Schedules[0].Tasks[0].TaskType));
 
         Assert.True(await servers.DeleteServerAsync("OTHER"));
         Assert.Equal(ResponseCode.NotFound, (await servers.GetServerDetailsAsync("OTHER")).ResponseCode);

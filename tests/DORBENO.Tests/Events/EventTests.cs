@@ -214,7 +214,7 @@ public sealed class EventTests : IDisposable, ILogEventSink
     public async Task ExternalTrackingWritesItsRowIntoTheDatabaseItsConnectionNames()
     {
         using var external = new TestDatabase();
-        Exec(external, "CREATE TABLE Track (Name nvarchar(50), Amount decimal(18, 2), Note nvarchar(20))");
+        Exec(external, "CREATE TABLE Track (Id int IDENTITY(1,1) PRIMARY KEY, Name nvarchar(50), Amount decimal(18, 2), Note nvarchar(20))");
         Exec("""
             INSERT INTO ATFieldInstanceString (FieldID, WorkItemID, FieldValue) VALUES (2, 1, 'urgent');
             INSERT INTO ATTrackingDefinition (Id, ProcessId, EventId, EventName, Enable, EnableExternal, Message) VALUES (1, 1, 9, 'Stop', '1', 1, '{{workitemid}} stopped');
@@ -229,7 +229,7 @@ public sealed class EventTests : IDisposable, ILogEventSink
         await Pass();
 
         Assert.Equal("1 stopped", Value("SELECT Message FROM ATTrackingRecord"));
-        Assert.Equal("WI-1 12.35 urg", Value(external, "SELECT Name, Amount, Note FROM Track"));
+        Assert.Equal("1 WI-1 12.35 urg", Value(external, "SELECT Id, Name, Amount, Note FROM Track"));
     }
 
     // one pass of the Worker's loop over forwarded work items, and its check of expired pending ones, without its 5 s wait

@@ -26,6 +26,8 @@ namespace DORBENO.DatabaseAccess.Repositories.IAdmin
             return await _context.Atservers
                 .Include(s => s.AtscheduledItems).ThenInclude(si => si.Status)
                 .Include(s => s.AtscheduledItems).ThenInclude(si => si.LastRunStatus)
+                .Include(s => s.AtscheduledItems).ThenInclude(si => si.ScheduleType)
+                .Include(s => s.AtscheduledItems).ThenInclude(si => si.AtscheduledTasks).ThenInclude(t => t.TaskType)
                 .Include(s => s.AteventDefinitions)
                 .FirstOrDefaultAsync(s => s.HostName == name);
         }
