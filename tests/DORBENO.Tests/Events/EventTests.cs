@@ -128,7 +128,7 @@ public sealed class EventTests : IDisposable, ILogEventSink
     }
 
     [Fact]
-    public async Task SendEmailTriggerOnArrivalMailsItsMessageFilledAndHoldsTheWorkItem()
+    public async Task SendEmailTriggerOnArrivalMailsItsMessageFilledOnceAndTheQueueHoldsTheWorkItem()
     {
         var marker = Guid.NewGuid().ToString("N");
         Trigger(8, ATTriggerHook.OnArrival, ATTriggerAction.SendEmail, new
@@ -139,23 +139,33 @@ public sealed class EventTests : IDisposable, ILogEventSink
         At(8);
 
         await Pass();
+        await Pass();
 
+        Assert.Equal("8 1 0", Value("SELECT EventID, QueueId, ServerRequest FROM ATWorkItemReference")); // in the queue, not polled again
+        // a user forwards it (as IWorkItemReferenceRepository.ForwardWorkItemAsync): it leaves the queue without a second mail
+        Exec("UPDATE ATWorkItemReference SET SourceQueueId = QueueId, QueueId = NULL, ServerRequest = 9");
+        await Pass();
+        Assert.Equal("9 9", Value("SELECT EventID, ServerRequest FROM ATWorkItemReference"));
         var mail = Mail(marker);
         Assert.Contains("To: bob@localhost", mail);
         Assert.Contains(marker + " 1", mail);
         Assert.Contains("<p>WI-1 waits in queue 1</p>", mail);
-        Assert.Equal("8  9", Value("SELECT EventID, QueueId, ServerRequest FROM ATWorkItemReference")); // the queue event did not run
     }
 
-    [Fact]
-    public async Task MoveToEventTriggerOnArrivalSendsTheWorkItemToItsEvent()
+    // the move hands the work item on from the queue event: it runs on at the event, or at the other process's Start
+    [Theory]
+    [InlineData(ATTriggerAction.SendToEvent, 9, "9 1 9", "9 10")]
+    [InlineData(ATTriggerAction.SendToProcess, 2, "10  9", "11 9")]
+    public async Task MoveTriggerOnArrivalSendsTheWorkItemOnToItsTarget(ATTriggerAction action, int target, string moved, string next)
     {
-        Trigger(8, ATTriggerHook.OnArrival, ATTriggerAction.SendToEvent, new { EventId = 9 });
+        Trigger(8, ATTriggerHook.OnArrival, action, action == ATTriggerAction.SendToEvent ? new { EventId = target } : new { ProcessId = target });
         At(8);
 
         await Pass();
+        Assert.Equal(moved, Value("SELECT EventID, QueueId, ServerRequest FROM ATWorkItemReference"));
+        await Pass();
 
-        Assert.Equal("9 1 9", Value("SELECT EventID, QueueId, ServerRequest FROM ATWorkItemReference"));
+        Assert.Equal(next, Value("SELECT EventID, ServerRequest FROM ATWorkItemReference"));
     }
 
     // the rule event fails (no branch for its result): the error is written, then the on-error trigger moves the work item to process Other
@@ -207,7 +217,8 @@ public sealed class EventTests : IDisposable, ILogEventSink
         Exec("UPDATE ATPendingWorkItemReference SET ExpirationTime = @time", ("@time", DateTime.UtcNow.AddMinutes(-1)));
         await Expire();
 
-        Assert.Equal("9 9", Value("SELECT EventID, ServerRequest FROM ATWorkItemReference"));
+        // once: the pending work item is done
+        Assert.Equal("9 9 0", Value("SELECT EventID, ServerRequest, (SELECT COUNT(*) FROM ATPendingWorkItemReference) FROM ATWorkItemReference"));
     }
 
     [Fact]

@@ -1,4 +1,4 @@
--- Process E (1) for the events' tests: one event of each kind, each going on to Stop (9); process Other (2) with its Start.
+-- Process E (1) for the events' tests: one event of each kind, each going on to Stop (9); process Other (2) with its Start and Stop.
 -- Mail connection 1 is the local SMTP server (.ci/smtp-server); work item 1 WI-1 with folder fields Amount (number) and Note (string).
 INSERT INTO ATServer (HostName, Status) VALUES ('localhost', 'Running');
 INSERT INTO ATEventType (Id, Description, ShortName) VALUES (0,'Start','Start'),(1,'Stop','Stop'),(2,'Queue','Queue'),(6,'Mail','Mail'),
@@ -19,7 +19,8 @@ INSERT INTO ATEventDefinition (EventID, ProcessID, EventName, EventTypeID, Serve
  (7,1,'Export',15,'localhost',1,9,''),
  (8,1,'Q1',2,'localhost',1,9,''),
  (9,1,'Stop',1,'localhost',1,NULL,''),
- (10,2,'Start',0,'localhost',1,NULL,'');
+ (10,2,'Start',0,'localhost',1,11,''),
+ (11,2,'Stop',1,'localhost',1,NULL,'');
 INSERT INTO ATQueue (Id, Queue, EventId, ProcessId, SortType, Type, ObjectId, Signable) VALUES (1, 'Q1', 8, 1, 0, 0, NEWID(), 0);
 INSERT INTO ATConnectionType (Id, Name) VALUES (1, 'SMTP'), (2, 'Database');
 INSERT INTO ATConnection (Id, Name, Type, ConnectionString, UserName, Password) VALUES (1, 'Mail', 1, '127.0.0.1:2525', 'agent', 'secret');

@@ -194,6 +194,7 @@ namespace DORBENO.Server
         private async Task<bool> ProcessWorkItemAsync(EventModel eventModel)
         {
             List<ATTriggerDefinition> triggerDefinitions = new();
+            bool leavingQueue = false;
 
             try
             {
@@ -202,6 +203,8 @@ namespace DORBENO.Server
                 {
                     await connection.OpenAsync();
                     triggerDefinitions = DefinitionRepository.GetTriggerDefinitions(connection, eventModel.CurrentEventId);
+                    //A work item a user forwarded out of this event's queue leaves the event (as the queue processors tell): it does not arrive
+                    leavingQueue = eventModel.SourceQueueId != null && eventModel.SourceQueueId == Repository.GetQueueId(connection, eventModel.CurrentEventId);
                 }
 
                 //Process the work item, we need to update the process of the work item
@@ -228,7 +231,7 @@ namespace DORBENO.Server
                 await WriteTracking(eventModel);
 
                 //Execute trigger actions which are set to trigger on entry of the event
-                foreach (var triggerDefinition in triggerDefinitions.Where(trigger => trigger.Hook == ATTriggerHook.OnArrival))
+                foreach (var triggerDefinition in triggerDefinitions.Where(trigger => trigger.Hook == ATTriggerHook.OnArrival && !leavingQueue))
                 {
                     if (await HandleTriggerAction(triggerDefinition,
                         //Email/MoveTo = ATTriggerAction
@@ -241,8 +244,9 @@ namespace DORBENO.Server
                         eventModel.LastAction))
                     {
                         //If the action is sendemail and returns true this means that it's not completed and stays in holding
-                        //Until the email is responded to. It's then completed by the ProcessPendingWorkItemsAsync
-                        if (triggerDefinition.Action == ATTriggerAction.SendEmail || triggerDefinition.Action == ATTriggerAction.SendToEvent)
+                        //Until the email is responded to: the event's processor holds it (a Queue/User event in its queue, until a user forwards it)
+                        //A move (to an event or a process) hands the work item on, so the event's own processor does not run
+                        if (triggerDefinition.Action == ATTriggerAction.SendToEvent || triggerDefinition.Action == ATTriggerAction.SendToProcess)
                         {
                             return true;
                         }
@@ -347,6 +351,15 @@ namespace DORBENO.Server
             {
                 await HandleTriggerAction(triggerDefinition, expiredWorkIteModel.CurrentEventType, expiredWorkIteModel.CurrentEventId, expiredWorkIteModel.WorkItemId, expiredWorkIteModel.SourceUser, expiredWorkIteModel.QueueId ?? 0, expiredWorkIteModel.SourceQueueId ?? 0, expiredWorkIteModel.LastAction);
             }            
+
+            //The expiry is handled once: the pending work item is done (as a user's forward deletes it)
+            await using (var connection = new SqlConnection(_connectionString))
+            {
+                await connection.OpenAsync();
+                await using var command = new SqlCommand("DELETE FROM ATPendingWorkItemReference WHERE PendingWorkItemReferenceId IN (SELECT WorkItemReferenceId FROM ATWorkItemReference WHERE WorkItemId = @workItemId)", connection);
+                command.Parameters.AddWithValue("@workItemId", expiredWorkIteModel.WorkItemId);
+                await command.ExecuteNonQueryAsync();
+            }
         }
 
         private async Task WriteTracking(EventModel eventModel)
