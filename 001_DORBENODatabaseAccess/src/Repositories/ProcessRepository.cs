@@ -136,6 +136,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                          ProcessName = process.ProcessName,
                          DefaultDocTemplate = process.DefaultDocTemplate,
                          AtprocessDocumentTemplateRights = process.AtprocessDocumentTemplateRights
+                             .Where(right => right.AllowRights == 10)
                              .Select(right => new AtprocessDocumentTemplateRight
                              {
                                  DocumentTemplateObjectid = right.DocumentTemplateObjectid,

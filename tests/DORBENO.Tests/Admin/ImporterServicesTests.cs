@@ -63,6 +63,7 @@ public class ImporterServicesTests
 
         Assert.Equal(("/in", "/archive", "/error", 5, 20), (settings.ImportDirs, settings.CopyLocation, settings.CopyErrorLocation, settings.PauseTimeMinutes, settings.MaxPdfSizeMB));
         Assert.Equal(new[] { "pdf", "tiff" }, settings.AllowedExtensions);
+        Assert.Equal((30, 30 * 24), (settings.CopyLife, settings.CleanupIntervalHours));
     }
 
     [Fact]

@@ -19,6 +19,8 @@ public class ReportSqlCheckTests
     public void DestructiveKeywordsAreFound()
     {
         Assert.True(SqlValidatorHelper.ContainsForbiddenKeywords("delete from ATUser"));
+        Assert.True(SqlValidatorHelper.ContainsForbiddenKeywords("SELECT UserName FROM ATUser\ndelete\nfrom ATUser"));
+        Assert.True(SqlValidatorHelper.ContainsForbiddenKeywords("SELECT UserName FROM ATUser\tEXEC\tsp_x"));
         Assert.False(SqlValidatorHelper.ContainsForbiddenKeywords("SELECT UserName FROM ATUser"));
         Assert.True(SqlValidatorHelper.IsSafeSqlSyntax("SELECT UserName FROM ATUser"));
     }

@@ -46,4 +46,19 @@ public class ReportsServiceTests
         Assert.Equal(new[] { "HostName", "LogFile" }, run.Columns);
         Assert.Equal(new object[][] { ["A", "a.log"], ["B", "b.log"] }, run.Rows);
     }
+
+    [Fact]
+    public async Task ReportRunRunsNoFurtherStatementsOfItsSql()
+    {
+        using var db = new TestDatabase();
+        Sql(db, "INSERT INTO ATServer (HostName, LogFile) VALUES ('A', 'a.log')");
+        using var sp = ServiceHost.Build(db);
+        var reports = sp.GetRequiredService<IReportsService>();
+        var batch = (await reports.CreateReportAsync(new("Servers", "", "SELECT HostName FROM ATServer; UPDATE ATServer SET LogFile = 'b.log'", true))).Data.ReportId;
+        var unseparated = (await reports.CreateReportAsync(new("Logs", "", "SELECT LogFile FROM ATServer\nUPDATE ATServer SET LogFile = 'c.log'", true))).Data.ReportId;
+
+        Assert.Equal(ResponseCode.InternalServerError, (await reports.RunReportAsync(batch)).ResponseCode);
+        Assert.Equal(ResponseCode.InternalServerError, (await reports.RunReportAsync(unseparated)).ResponseCode);
+        Assert.Equal("a.log", Assert.Single(Sql(db, "SELECT LogFile FROM ATServer"))[0]);
+    }
 }

@@ -88,6 +88,8 @@ public class ServiceJobTests : IDisposable
     [Fact]
     public async Task AllowedTemplatesOfAProcessMarkTheDefault()
     {
+        _s.Sql($"INSERT INTO ATDocumentCabinet (CabinetID, CabinetName, TemplateTypeId, ObjectId) VALUES (3,'Contracts',1,'E0000000-0000-0000-0000-000000000003'); INSERT INTO ATProcessDocumentTemplateRight (ProcessObjectId, AllowRights, DocumentTemplateObjectid) VALUES ('{Seed.Process}',11,'E0000000-0000-0000-0000-000000000003')");
+
         var r = await _s.Get<IProcessService>().ListProcessesAllowedTemplates(new ListProcessAllowedTemplatesRequest { ProcessId = 1 });
 
         Assert.Equal(1, r.Result.ProcessId);

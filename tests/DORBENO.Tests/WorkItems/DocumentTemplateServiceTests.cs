@@ -49,4 +49,23 @@ public class DocumentTemplateServiceTests
         Assert.Equal("InstanceId,DocumentId,Amount,Due", world.Scalar("SELECT group_concat(name) FROM pragma_table_info('ATD_Invoice')"));
         Assert.Equal("Amount,Due", world.Scalar($"SELECT group_concat(FieldName) FROM ATDocumentCabinetDef WHERE CabinetID = {id}"));
     }
+
+    [Fact]
+    public async Task UpdatesATemplatesNameWithItsTable()
+    {
+        using var world = new World();
+        DocumentTemplateField Amount() => new() { Name = "Amount", FieldType = ATDocumentFieldType.Number, IsNullable = true };
+        await world.Get<IDocumentTemplateService>().CreateDocumentTemplate(new CreateDocumentTemplateRequest
+            { TemplateName = "Invoice", Description = "Invoices", TemplateType = ATTemplateType.Document, Fields = [Amount()] });
+        world.Exec("INSERT INTO ATD_Invoice (DocumentId, Amount) VALUES (1, 12.5)");
+        var id = Convert.ToInt32(world.Scalar("SELECT CabinetID FROM ATDocumentCabinet WHERE CabinetName = 'Invoice'"));
+
+        await world.Get<IDocumentTemplateService>().UpdateDocumentCabinet(new UpdateDocumentTemplateRequest
+        {
+            TemplateId = id, TemplateName = "Bill", Description = "Invoices", TemplateType = ATTemplateType.Document,
+            Fields = [Amount(), new() { Name = "Due", FieldType = ATDocumentFieldType.Date, IsNullable = true }]
+        });
+        Assert.Equal("InstanceId,DocumentId,Amount,Due", world.Scalar("SELECT group_concat(name) FROM pragma_table_info('ATD_Bill')"));
+        Assert.Equal(12.5m, Convert.ToDecimal(world.Scalar("SELECT Amount FROM ATD_Bill WHERE DocumentId = 1")));
+    }
 }

@@ -211,7 +211,7 @@ public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logg
                     FieldDataTypeId = (int)field.FieldType,
                     FieldSize = field.Size ?? 0,
                     DefaultValue = field.DefaultValue?.ToString(),
-                    Display = true
+                    Display = field.Display
                 };
                 _context.AtdocumentCabinetDefs.Add(atDocumentConfigDef);
             }
@@ -252,6 +252,9 @@ public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logg
                 _logger.Error("Document template with ID {TemplateId} not found.", request.TemplateId);
                 throw new InvalidOperationException($"Document template with ID {request.TemplateId} not found.");
             }
+
+            // The template's table is named after its stored name
+            var storedTableName = DocumentTemplateTableConstants.GetDocumentTemplateTableName(atDocumentConfig.CabinetName);
 
             // Update the properties of AtdocumentCabinet
             atDocumentConfig.CabinetName = request.TemplateName;
@@ -308,9 +311,11 @@ public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logg
             _context.SaveChanges();
             _logger.Information("Saved changes to context for template: {TemplateId}", request.TemplateId);
 
-            // Create column operations for new fields
+            // Rename the table with the template, then create column operations for new fields
             var migrationBuilder = new MigrationBuilder(_context.Database.ProviderName);
-            var tableName = "ATD_" + request.TemplateName;
+            var tableName = DocumentTemplateTableConstants.GetDocumentTemplateTableName(request.TemplateName);
+            if (tableName != storedTableName)
+                migrationBuilder.RenameTable(storedTableName, newName: tableName);
 
             var addColumnOperations = CreateAddColumnOperations(tableName, fieldsToAdd);
             migrationBuilder.Operations.AddRange(addColumnOperations);
@@ -325,7 +330,8 @@ public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logg
             _logger.Information("Generated SQL query: {sql}", sql);
 
             _logger.Information("Executing SQL to update table: {TableName}", tableName);
-            await _context.Database.ExecuteSqlRawAsync(sql);
+            if (!string.IsNullOrWhiteSpace(sql))
+                await _context.Database.ExecuteSqlRawAsync(sql);
 
             await transaction.CommitAsync();
             _logger.Information("Transaction committed for template: {TemplateId}", request.TemplateId);

@@ -29,7 +29,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                     DisplayName = atUser.DisplayName,
                     ObjectId = atUser.ObjectId,
                     AtuserProperties = atUser.AtuserProperties
-                        .Where(userProperty => userProperty.UserName == userName &&
+                        .Where(userProperty => userProperty.UserName.ToLower() == userName.ToLower() &&
                                                (userProperty.PropertyName == "Email" ||
                                                 userProperty.PropertyName == "Password"))
                         .Select(userProperty => new AtuserProperty

@@ -37,7 +37,7 @@ namespace DORBENO.DatabaseAccess.Repositories
             IQueryable<AtworkItemReference> query = _galveVik2015Context.AtworkItemReferences
                 .AsNoTracking()
                 .Where(wir => wir.AssignedTo != null 
-                    && EF.Functions.Like(wir.AssignedTo.ToLower(), normalizedUserName))
+                    && wir.AssignedTo.ToLower() == normalizedUserName)
                 .Select(x => new AtworkItemReference
                 {
                     WorkItemReferenceId = x.WorkItemReferenceId,
@@ -463,7 +463,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                             .ToListAsync();
 
                         var documentTemplateFieldNames = documentTemplateFieldDefs.Select(fd => fd.FieldName);
-                        var loadDocumentTemplateFieldInstancesSql = $"SELECT {string.Join(", ", documentTemplateFieldNames)} FROM {documentTemplateTableName} WHERE DocumentId = @documentId";
+                        var loadDocumentTemplateFieldInstancesSql = $"SELECT {string.Join(", ", documentTemplateFieldNames.Prepend(DocumentTemplateTableConstants.DocumentIdColumnName))} FROM {documentTemplateTableName} WHERE DocumentId = @documentId";
 
                         var documentTemplateFieldInstances = new Dictionary<string, object>();
                         using (var command = _galveVik2015Context.Database.GetDbConnection().CreateCommand())
@@ -513,7 +513,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                     }
                 }
 
-                var trackingDefinition = await _galveVik2015Context.AttrackingDefinitions.FirstOrDefaultAsync(td => td.EventId == queue.EventId);
+                var trackingDefinition = queue == null ? null : await _galveVik2015Context.AttrackingDefinitions.FirstOrDefaultAsync(td => td.EventId == queue.EventId);
                 if (trackingDefinition != null)
                 {
                     var newTrackingRecord = new AttrackingRecord

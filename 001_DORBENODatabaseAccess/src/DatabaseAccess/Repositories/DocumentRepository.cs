@@ -124,10 +124,16 @@ where d.WorkItemId = (select WorkItemId from ATWorkItemReference where WorkItemR
                 var document = await _context.Atdocuments.Include(doc => doc.Cabinet)
                                                          .FirstOrDefaultAsync(doc => doc.DocumentId == updateDocumentContentRequest.DocumentId);
 
-                //check the workItempReferenceIds matches what was sent in the request
-                if (document.WorkItemId != workitem.WorkItemId)
+                //check the doc was returned
+                if (document == null)
                 {
-                    throw new InvalidOperationException($"Document's WorkItemId {document.WorkItemId} does not match WorkItemId {workitem.WorkItemId}.");
+                    throw new InvalidOperationException($"Document with ID {updateDocumentContentRequest.DocumentId} does not exist.");
+                }
+
+                //check the workItempReferenceIds matches what was sent in the request
+                if (document.WorkItemId != workitem?.WorkItemId)
+                {
+                    throw new InvalidOperationException($"Document's WorkItemId {document.WorkItemId} does not match WorkItemId {workitem?.WorkItemId}.");
                 }
 
                 //update the document fields
@@ -186,6 +192,10 @@ where d.WorkItemId = (select WorkItemId from ATWorkItemReference where WorkItemR
                     // Fetch the record            
                     var document = await _context.Atdocuments.Include(doc => doc.Cabinet)
                                                              .FirstOrDefaultAsync(doc => doc.DocumentId == updateDocumentFieldListRequest.DocumentId);
+                    if (document == null)
+                    {
+                        throw new InvalidOperationException($"Document with ID {updateDocumentFieldListRequest.DocumentId} does not exist.");
+                    }
 
                     document.CabinetId = updateDocumentFieldListRequest.DocumentTemplateId;
                     _context.Atdocuments.Update(document);

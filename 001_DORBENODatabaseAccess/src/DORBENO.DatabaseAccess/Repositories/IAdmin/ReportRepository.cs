@@ -1,3 +1,4 @@
+using DORBENO.Core.Helpers;
 using DORBENO.DatabaseAccess.Interfaces.IAdmin;
 using DORBENO.DatabaseAccess.FenvozoDataContext;
 using DORBENO.DatabaseAccess.FenvozoDataModels;
@@ -73,26 +74,35 @@ namespace DORBENO.DatabaseAccess.Repositories.IAdmin
         }
 
         /// <summary>
-        /// Executes a SELECT-only SQL query and returns columns and rows.
+        /// Executes a single SELECT-only SQL query (no further statements, no destructive keywords) and returns columns and rows.
         /// Returns: (columns, rows) as lists of strings and object[].
         /// </summary>
         public async Task<(List<string> Headers, List<object[]> Rows)> ExecuteReportQueryAsync(string sql)
         {
-            if (!sql.TrimStart().StartsWith("SELECT", StringComparison.OrdinalIgnoreCase))
-                throw new InvalidOperationException("Only SELECT statements are allowed.");
-            using var connection = (Microsoft.Data.SqlClient.SqlConnection)_context.Database.GetDbConnection();
-            await connection.OpenAsync();
-            using var command = new SqlCommand(sql, connection) { CommandType = System.Data.CommandType.Text };
-            using var reader = await command.ExecuteReaderAsync();
-            var columns = Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToList();
-            var rows = new List<object[]>();
-            while (await reader.ReadAsync())
+            if (!sql.TrimStart().StartsWith("SELECT", StringComparison.OrdinalIgnoreCase)
+                || sql.Contains(';') || SqlValidatorHelper.ContainsForbiddenKeywords(sql))
+                throw new InvalidOperationException("Only a single SELECT statement is allowed.");
+            // the context's own connection: opened (and closed) through the context, never disposed here
+            var connection = (Microsoft.Data.SqlClient.SqlConnection)_context.Database.GetDbConnection();
+            await _context.Database.OpenConnectionAsync();
+            try
             {
-                var row = new object[reader.FieldCount];
-                reader.GetValues(row);
-                rows.Add(row);
+                using var command = new SqlCommand(sql, connection) { CommandType = System.Data.CommandType.Text };
+                using var reader = await command.ExecuteReaderAsync();
+                var columns = Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToList();
+                var rows = new List<object[]>();
+                while (await reader.ReadAsync())
+                {
+                    var row = new object[reader.FieldCount];
+                    reader.GetValues(row);
+                    rows.Add(row);
+                }
+                return (columns, rows);
             }
-            return (columns, rows);
+            finally
+            {
+                await _context.Database.CloseConnectionAsync();
+            }
         }
 
         /// <summary>

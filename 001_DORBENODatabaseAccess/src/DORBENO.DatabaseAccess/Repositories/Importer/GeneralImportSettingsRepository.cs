@@ -51,7 +51,7 @@ namespace DORBENO.DatabaseAccess.Repositories.Importer
                 LogSize = config.LogFileMaxSizeMb,
                 CpuUsageInPercent = config.CpuUsagePercentLimit,
                 MaxPdfSizeMB = config.MaxPdfsizeMb,
-                CleanupIntervalHours = config.CleanArchiveIntervalDays
+                CleanupIntervalHours = config.CleanArchiveIntervalDays * 24
             };
            
 

@@ -158,7 +158,7 @@ namespace DORBENO.DatabaseAccess.Repositories.Importer
                                 if (cabinet != null)
                                 {
                                     var DocumentTableName = cabinet.CabinetName;
-                                    var DocumentId = documentEntities.First(d => d.DocumentName == document.DocumentName).DocumentId;
+                                    var DocumentId = documentEntities[request.Documents.IndexOf(document)].DocumentId;
 
                                     await DocumentTemplateDefTableHelper.InsertRecordIntoTemplateTableAsync(DocumentTableName, DocumentId, document.DocumentFields ?? Enumerable.Empty<UpdateDocumentFieldRequest>(), context);
                                 }
@@ -172,6 +172,8 @@ namespace DORBENO.DatabaseAccess.Repositories.Importer
                     catch (Exception ex)
                     {
                         await transaction.RollbackAsync();
+                        // a retry starts again from new entities: drop the ones this attempt added to the context
+                        context.ChangeTracker.Clear();
                         _logger.Error(ex, "Failed to create work item: {WorkItemName}", request.WorkItemName);
                         throw;
                     }

@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+
 namespace DORBENO.Core.Helpers
 {
     /// <summary>
@@ -11,8 +13,8 @@ namespace DORBENO.Core.Helpers
         /// </summary>
         private static readonly string[] ForbiddenKeywords = new[]
         {
-            "INSERT ", "UPDATE ", "DELETE ", "DROP ", "ALTER ", "TRUNCATE ",
-            "EXEC ", "EXECUTE ", "MERGE ", "CREATE ", "GRANT ", "REVOKE ", "xp_"
+            "INSERT", "UPDATE", "DELETE", "DROP", "ALTER", "TRUNCATE",
+            "EXEC", "EXECUTE", "MERGE", "CREATE", "GRANT", "REVOKE", "xp_"
         };
 
         /// <summary>
@@ -25,8 +27,8 @@ namespace DORBENO.Core.Helpers
             if (string.IsNullOrWhiteSpace(sql))
                 return false;
 
-            // Check for obvious destructive keywords
-            return ForbiddenKeywords.Any(k => sql.Contains(k, StringComparison.OrdinalIgnoreCase));
+            // Check for obvious destructive keywords, as whole words whatever whitespace follows (xp_ as a name's prefix)
+            return ForbiddenKeywords.Any(k => Regex.IsMatch(sql, @"\b" + k + (k.EndsWith('_') ? "" : @"\b"), RegexOptions.IgnoreCase));
         }
 
         /// <summary>
