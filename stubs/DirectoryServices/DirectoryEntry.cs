@@ -88,12 +88,14 @@ public class DirectoryEntry : IDisposable
             entries.Add(entry);
         }
 
-        // DOMAIN\name, name@domain or name: the account must exist and the password must match.
+        // DOMAIN\name, name@domain or name: the account must exist and the password must match. As on a real server, an
+        // empty or missing password checks no account: the bind falls back to an anonymous one (or, with Secure, to the
+        // process's own credentials), and the search that follows is answered all the same.
         string account = Username ?? string.Empty;
         string name = account.Contains('\\') ? account[(account.LastIndexOf('\\') + 1)..] : account;
         Dictionary<string, object[]> bound = entries.FirstOrDefault(entry =>
             HasValue(entry, "sAMAccountName", name) || HasValue(entry, "userPrincipalName", account));
-        if (bound == null || !bound.TryGetValue(PasswordKey, out object[] password) || (string)password[0] != Password)
+        if (!string.IsNullOrEmpty(Password) && (bound == null || !bound.TryGetValue(PasswordKey, out object[] password) || (string)password[0] != Password))
         {
             throw new DirectoryServicesCOMException("The user name or password is incorrect.", unchecked((int)0x8007052E), 49);
         }

@@ -41,6 +41,10 @@ namespace DORBENO.LdapClient
         /// <returns>Hold user login information.</returns>
         public LdapLogInResponse LdapLogIn(LdapLogInRequest ldapLogInRequest)
         {
+            if (string.IsNullOrEmpty(ldapLogInRequest.Password))
+            {
+                return null;
+            }
             LdapLogInResponse ldapLogInResponse = new LdapLogInResponse();
             string userName = $"{(!string.IsNullOrWhiteSpace(ldapLogInRequest.Domain)
                 ? ldapLogInRequest.Domain : _ldapConfig.SubDomain)}\\{ldapLogInRequest.UserName}";

@@ -60,10 +60,13 @@ public sealed class AuthenticationTests : IDisposable
         Assert.Equal("Administrators", claims.Single(c => c.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/role").Value);
     }
 
-    [Fact]
-    public async Task WrongPasswordIsUnauthorized()
+    [Theory]
+    [InlineData("wrong")]
+    [InlineData("")]
+    [InlineData(null)]
+    public async Task WrongPasswordIsUnauthorized(string password)
     {
-        var result = await Auth.Login(new LogInCredentials { UserName = "testuser", Password = "wrong" });
+        var result = await Auth.Login(new LogInCredentials { UserName = "testuser", Password = password });
 
         Assert.Equal(ResponseCode.Unauthorized, result.ResponseCode);
         Assert.Null(result.Data);

@@ -19,7 +19,7 @@ public static class MailSender
             _ = int.TryParse(s1[1], out port);
         }
 
-        SmtpClient client = new SmtpClient(host, port)
+        using SmtpClient client = new SmtpClient(host, port)
         {
             DeliveryMethod = SmtpDeliveryMethod.Network,
             UseDefaultCredentials = false,
@@ -33,7 +33,7 @@ public static class MailSender
         {
             MailAddress to = new MailAddress(recipient);
 
-            MailMessage msg = new MailMessage(msgFrom, to)
+            using MailMessage msg = new MailMessage(msgFrom, to)
             {
                 Priority = mailTask.Priority,
                 ReplyToList = {from},

@@ -320,8 +320,8 @@ public class WorkItemService : IWorkItemService
                                                         workItem.LastAction?.ToString());
                 }else
                 {
-                    await processor?.ProcessTrigger(trigger.TriggerAction,
-                                                    workItem.WorkItemId);
+                    await (processor?.ProcessTrigger(trigger.TriggerAction,
+                                                    workItem.WorkItemId) ?? Task.CompletedTask);
                 }
             }
 
@@ -364,8 +364,8 @@ public class WorkItemService : IWorkItemService
                 } 
                 else
                 {
-                    await processor?.ProcessTrigger(trigger.TriggerAction,
-                                                   workItemReference.WorkItemId); // Use workItemId 
+                    await (processor?.ProcessTrigger(trigger.TriggerAction,
+                                                   workItemReference.WorkItemId) ?? Task.CompletedTask); // Use workItemId 
                 }
             }
 
@@ -461,8 +461,8 @@ public class WorkItemService : IWorkItemService
             }else
             {
 
-                isMailProccessed = await processor?.ProcessTrigger(trigger.TriggerAction,
-                                                                   workItemReference.WorkItemId);
+                isMailProccessed = await (processor?.ProcessTrigger(trigger.TriggerAction,
+                                                                   workItemReference.WorkItemId) ?? Task.FromResult(false));
             }
             if (isMailProccessed)
             {

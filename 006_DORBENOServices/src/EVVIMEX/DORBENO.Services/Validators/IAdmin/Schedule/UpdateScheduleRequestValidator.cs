@@ -30,7 +30,7 @@ namespace DORBENO.Services.Validators.IAdmin.Schedule
                             .GetAwaiter()
                             .GetResult();
 
-                        if (existing.Name != name)
+                        if (existing?.Name != name)
                         {
                             return !scheduleRepository.ExistsByNameAsync(name)
                                 .GetAwaiter()
