@@ -83,6 +83,8 @@ namespace DORBENO.Signature
 
             _documentRepository.UpdateRangeAsync(signedDocuments);
 
+            if (signedWorkItems.Count == 0)
+                return new CodeResponse<SignatureResponseDTO>(Core.Enums.ResponseCode.OK, string.Empty, response);
 
             string newState = (await _buttonRepository.FindAsync(button => button.Queue == signedWorkItems.FirstOrDefault().Queue
                     && button.ButtonIndex == 0))?.ButtonName ?? "SignAction";
@@ -180,7 +182,8 @@ namespace DORBENO.Signature
                 using var listProcess = Process.Start(new ProcessStartInfo
                 {
                     FileName = "keytool",
-                    ArgumentList = { "-list", "-keystore", jksPath, "-storepass", password ?? string.Empty },
+                    ArgumentList = { "-list", "-keystore", jksPath, "-storepass:env", "DORBENO_STOREPASS" },
+                    Environment = { ["DORBENO_STOREPASS"] = password ?? string.Empty },
                     RedirectStandardOutput = true,
                     UseShellExecute = false,
                     CreateNoWindow = true
@@ -248,7 +251,12 @@ namespace DORBENO.Signature
                     IEUSignCP.SaveCertificate(certs[i]);
                 }
 
-                // 5. Прочитати ос. ключ
+                // 5. Прочитати ос. ключ (попередній звільнити)
+                if (pkContext != IntPtr.Zero)
+                {
+                    IEUSignCP.CtxFreePrivateKey(pkContext);
+                    pkContext = IntPtr.Zero;
+                }
                 IEUSignCP.CtxReadPrivateKeyBinary(context, pkFile, password,
                         out ownerInfo, out pkContext);
                 // Получить сертификат ключа для подписи
@@ -422,7 +430,7 @@ namespace DORBENO.Signature
             };
             signature.ComputeHash += (sender, args) =>
             {
-                args.SignedData = cadesSignature; // Встановлюємо підпис у хеш
+                args.SignedData = SignData(args.Data, true); // Підписуємо діапазон байтів збереженого документа
             };
 
 
@@ -480,7 +488,7 @@ namespace DORBENO.Signature
                 paiv.uklatn.UkrainianLatin uKl = new paiv.uklatn.UkrainianLatin();
                 string issuerCN = uKl.Encode(s.signerInfo.issuerCN, paiv.uklatn.UkrainianLatin.Table.DSTU_9112_B);
                 string subjCN = uKl.Encode(s.signerInfo.subjCN, paiv.uklatn.UkrainianLatin.Table.DSTU_9112_B);
-                barcode.Text += $"Issuer:{issuerCN}; Subject:{subjCN}; Expired:{DateToString(s.signerInfo.certEndTime)}";
+                barcode.Text = $"Issuer:{issuerCN}; Subject:{subjCN}; Expired:{DateToString(s.signerInfo.certEndTime)}";
                 barcode.Draw(page, new PointF(x + 210, page.Size.Height - y + 20));
             }
 

@@ -90,14 +90,61 @@ public sealed class SignatureTests : IDisposable
             Assert.Equal(9L, Convert.ToInt64(row.ServerRequest));
         });
         var document = stored[0].Document;
-        // the CMS placed in the saved PDF is the detached signature of the document as it was signed
-        var contents = Regex.Match(Encoding.Latin1.GetString(document), @"/Type\s*/Sig.*?/Contents\s*<([0-9A-Fa-f]+)>", RegexOptions.Singleline).Groups[1].Value;
-        var cms = new SignedCms(new ContentInfo(_pdf), true);
+        // the CMS placed in the saved PDF is the detached signature of the saved document's byte range
+        var text = Encoding.Latin1.GetString(document);
+        var contents = Regex.Match(text, @"/Type\s*/Sig.*?/Contents\s*<([0-9A-Fa-f]+)>", RegexOptions.Singleline).Groups[1].Value;
+        var range = Regex.Match(text, @"/ByteRange\s*\[\s*(\d+)\s+(\d+)\s+(\d+)\s+(\d+)").Groups.Cast<Group>().Skip(1).Select(g => int.Parse(g.Value)).ToArray();
+        var cms = new SignedCms(new ContentInfo(document[range[0]..(range[0] + range[1])].Concat(document[range[2]..(range[2] + range[3])]).ToArray()), true);
         var padded = Convert.FromHexString(contents);
         AsnDecoder.ReadEncodedValue(padded, AsnEncodingRules.BER, out _, out _, out var length);
         cms.Decode(padded[..length]);
         cms.CheckSignature(true);
         Assert.Equal("Test Signer", cms.SignerInfos[0].Certificate.GetNameInfo(X509NameType.SimpleName, false));
+    }
+
+    [Fact]
+    public async Task WorkItemsWithoutDocumentsAreSkippedAndNotForwarded()
+    {
+        using (var connection = new SqlConnection(_db.ConnectionString))
+        {
+            connection.Open();
+            new SqlCommand("DELETE FROM ATDocument", connection).ExecuteNonQuery();
+        }
+        using var scope = _services.CreateScope();
+        var result = await scope.ServiceProvider.GetRequiredService<ISignatureService>().SignWorkItemList(Request("key-pass"), "signer");
+
+        Assert.Empty(result.Data.SignedWorkItems);
+        Assert.Equal(new[] { 1, 2 }, result.Data.SkippedWorkItems);
+        using var check = new SqlConnection(_db.ConnectionString);
+        check.Open();
+        Assert.Equal(2L, Convert.ToInt64(new SqlCommand("SELECT COUNT(*) FROM ATWorkItemReference WHERE QueueId = 1 AND LastAction IS NULL", check).ExecuteScalar()));
+    }
+
+    [Fact]
+    public async Task KeyPasswordIsNotOnKeytoolsCommandLine()
+    {
+        // a keytool ahead of the real one on PATH notes its command line and runs the real one
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var path = Environment.GetEnvironmentVariable("PATH");
+        var keytool = path.Split(Path.PathSeparator).Select(dir => Path.Combine(dir, "keytool")).First(File.Exists);
+        var wrapper = Path.Combine(folder, "keytool");
+        File.WriteAllText(wrapper, $"#!/bin/sh\nprintf '%s\\n' \"$@\" >> '{folder}/argv'\nexec '{keytool}' \"$@\"\n");
+        File.SetUnixFileMode(wrapper, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        Environment.SetEnvironmentVariable("PATH", folder + Path.PathSeparator + path);
+        try
+        {
+            using var scope = _services.CreateScope();
+            await scope.ServiceProvider.GetRequiredService<ISignatureService>().SignWorkItemList(Request("key-pass"), "signer");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
+
+        var argv = File.ReadAllLines(Path.Combine(folder, "argv"));
+        Directory.Delete(folder, true);
+        Assert.Contains("-list", argv);
+        Assert.DoesNotContain("key-pass", argv);
     }
 
     [Theory]
