@@ -77,6 +77,16 @@ public class AuthenticationService : IAuthenticationService
 		
         await _userPropertyRepository.AddOrUpdateRefreshTokenData(ldapEntity.SAMAccountName, refreshToken, refreshTokenExpiry);
 
+        // the token's subject is the directory's security identifier: kept for the refreshed tokens
+        if (!string.IsNullOrEmpty(ldapEntity.ObjectSid) && !await _userPropertyRepository.AnyAsync(property =>
+                property.UserName == ldapEntity.SAMAccountName && property.PropertyName == "ObjectSid" && property.PropertyValue == ldapEntity.ObjectSid))
+        {
+            await _userPropertyRepository.RemoveRangeAsync(await _userPropertyRepository.ListAsync(property =>
+                property.UserName == ldapEntity.SAMAccountName && property.PropertyName == "ObjectSid"));
+            await _userPropertyRepository.AddAsync(new AtuserProperty { UserName = ldapEntity.SAMAccountName, PropertyName = "ObjectSid", PropertyValue = ldapEntity.ObjectSid });
+            await _userPropertyRepository.SaveChangesAsync();
+        }
+
         _logger.Information("Token generated successfully for user {UserName}", ldapEntity.SAMAccountName);
         
         var responseDto = new LogInResponseDto(ldapEntity.SAMAccountName, accessToken, refreshToken);
@@ -91,7 +101,7 @@ public class AuthenticationService : IAuthenticationService
         {
             var userProperties = await _userPropertyRepository.ListAsync(
                 property => property.UserName == normalizedUserName
-                            && (property.PropertyName == "RefreshToken" || property.PropertyName == "RefreshTokenExpiry"));
+                            && (property.PropertyName == "RefreshToken" || property.PropertyName == "RefreshTokenExpiry" || property.PropertyName == "ObjectSid"));
 
             AtuserProperty? storedTokenProperty = userProperties.FirstOrDefault(p => p.PropertyName == "RefreshToken");
             AtuserProperty? storedExpiryProperty = userProperties.FirstOrDefault(p => p.PropertyName == "RefreshTokenExpiry");
@@ -137,7 +147,7 @@ public class AuthenticationService : IAuthenticationService
                 .Select(n => n.Trim())
                 .ToArray();
 
-            var newAccessToken = GenerateJwtToken(user.UserName, groups);
+            var newAccessToken = GenerateJwtToken(user.UserName, groups, userProperties.FirstOrDefault(p => p.PropertyName == "ObjectSid")?.PropertyValue);
             var newRefreshToken = GenerateRefreshToken();
             var newExpiryTime = DateTime.UtcNow.AddHours(_jwtOptions.Value.RefreshTokenLifeTimeInHours);
 

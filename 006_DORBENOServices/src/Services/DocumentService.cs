@@ -137,8 +137,8 @@ public class DocumentService : IDocumentService
     public async Task<CodeResponse<DocumentListItemDTO>> RenameDocument(string userName, RenameDocumentRequest renameDocumentRequest)
     {
         var data = await _documentRepository.FindAsync(document => document.DocumentId == renameDocumentRequest.DocumentId);
-        var extension = $".{data.DocumentName?.Split('.').Last()}";
-        if (renameDocumentRequest.NewName.EndsWith(extension))
+        var extension = data.DocumentName?.Contains('.') == true ? $".{data.DocumentName.Split('.').Last()}" : string.Empty;
+        if (extension.Length > 0 && renameDocumentRequest.NewName.EndsWith(extension))
         {
             _logger.Error("The new document name should not include the extension {Extension} because it will be appended to the new name upon rename.", extension);
             return new CodeResponse<DocumentListItemDTO>(ResponseCode.BadRequest, $"The new document name should not include the extension {extension} because it will be appended to the new name upon rename.", null);
@@ -154,7 +154,7 @@ public class DocumentService : IDocumentService
             return new CodeResponse<DocumentListItemDTO>(ResponseCode.Forbidden, $"User {userName} is not allowed to edit document for WorkItemId {data.WorkItemId} because it is locked", null);
         }
 
-        var process = await _processRepository.FindAsync(process => process.ProcessId == renameDocumentRequest.ProcessId);
+        var process = await _processRepository.FindAsync(process => process.AtworkItems.Any(workItem => workItem.WorkItemId == data.WorkItemId));
 
         var rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.Process, ATRightAllowRight.EditDocument, process.ObjectId);
 
@@ -175,7 +175,7 @@ public class DocumentService : IDocumentService
 
     public async Task<CodeResponse<DocumentListItemDTO>> UpdateDocumentContent(string userName, UpdateDocumentContentRequest updateDocumentContentRequest)
     {
-        var process = await _processRepository.FindAsync(process => process.ProcessId == updateDocumentContentRequest.ProcessId);
+        var process = await _processRepository.FindAsync(process => process.AtworkItems.Any(workItem => workItem.Atdocuments.Any(document => document.DocumentId == updateDocumentContentRequest.DocumentId)));
 
         var rights = await _rightsRepository.ListUserRelatedRights(userName, ObjectType.Process, ATRightAllowRight.EditDocument, process.ObjectId);
 

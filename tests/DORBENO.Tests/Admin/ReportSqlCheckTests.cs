@@ -41,6 +41,9 @@ public class ReportSqlCheckTests
         Assert.Contains("SQL code appears to be malformed or unsafe.", Errors("New", "SELECT name FROM sys.objects"));
         Assert.Contains("SQL code must start with a SELECT statement.",
             sp.GetRequiredService<IValidator<UpdateReportRequestDTO>>().Validate(new UpdateReportRequestDTO("New", "", "UPDATE ATUser SET Type = 1")).Errors.Select(e => e.ErrorMessage));
+        Assert.Equal(["SQL code is required."], Errors("New", null));
+        Assert.Equal(["SQL code is required."],
+            sp.GetRequiredService<IValidator<UpdateReportRequestDTO>>().Validate(new UpdateReportRequestDTO("New", "", null)).Errors.Select(e => e.ErrorMessage));
 
         // the database's own parse of the SQL, at create and update
         Assert.Equal(ResponseCode.BadRequest, (await reports.CreateReportAsync(new("Broken", "", "SELECT FROM WHERE", true))).ResponseCode);

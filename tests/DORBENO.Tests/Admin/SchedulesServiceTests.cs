@@ -30,6 +30,26 @@ public class SchedulesServiceTests
         Assert.Equal(new object[] { "AGENT", "0 3 * * *" }, Assert.Single(Sql(db, "SELECT ServerHost, RecurrenceExpression FROM ATScheduledItem")));
     }
 
+    [Theory]
+    [InlineData(null)]
+    [InlineData("every night")]
+    public async Task RecurringScheduleWithoutAValidCronHasNoNextRun(string expression)
+    {
+        using var db = new TestDatabase();
+        Sql(db, AgentRow + ScheduleTypes);
+        using var sp = ServiceHost.Build(db);
+        var schedules = sp.GetRequiredService<ISchedulesService>();
+        await schedules.CreateScheduleAsync(Nightly());
+        var broken = Nightly();
+        (broken.Name, broken.RecurrenceExpression) = ("Broken", expression);
+
+        var created = await schedules.CreateScheduleAsync(broken);
+
+        Assert.Equal((ResponseCode.OK, null), (created.ResponseCode, created.Data.NextRun));
+        Assert.Equal([("Broken", null), ("Nightly", CronExpression.Parse("0 3 * * *").GetNextOccurrence(DateTime.UtcNow))],
+            (await schedules.GetSchedulesAsync()).Data.Select(s => (s.Name, s.NextRun)).OrderBy(s => s.Name));
+    }
+
     [Fact]
     public async Task ScheduleIsUpdatedSwitchedRunAndDeleted()
     {

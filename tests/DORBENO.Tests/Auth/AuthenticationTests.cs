@@ -3,6 +3,9 @@ using System.Text;
 using DORBENO.Core.Enums;
 using DORBENO.Core.Models.Request;
 using DORBENO.Core.Services;
+using DORBENO.LdapClient.Interfaces;
+using DORBENO.LdapClient.Models;
+using DORBENO.Services;
 using FluentValidation;
 using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.DependencyInjection;
@@ -97,6 +100,23 @@ public sealed class AuthenticationTests : IDisposable
 
         Assert.True((await Auth.LogOut(new LogOutRequest { UserName = "testuser" })).Data.LogOutSuccessful);
         Assert.Equal(ResponseCode.Unauthorized, (await Auth.RefreshTokenAsync(new RefreshTokenRequest { UserName = "testuser", RefreshToken = refreshed.Data.RefreshToken })).ResponseCode);
+    }
+
+    /// <summary>A directory that, as Active Directory does, gives the account's security identifier (the stand-in gives none).</summary>
+    private sealed class DirectoryWithSid : ILdapClient
+    {
+        public LdapLogInResponse LdapLogIn(LdapLogInRequest request) => new("Test", "User", "Test User", [], "testuser", "testuser@dorbeno.local", "S-1-5-21-1-2-3-1001");
+    }
+
+    [Fact]
+    public async Task RefreshedTokenKeepsTheSubjectOfTheLogIn()
+    {
+        var auth = ActivatorUtilities.CreateInstance<AuthenticationService>(_scope.ServiceProvider, new DirectoryWithSid());
+
+        var login = (await auth.Login(new LogInCredentials { UserName = "testuser", Password = "P@ssw0rd" })).Data;
+        var refreshed = (await auth.RefreshTokenAsync(new RefreshTokenRequest { UserName = "testuser", RefreshToken = login.RefreshToken })).Data;
+
+        Assert.Equal(["S-1-5-21-1-2-3-1001", "S-1-5-21-1-2-3-1001"], new[] { login.Token, refreshed.Token }.Select(t => new JwtSecurityTokenHandler().ReadJwtToken(t).Subject));
     }
 
     public void Dispose()

@@ -175,6 +175,7 @@ public class ServiceJobTests : IDisposable
 
         Assert.Equal(ResponseCode.OK, r.ResponseCode);
         Assert.Equal((1, "alice", "Approve", "approved", "Arrived in Review"), r.Data.Select(t => (t.EventId, t.UserName, t.LastAction, t.Message, t.Description)).Single());
+        Assert.Equal(ResponseCode.NotFound, (await _s.Get<ITrackingRecordService>().ListTrackingRecords(new TrackingRecordRequest { UserName = "alice", WorkItemReferenceId = 99 })).ResponseCode);
     }
 
     [Fact]

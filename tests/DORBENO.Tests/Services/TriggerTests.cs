@@ -52,6 +52,28 @@ public class TriggerTests : IDisposable
             + "Bad scan http://localhost/rapid No data bob No data", text);
     }
 
+    [Theory]
+    [InlineData(3, "{{workitemname}}", "{{workitemname}}")]
+    [InlineData(3, "{{exceptionnote}}", "No data")]
+    [InlineData(3, "{{creatordisplayname}}", "{{creatordisplayname}}")]
+    [InlineData(3, "{{creatoremail}}", "{{creatoremail}}")]
+    [InlineData(3, "{{processname}}", "{{processname}}")]
+    [InlineData(4, "{{processname}}", "{{processname}}")]
+    [InlineData(3, "{{eventname}}", "{{eventname}}")]
+    [InlineData(4, "{{eventname}}", "{{eventname}}")]
+    public async Task MessageTemplatesOfAWorkItemWithoutAReferenceOrEventKeepWhatTheyCannotFill(int workItemId, string message, string expected)
+    {
+        // work item 3 has no reference row; work item 4's reference has no event
+        _s.Sql("""
+            INSERT INTO ATWorkItem (WorkItemId, WorkItemName, Creator, Created, Priority, ProcessID) VALUES (3,'WI-3','alice','2024-01-01',0,1),(4,'WI-4','alice','2024-01-01',0,1);
+            INSERT INTO ATWorkItemReference (WorkItemReferenceId, WorkItemId, Expired, Status) VALUES (4,4,0,0);
+            """);
+
+        var text = await _s.Get<IMessageProcessor>().ProcessMessage(new MessageModel { WorkItemId = workItemId, EventId = 1, Message = message + " of {{workitemid}}" });
+
+        Assert.Equal($"{expected} of {workItemId}", text);
+    }
+
     [Fact]
     public async Task ForwardTriggerSendsTheWorkItemToAnotherEvent()
     {

@@ -57,6 +57,39 @@ public class DocumentServiceTests
     }
 
     [Fact]
+    public void AContentUpdateWithoutAFileIsRefused()
+    {
+        using var world = new World();
+
+        var result = world.Get<IValidator<UpdateDocumentContentRequest>>().Validate(new UpdateDocumentContentRequest { ProcessId = 1, WorkItemReferenceId = 7, DocumentId = 1 });
+
+        Assert.False(result.IsValid);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task EditingADocumentNeedsTheRightOnTheDocumentsOwnProcess(bool content)
+    {
+        using var world = new World();
+        world.Exec(@"
+INSERT INTO ATProcessDefinition (ProcessID, ProcessName, ProcessVersion, Status, ProcessType, ObjectId) VALUES (2, 'Payroll', 1, 1, 0, '00000000-0000-0000-0000-0000000000F2');
+INSERT INTO ATEventDefinition (EventID, ProcessID, EventName, EventTypeID, Server, ProcessAtServer) VALUES (4, 2, 'Payroll Inbox', 2, 'agent1', 1);
+INSERT INTO ATWorkItem (WorkItemId, WorkItemName, Creator, Created, Priority, ProcessID) VALUES (2, 'Salaries', 'bob', '2024-01-02 10:00:00', 50, 2);
+INSERT INTO ATWorkItemReference (WorkItemReferenceId, WorkItemId, EventID, Expired, ServerRequest, Status) VALUES (8, 2, 4, 0, 0, 0);
+INSERT INTO ATDocument (DocumentId, DocumentName, CabinetId, WorkItemId, DocumentSize, DisplayOrder, Document) VALUES (2, 'pay.pdf', 1, 2, 5, 1, X'255044462D');");
+        var service = world.Get<IDocumentService>();
+
+        // alice may edit documents of process 1 only; document 2 belongs to process 2
+        var response = content
+            ? await service.UpdateDocumentContent("alice", new UpdateDocumentContentRequest { ProcessId = 1, WorkItemReferenceId = 8, DocumentId = 2, DocumentFile = [1, 2, 3] })
+            : await service.RenameDocument("alice", new RenameDocumentRequest { ProcessId = 1, WorkItemReferenceId = 8, DocumentId = 2, DocumentName = "pay.pdf", NewName = "salaries" });
+
+        Assert.Equal(ResponseCode.Forbidden, response.ResponseCode);
+        Assert.Equal("pay.pdf|5", world.Scalar("SELECT DocumentName || '|' || DocumentSize FROM ATDocument WHERE DocumentId = 2"));
+    }
+
+    [Fact]
     public async Task UpdatesTheTemplateFieldsOfADocument()
     {
         using var world = new World();

@@ -94,6 +94,17 @@ public class WorkItemServiceTests
     }
 
     [Fact]
+    public async Task ForwardFromAQueueOfAnotherEventTypeIsNotChecked()
+    {
+        using var world = new World();
+        world.Exec("INSERT INTO ATEventType (Id, Description) VALUES (8, 'Decision'); UPDATE ATEventDefinition SET EventTypeID = 8 WHERE EventID = 2;");
+
+        var forwarded = await world.Get<IWorkItemService>().ForwardWorkItemAsync(new ForwardWorkItemRequest { WorkItemReferenceId = 7, ActionFromDropDown = "Approve", RelatedQueueId = 1 }, "alice");
+
+        Assert.Equal(ResponseCode.OK, forwarded.ResponseCode);
+    }
+
+    [Fact]
     public async Task RenamesAndDeletesWorkItems()
     {
         using var world = new World();

@@ -189,6 +189,9 @@ public class MessageProcessor : IMessageProcessor
         var workItemReference = await _workItemReferenceRepository.FindAsync(
                wir => wir.WorkItemId == workItemId);
 
+        if (workItemReference == null)
+            return null;
+
         var exceptionData = await _exceptionNoteRepository.FindAsync(
              en => en.WorkItemReferenceId == workItemReference.WorkItemReferenceId);
 
@@ -246,7 +249,7 @@ public class MessageProcessor : IMessageProcessor
                wir => wir.WorkItemId == workItemId,
                wir => wir.WorkItem);
 
-        var workItem = workItemReference.WorkItem;
+        var workItem = workItemReference?.WorkItem;
 
         if (workItem != null)
         {
@@ -400,7 +403,7 @@ public class MessageProcessor : IMessageProcessor
             wir => wir.WorkItemId == workItemId,
             wir => wir.WorkItem);
 
-        var workItem = workItemReference.WorkItem;
+        var workItem = workItemReference?.WorkItem;
         if (workItem != null)
         {
             var creatorUser = await _userRepository.FindAsync(u => u.UserName == workItem.Creator);
@@ -463,7 +466,7 @@ public class MessageProcessor : IMessageProcessor
             wir => wir.WorkItemId == workItemId,
             wir => wir.WorkItem);
 
-        var workItem = workItemReference.WorkItem;
+        var workItem = workItemReference?.WorkItem;
         if (workItem != null)
         {
             var creatorEmail = await _userPropertyRepository.FindAsync(
@@ -529,8 +532,14 @@ public class MessageProcessor : IMessageProcessor
         var workItemReference = await _workItemReferenceRepository.FindAsync(
             wir => wir.WorkItemId == workItemId);
 
+        if (workItemReference == null)
+            return null;
+
         var eventDefinition = await _eventDefinitionRepository.FindAsync(
                ed => ed.EventId == workItemReference.EventId);
+
+        if (eventDefinition == null)
+            return null;
 
         var processDefinition = await _processRepository.FindAsync(
             pd => pd.ProcessId == eventDefinition.ProcessId);
@@ -589,8 +598,14 @@ public class MessageProcessor : IMessageProcessor
         var workItemReference = await _workItemReferenceRepository.FindAsync(
             wir => wir.WorkItemId == workItemId);
 
+        if (workItemReference == null)
+            return null;
+
         var eventDefinition = await _eventDefinitionRepository.FindAsync(
                ed => ed.EventId == workItemReference.EventId);
+
+        if (eventDefinition == null)
+            return null;
 
         var eventType = await _eventTypeRepository.FindAsync(
             et => et.Id == eventDefinition.EventTypeId);

@@ -50,6 +50,10 @@ namespace DORBENO.Services
 
                 // Retrieve the WorkItemReference
                 var workItemReference = await _workItemReferenceRepository.FindAsync(wReference => wReference.WorkItemReferenceId == trackingRecordRequest.WorkItemReferenceId,i=>i.WorkItem);
+                if (workItemReference == null)
+                {
+                    return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.NotFound, $"Work Item Reference {trackingRecordRequest.WorkItemReferenceId} not found");
+                }
 
                 // Retrieve the Queue associated with the WorkItemReference
                 var queue = await _queueRepository.FindAsync(q => q.Id == workItemReference.QueueId);
@@ -58,7 +62,7 @@ namespace DORBENO.Services
                 var eventDform = await _eventDefinitionRepository.FindAsync(atEvent => atEvent.EventId == queue.EventId && (atEvent.EventTypeId == (int)ATEventType.User || atEvent.EventTypeId == (int)ATEventType.Queue),includeEntities: atEvent=>atEvent.AtinboxEvents);
 
                 // Rights validation
-                if (eventDform.EventTypeId == (int)ATEventType.User)
+                if (eventDform?.EventTypeId == (int)ATEventType.User)
                 {
                     if (workItemReference.AssignedTo != null && !workItemReference.AssignedTo.Equals(trackingRecordRequest.UserName, StringComparison.CurrentCultureIgnoreCase))
                     {
@@ -66,7 +70,7 @@ namespace DORBENO.Services
                         return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.Unauthorized, $"User {trackingRecordRequest.UserName} is assigned to inbox {workItemReference.QueueId}");
                     }
                 }
-                else if (eventDform.EventTypeId == (int)ATEventType.Queue)
+                else if (eventDform?.EventTypeId == (int)ATEventType.Queue)
                 {
                     var process = await _processRepository.FindAsync(process => process.ProcessId == workItemReference.WorkItem.ProcessId);
                     var rightList = await _rightsRepository.ListUserRelatedRights(trackingRecordRequest.UserName, ObjectType.Process, ATRightAllowRight.ViewTracking, new Guid[] { process.ObjectId });
@@ -79,7 +83,7 @@ namespace DORBENO.Services
                 }
                 else
                 {
-                    _logger.Warning("EventTypeId {EventTypeId} for Event {EventName} is not recognized", eventDform.EventTypeId, eventDform.EventName);
+                    _logger.Warning("EventTypeId {EventTypeId} for Event {EventName} is not recognized", eventDform?.EventTypeId, eventDform?.EventName);
                     return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.BadRequest, "Event type is not recognized");
                 }
                   

@@ -136,7 +136,7 @@ namespace DORBENO.Services
                     )).ToArray()
             );
 
-            _logger.Information("Successfully retrieved {DocumentTemplate} document template for User {UserName} by template Id {templateId}", documentTemplateResponse, request.UserName);
+            _logger.Information("Successfully retrieved {DocumentTemplate} document template for User {UserName} by template Id {templateId}", documentTemplateResponse, request.UserName, request.TemplateId);
 
             return new Response<DocumentTemplateResponseDTO>
                 (documentTemplateResponse, true);

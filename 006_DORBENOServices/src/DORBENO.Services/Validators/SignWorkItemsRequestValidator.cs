@@ -11,6 +11,7 @@ public class SignWorkItemsRequestValidator : AbstractValidator<SignWorkitemListR
         )
     {
         RuleFor(x => x.WorkItemIds)
+            .Cascade(CascadeMode.Stop)
             .NotEmpty()
             .WithMessage("At least one work item ID is required.")
             .Must(ids => ids.All(id => id > 0))

@@ -34,7 +34,9 @@ public class AssignFolderFieldValueFromQueryTriggerProcessor : ITriggerProcessor
         var model = JsonConvert.DeserializeObject<AssignFolderFieldValueFromQueryTriggerAction>(triggerAction);
 
         AtfieldDefinition? field = await fieldDefinitionRepository.FindAsync(fd => fd.FieldId == model.FieldId && fd.ProcessId == model.ProcessId);
-        FieldInstanceType fieldType = (FieldInstanceType)field!.DataType;
+        if (field == null)
+            return false;
+        FieldInstanceType fieldType = (FieldInstanceType)field.DataType;
 
         string? value = await customQueryRepository.ExecuteScalarStringOrDefaultAsync(model.SqlQuery, new SqlParameter("@workItemId", workItemId));
         if (string.IsNullOrWhiteSpace(value))

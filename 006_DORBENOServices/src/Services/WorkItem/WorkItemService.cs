@@ -407,7 +407,7 @@ public class WorkItemService : IWorkItemService
         //This should use the WorkItemReferenceId
         AtworkItemReference workItemReference = await _workItemReferenceRepository.FindAsync(wir => wir.WorkItemReferenceId == forwardWorkItemRequest.WorkItemReferenceId);
 
-        switch((ATEventType)clickedFromEvent.EventTypeId)
+        switch((ATEventType?)clickedFromEvent?.EventTypeId)
         {
             case ATEventType.Queue:
                 Atbutton button = await _buttonRepository.FindAsync(button => button.ButtonName == forwardWorkItemRequest.ActionFromDropDown &&

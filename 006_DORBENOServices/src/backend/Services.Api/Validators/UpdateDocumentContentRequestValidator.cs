@@ -46,6 +46,7 @@ namespace DORBENO.Services.Validators
                 .WithMessage("DocumentId must be among existing [dbo].[ATDocument].DocumentId records.");
 
             RuleFor(x => x.DocumentFile)
+                .Cascade(CascadeMode.Stop)
                 .NotNull()
                 .NotEmpty()
                 .WithMessage("Document file is required.")

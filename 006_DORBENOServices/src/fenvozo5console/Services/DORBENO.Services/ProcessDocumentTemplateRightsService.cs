@@ -22,7 +22,7 @@ public class ProcessDocumentTemplateRightsService : IProcessDocumentTemplateRigh
     public async Task UpdateProcessLimitTemplate(List<UpdateProcessDefaultTemplateRequest> baseRequest)
     {
         await _processDocumentTemplateRightsRepository.UpdateLimitTemplate(baseRequest);
-        _logger.Information("Successfully updated limit template for process {ProcessId}", baseRequest[0].ProcessId);
+        _logger.Information("Successfully updated limit template for process {ProcessId}", baseRequest.FirstOrDefault()?.ProcessId);
     }
 
     public async Task<List<ProcessDocumentTemplateRightsDTO>> ListProcessLimitTemplate(Guid processId)

@@ -16,6 +16,7 @@ namespace DORBENO.Services.Validators.IAdmin.Reports
                 .MaximumLength(255).WithMessage("Description must not exceed 255 characters.");
 
             RuleFor(x => x.SqlCode)
+                .Cascade(CascadeMode.Stop)
                 .NotEmpty().WithMessage("SQL code is required.")
                 .MaximumLength(1024).WithMessage("SQL code must not exceed 1024 characters.")
                 .Must(sql => sql.TrimStart().StartsWith("SELECT", StringComparison.OrdinalIgnoreCase))

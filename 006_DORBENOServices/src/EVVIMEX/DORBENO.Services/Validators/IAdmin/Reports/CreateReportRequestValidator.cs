@@ -22,6 +22,7 @@ namespace DORBENO.Services.Validators.IAdmin.Reports
 
             // SqlCode validation: Not-empty, max length 1024, starts with SELECT, forbidden keywords and syntax check
             RuleFor(x => x.SqlCode)
+                .Cascade(CascadeMode.Stop)
                 .NotEmpty().WithMessage("SQL code is required.")
                 .MaximumLength(1024).WithMessage("SQL code must not exceed 1024 characters.")
                 .Must(sql => sql.TrimStart().StartsWith("SELECT", StringComparison.OrdinalIgnoreCase))
