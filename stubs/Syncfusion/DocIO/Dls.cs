@@ -16,28 +16,36 @@ public class WSection : Entity
     internal WSection(WordDocument document)
     {
         Element = document.Body;
-        Paragraphs = new WParagraphCollection(document);
+        Paragraphs = new WParagraphCollection(document.Body);
     }
 
     public WParagraphCollection Paragraphs { get; }
 }
 
+/// <summary>The text a paragraph stands in: the body, or a table cell or a text box.</summary>
 public class WTextBody : Entity
 {
-    internal WTextBody(Entity owner) => Owner = owner;
+    internal WTextBody(Entity owner, XElement element)
+    {
+        Owner = owner;
+        Element = element;
+        Paragraphs = new WParagraphCollection(element);
+    }
 
     /// <summary>The section, for a paragraph of the body; null for one in a table cell or a text box.</summary>
     public Entity Owner { get; }
+
+    public WParagraphCollection Paragraphs { get; }
 }
 
-/// <summary>The body's paragraphs (tables are left out of the count and the indexes).</summary>
+/// <summary>The paragraphs of a text body (tables are left out of the count and the indexes).</summary>
 public class WParagraphCollection
 {
-    private readonly WordDocument _document;
+    private readonly XElement _textBody;
 
-    internal WParagraphCollection(WordDocument document) => _document = document;
+    internal WParagraphCollection(XElement textBody) => _textBody = textBody;
 
-    private List<XElement> Items => _document.Body.Elements(Docx.W + "p").ToList();
+    private List<XElement> Items => _textBody.Elements(Docx.W + "p").ToList();
 
     public int IndexOf(WParagraph paragraph) => Items.IndexOf(paragraph.Element);
 
@@ -56,11 +64,11 @@ public class WParagraphCollection
 
     public void Add(WParagraph paragraph)
     {
-        var sectionProperties = _document.Body.Elements(Docx.W + "sectPr").LastOrDefault();
+        var sectionProperties = _textBody.Elements(Docx.W + "sectPr").LastOrDefault();
         if (sectionProperties != null)
             sectionProperties.AddBeforeSelf(paragraph.Element);
         else
-            _document.Body.Add(paragraph.Element);
+            _textBody.Add(paragraph.Element);
     }
 }
 
@@ -78,7 +86,7 @@ public class WParagraph : Entity
         Element = element;
     }
 
-    public WTextBody OwnerTextBody => new(Element.Parent == _document.Body ? _document.Sections[0] : null);
+    public WTextBody OwnerTextBody => new(Element.Parent == _document.Body ? _document.Sections[0] : null, Element.Parent);
 
     /// <summary>The paragraph style's id, or null for the default style.</summary>
     public string StyleName => Element.Element(Docx.W + "pPr")?.Element(Docx.W + "pStyle")?.Attribute(Docx.W + "val")?.Value;

@@ -28,15 +28,21 @@ public sealed class WorkerTests : IDisposable
         _db.Dispose();
     }
 
-    [Fact]
-    public async Task AgentStatusIsRunningWhileStartedAndStoppedAfter()
+    // also where a poll fails (here the pending work items' table is gone): the agent polls on and stops as ever
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task AgentStatusIsRunningWhileStartedAndStoppedAfter(bool pollFails)
     {
+        if (pollFails)
+            Exec("DROP TABLE ATPendingWorkItemReference");
         await _host.StartAsync();
         for (var wait = 0; Value("SELECT Status FROM ATServer WHERE HostName = 'localhost'") != "Running"; wait += 100)
         {
             Assert.True(wait < 30000, "the agent's status never turned Running");
             await Task.Delay(100);
         }
+        await Task.Delay(1000); // its first poll
         await _host.StopAsync();
 
         Assert.Equal("Stopped", Value("SELECT Status FROM ATServer WHERE HostName = 'localhost'"));
@@ -62,6 +68,18 @@ public sealed class WorkerTests : IDisposable
         Assert.Equal("15 10", Value("SELECT EventID, ServerRequest FROM ATWorkItemReference"));
         Assert.Equal("2", Value("SELECT ProcessID FROM ATWorkItem"));
         Assert.Equal(["1 started", "1 at Check v2", "1 at Check v2", "1 done: bob:Approve"], Values("SELECT Message FROM ATTrackingRecord ORDER BY Id"));
+    }
+
+    [Fact]
+    public async Task NewWorkItemOfAProcessWithNoActiveVersionRunsThroughItsOwnVersion()
+    {
+        Exec("UPDATE ATProcessDefinition SET Status = 0");
+        Exec("INSERT INTO ATWorkItemReference (WorkItemId, EventID, ServerRequest, Expired, Status) VALUES (1, 1, 1, 0, 0)");
+
+        await RunLoop(); // Start (v1) -> Stop
+
+        Assert.Equal("2 10", Value("SELECT EventID, ServerRequest FROM ATWorkItemReference"));
+        Assert.Equal("1", Value("SELECT ProcessID FROM ATWorkItem"));
     }
 
     [Fact]

@@ -2,10 +2,15 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO.Compression;
 using System.Text;
+using System.Xml.Linq;
 using DORBENO.Core;
 using DORBENO.Core.Enums;
 using DORBENO.Core.Models.Processing;
+using DORBENO.Server.Enums;
 using DORBENO.Server.Extensions;
+using DORBENO.Server.Models;
+using DORBENO.Server.Models.DocumentConversion;
+using DORBENO.Server.Utils;
 using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -50,7 +55,72 @@ public class ConvertProcessorTests
             using var tiff = Image.FromStream(new MemoryStream(documents["source.tiff"]));
             Assert.Equal(ImageFormat.Tiff, tiff.RawFormat);
             Assert.Equal(1, tiff.GetFrameCount(FrameDimension.Page));
+            if (source != "png")
+                Assert.Equal(595.28 * 200 / 72, tiff.Width, 1.0); // an A4 page, rendered at the 200 dpi it is tagged with
         }
+    }
+
+    // a definition whose source type is empty converts each document by its own extension, each that has content (not a link)
+    [Fact]
+    public async Task EmptySourceTypeConvertsEachDocumentByItsExtension()
+    {
+        using var db = new TestDatabase();
+        Seed(db, "", "pdf");
+        AddDocument(db, "letter.html", Encoding.UTF8.GetBytes("<p>Hello</p>"), 1);
+        Execute(db, "INSERT INTO ATDocument (DocumentName, CabinetId, WorkItemId, DocumentSize, DocumentLink) VALUES ('link.html', 1, 1, 0, 'link.html')");
+
+        await Process(db);
+
+        Assert.Equal(["letter.html", "letter.pdf", "link.html"], Documents(db).Keys.Order());
+    }
+
+    // a token wider than the page (base64 data, say) is broken across lines: all of it is drawn, none beyond the right margin
+    [Theory]
+    [InlineData("pdf")]
+    [InlineData("tiff")]
+    public async Task XmlTokenWiderThanThePageIsBrokenAcrossLines(string target)
+    {
+        var token = System.Convert.ToBase64String(Enumerable.Range(0, 300).Select(i => (byte)i).ToArray());
+        using var db = new TestDatabase();
+        Seed(db, "xml", target);
+        AddDocument(db, "data.xml", Encoding.UTF8.GetBytes($"<data>{token}</data>"), 1);
+
+        await Process(db);
+
+        var converted = Documents(db)["data." + target];
+        if (target == "pdf")
+        {
+            using var pdf = PdfDocument.Open(converted);
+            var page = pdf.GetPage(1);
+            Assert.Contains(token, page.Text);
+            Assert.All(page.Letters, letter => Assert.True(letter.GlyphRectangle.Right < page.Width - 40));
+        }
+        else
+        {
+            using var tiff = new Bitmap(new MemoryStream(converted));
+            var margin = tiff.Width - 40 * 200 / 72; // at 200 dpi
+            Assert.DoesNotContain(Enumerable.Range(margin, tiff.Width - margin).SelectMany(x => Enumerable.Range(0, tiff.Height).Select(y => tiff.GetPixel(x, y))),
+                pixel => pixel.A > 0 && pixel.GetBrightness() < 0.5);
+        }
+    }
+
+    // a placeholder in a table cell is filled there, with its barcode line below it
+    [Theory]
+    [InlineData("{WorkItemId}", new[] { "1", "1" })]
+    [InlineData("{FolderFieldName}: {FolderFieldValue}", new[] { "Customer: ACME", "Customer: ACME" })]
+    public async Task CoverSheetFillsAPlaceholderInATableCell(string placeholder, string[] cell)
+    {
+        var template = Path.Combine(Path.GetTempPath(), $"cover-{Guid.NewGuid():N}.docx");
+        File.WriteAllBytes(template, Docx($"<w:tbl><w:tr><w:tc><w:p><w:r><w:t>{placeholder}</w:t></w:r></w:p></w:tc></w:tr></w:tbl>"));
+
+        var word = await CoverSheetProcessor.ProcessTemplateAsync(template, new CoverSheetTemplateData
+            { WorkItemId = 1, WorkItemName = "WI-1", FolderFields = [new FolderField("Customer", "ACME")], BarcodeFont = ATBarcodeFont.LibreBarcode128 });
+        File.Delete(template);
+
+        using var zip = new ZipArchive(new MemoryStream(word));
+        XNamespace w = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+        var tableCell = XDocument.Load(zip.GetEntry("word/document.xml")!.Open()).Descendants(w + "tc").Single();
+        Assert.Equal(cell, tableCell.Elements(w + "p").Select(p => string.Concat(p.Descendants(w + "t").Select(t => t.Value))));
     }
 
     [Fact]
@@ -139,7 +209,7 @@ public class ConvertProcessorTests
         using var reader = new SqlCommand("SELECT DocumentName, Document FROM ATDocument", connection).ExecuteReader();
         var documents = new Dictionary<string, byte[]>();
         while (reader.Read())
-            documents[reader.GetString(0)] = (byte[])reader[1];
+            documents[reader.GetString(0)] = reader[1] as byte[];
         return documents;
     }
 
@@ -150,7 +220,7 @@ public class ConvertProcessorTests
         "tiff" => Picture(ImageFormat.Tiff),
         "html" => Encoding.UTF8.GetBytes("<html><body><p>Hello HTML</p></body></html>"),
         "xml" => Encoding.UTF8.GetBytes("<note><text>Hello XML</text></note>"),
-        "docx" => Docx("Hello Word"),
+        "docx" => Docx("<w:p><w:r><w:t>Hello Word</w:t></w:r></w:p>"),
         _ => Pdf()
     };
 
@@ -164,12 +234,12 @@ public class ConvertProcessorTests
         return stream.ToArray();
     }
 
-    private static byte[] Docx(string text)
+    private static byte[] Docx(string body)
     {
         using var stream = new MemoryStream();
         using (var zip = new ZipArchive(stream, ZipArchiveMode.Create))
         using (var writer = new StreamWriter(zip.CreateEntry("word/document.xml").Open()))
-            writer.Write($"<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body><w:p><w:r><w:t>{text}</w:t></w:r></w:p></w:body></w:document>");
+            writer.Write($"<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body>{body}</w:body></w:document>");
         return stream.ToArray();
     }
 

@@ -56,16 +56,18 @@ public sealed class EventTests : IDisposable, ILogEventSink
         Assert.Equal("9 9", Value("SELECT EventID, ServerRequest FROM ATWorkItemReference"));
     }
 
-    // the Code event moves on by its program's exit code: 0 forwards the work item, any other marks it in error
+    // the Code event moves on by its program's exit code: 0 forwards the work item, any other marks it in error;
+    // a program writing more errors than a pipe holds is read to its end
     [Theory]
     [InlineData("/bin/sh", "-c \"exit 0\"", "9 9")]
     [InlineData("/bin/sh", "-c \"echo broken >&2; exit 3\"", "9 999")]
+    [InlineData("/bin/sh", "-c \"yes broken | head -c 200000 >&2; exit 3\"", "9 999")]
     public async Task CodeEventRunsItsProgramAndMovesOnByItsExitCode(string program, string arguments, string reference)
     {
         Exec("INSERT INTO ATCode (EventID, ProcessID, CodeName, CodePath, CodeArgs) VALUES (2, 1, 'check', @path, @args)", ("@path", program), ("@args", arguments));
         At(2);
 
-        await Pass();
+        await Task.Run(Pass).WaitAsync(TimeSpan.FromSeconds(30));
 
         Assert.Equal(reference, Value("SELECT EventID, ServerRequest FROM ATWorkItemReference"));
         Assert.Equal(reference.EndsWith("999"), _log.ToString().Contains("Exit code: 3"));
@@ -102,8 +104,11 @@ public sealed class EventTests : IDisposable, ILogEventSink
         Assert.Equal(nextEvent + " 9", Value("SELECT EventID, ServerRequest FROM ATWorkItemReference"));
     }
 
-    [Fact]
-    public async Task ExportEventWritesTheDocumentsOfItsFileFormatAndTheDoneFlag()
+    // with a file format its documents are written, without one every document; a document with no content (a link) is not
+    [Theory]
+    [InlineData(1, new[] { "a.pdf", "done.flg" })]
+    [InlineData(null, new[] { "a.pdf", "b.txt", "done.flg" })]
+    public async Task ExportEventWritesTheDocumentsOfItsFileFormatAndTheDoneFlag(int? fileFormat, string[] files)
     {
         var folder = Directory.CreateTempSubdirectory("dorbeno-export-").FullName;
         Exec("""
@@ -111,17 +116,18 @@ public sealed class EventTests : IDisposable, ILogEventSink
             INSERT INTO ATExportEvent (EventId, TemplateId, [Order]) VALUES (7, 1, 1);
             INSERT INTO ATExportFlagTxt (Id, Name) VALUES (1, 'done.flg');
             INSERT INTO ATImportDocumentType (Id, TypeName) VALUES (1, 'pdf');
-            INSERT INTO ATExportDefinition (Id, ProcessId, TemplateId, DoneFlagId, ExportFileFormatId) VALUES (1, 1, 1, 1, 1);
+            INSERT INTO ATExportDefinition (Id, ProcessId, TemplateId, DoneFlagId, ExportFileFormatId) VALUES (1, 1, 1, 1, @fileFormat);
             INSERT INTO ATExportLocation (Id, Name) VALUES (1, @folder);
             INSERT INTO ATExportDefinition_ExportLocation (ExportDefinitionId, ExportLocationId) VALUES (1, 1);
-            INSERT INTO ATDocument (DocumentName, CabinetId, WorkItemId, DocumentSize, Document) VALUES ('a.pdf', 1, 1, 3, X'616263'), ('b.txt', 1, 1, 1, X'78')
-            """, ("@folder", folder));
+            INSERT INTO ATDocument (DocumentName, CabinetId, WorkItemId, DocumentSize, Document, DocumentLink) VALUES
+             ('a.pdf', 1, 1, 3, X'616263', NULL), ('b.txt', 1, 1, 1, X'78', NULL), ('c.pdf', 1, 1, 0, NULL, 'c.pdf')
+            """, ("@folder", folder), ("@fileFormat", (object)fileFormat ?? DBNull.Value));
         At(7);
 
         await Pass();
 
         var exported = Path.Combine(folder, "E", "WI-1");
-        Assert.Equal(["a.pdf", "done.flg"], Directory.GetFiles(exported).Select(Path.GetFileName).Order());
+        Assert.Equal(files, Directory.GetFiles(exported).Select(Path.GetFileName).Order());
         Assert.Equal("abc", File.ReadAllText(Path.Combine(exported, "a.pdf")));
         Assert.Equal("9 9", Value("SELECT EventID, ServerRequest FROM ATWorkItemReference"));
         Directory.Delete(folder, true);

@@ -169,7 +169,7 @@ public class ExportProcessor(ILogger logger, IConfiguration configuration)
                         ? outputDocuments.Where(doc => doc.File != null &&
                                                        doc.Name.EndsWith(exportDefinition.ExportFileFormat,
                                                            StringComparison.OrdinalIgnoreCase)).ToList()
-                        : outputDocuments;
+                        : outputDocuments.Where(doc => doc.File != null).ToList();
                     
                     Logger.Debug("Filtered {FilteredCount} documents for export (out of {TotalCount}) based on format filter: {Filter}", 
                         filteredDocuments.Count, outputDocuments.Count, exportDefinition.ExportFileFormat ?? "NONE");

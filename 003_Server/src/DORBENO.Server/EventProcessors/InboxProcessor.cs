@@ -139,7 +139,7 @@ public class InboxProcessor : EventProcessor
         var inboxAssignment = new InboxAssignment();
         
         string sql = $"SELECT [EventID], [AssignmentTypeId], [InboxAssignment] FROM [ATInboxEvent] WHERE [EventID] = {eventId}";
-        var adapter = new SqlDataAdapter(sql, sqlConnection);
+        using var adapter = new SqlDataAdapter(sql, sqlConnection);
         var myDataSet = new DataSet();
         adapter.Fill(myDataSet);
         
@@ -194,6 +194,8 @@ public class InboxProcessor : EventProcessor
             case FieldInstanceType.Option:
                 sqlQuery = $"SELECT [FieldValue] FROM [ATFieldInstanceOption] WHERE [WorkItemID] = {workItemId} AND [FieldID] = {fieldId}";
                 break;
+            default:
+                return null;
         }
         
         var fieldValue = Repository.GetRecordValue(connection, sqlQuery, parameters);
@@ -263,7 +265,7 @@ public class InboxProcessor : EventProcessor
             workItemId, eventId, queueId, assignedTo);
         
         // Build SQL UPDATE query dynamically based on queueId and assignedTo availability
-        var sqlCommand = new SqlCommand("", connection);
+        using var sqlCommand = new SqlCommand("", connection);
         var sql = new StringBuilder();
         sql.Append("UPDATE [ATWorkItemReference] SET ");
         

@@ -54,11 +54,18 @@ namespace DORBENO.Server
             {
                 _logger.Information("Worker running at: {time}", DateTimeOffset.Now);
 
-                await ProcessWorkItemsAsync(ServerRequest.NewWorkItem);
+                try
+                {
+                    await ProcessWorkItemsAsync(ServerRequest.NewWorkItem);
 
-                await ProcessWorkItemsAsync(ServerRequest.ForwardExistingWorkItem);
+                    await ProcessWorkItemsAsync(ServerRequest.ForwardExistingWorkItem);
 
-                await ProcessPendingWorkItemsAsync();
+                    await ProcessPendingWorkItemsAsync();
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex, "Error while polling for work items: {ErrorMessage}", ex.Message);
+                }
 
                 try
                 {
@@ -134,6 +141,7 @@ namespace DORBENO.Server
                 foreach (var workItem in workItemsToProcess)
                 {
                     //Set the CurrentEventId to the start event of the latest active version of the process that belongs to the event
+                    //(where there is none, the work item stays at its own start event)
                     //This is the first event for the process and work item tracking record
 
                     var sqlStart = @"
@@ -160,14 +168,14 @@ namespace DORBENO.Server
                             INNER JOIN LatestProcess lp ON ed.ProcessId = lp.ProcessId
                             WHERE ed.EventName = 'Start'";
 
-                    workItem.CurrentEventId = Convert.ToInt32(await GetRecordValueAsync(sqlStart, new Dictionary<string, object>
+                    workItem.CurrentEventId = int.TryParse(await GetRecordValueAsync(sqlStart, new Dictionary<string, object>
                     {
                         {"@eventId", workItem.CurrentEventId}
-                    }));
+                    }), out var startEventId) ? startEventId : workItem.CurrentEventId;
 
                     //The work item moves to that version's process (its tracking definitions and ATWorkItem.ProcessId)
-                    workItem.CurrentProcessId = Convert.ToInt32(await GetRecordValueAsync("SELECT ProcessID FROM ATEventDefinition WHERE EventID = @eventId",
-                        new Dictionary<string, object> { {"@eventId", workItem.CurrentEventId} }));
+                    workItem.CurrentProcessId = int.TryParse(await GetRecordValueAsync("SELECT ProcessID FROM ATEventDefinition WHERE EventID = @eventId",
+                        new Dictionary<string, object> { {"@eventId", workItem.CurrentEventId} }), out var processId) ? processId : workItem.CurrentProcessId;
                 }                
             }
 

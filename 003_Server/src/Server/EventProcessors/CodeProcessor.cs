@@ -27,7 +27,7 @@ public class CodeProcessor : EventProcessor
             string codePath = ds.Tables[0].Rows[0][1].ToString();
             string codeArgs = ds.Tables[0].Rows[0][2].ToString() ?? "";
 
-            var process = new Process()
+            using var process = new Process()
             {
                 StartInfo = new ProcessStartInfo()
                 {
@@ -42,24 +42,14 @@ public class CodeProcessor : EventProcessor
 
             process.Start();
 
-            string stdout = "";
+            //Both pipes are read at once: a program that fills one while the other stays open must not wait on the agent
+            var stdoutRead = process.StandardOutput.ReadToEndAsync();
 
-            string stderr = "";
+            var stderrRead = process.StandardError.ReadToEndAsync();
 
-            while (!process.StandardOutput.EndOfStream || !process.StandardError.EndOfStream)
-            {
-                if (!process.StandardOutput.EndOfStream)
-                {
-                    var tmp = process.StandardOutput.ReadLine();
-                    if (tmp != null) stdout += tmp + "\n";
-                }
+            string stdout = await stdoutRead;
 
-                if (!process.StandardError.EndOfStream)
-                {
-                    var tmp = process.StandardError.ReadLine();
-                    if (tmp != null) stderr += tmp + "\n";
-                }
-            }
+            string stderr = await stderrRead;
 
             await process.WaitForExitAsync();
 

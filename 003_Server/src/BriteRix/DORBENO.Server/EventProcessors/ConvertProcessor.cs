@@ -107,7 +107,7 @@ namespace DORBENO.Server.EventProcessors
                             if (string.IsNullOrEmpty(convertDefinition.SourceDocType))
                             {
                                 Logger.Debug("Source document type is null, processing all documents");
-                                documentsToProcess = new List<ATDocument>(originalDocuments);
+                                documentsToProcess = originalDocuments.Where(doc => doc.File != null).ToList();
                             }
                             else
                             {
@@ -132,7 +132,7 @@ namespace DORBENO.Server.EventProcessors
                             {
                                 Logger.Debug("Converting document: {DocumentName}", doc.Name);
 
-                                string sourceExt = convertDefinition.SourceDocType?.ToLowerInvariant() ?? Path.GetExtension(doc.Name)?.TrimStart('.');
+                                string sourceExt = string.IsNullOrEmpty(convertDefinition.SourceDocType) ? Path.GetExtension(doc.Name)?.TrimStart('.') : convertDefinition.SourceDocType.ToLowerInvariant();
                                 string targetExt = convertDefinition.ExportDocType?.ToLowerInvariant();
 
                                 IFileConverter converter = ConverterFactory.CreateConverter(sourceExt, targetExt);

@@ -110,8 +110,8 @@ internal static class CoverSheetProcessor
         while (textSelection != null)
         {
             var originalParagraph = textSelection.GetAsOneRange().OwnerParagraph;
-            var section = originalParagraph.OwnerTextBody.Owner as WSection;
-            int paragraphIndex = section.Paragraphs.IndexOf(originalParagraph);
+            var textBody = originalParagraph.OwnerTextBody;
+            int paragraphIndex = textBody.Paragraphs.IndexOf(originalParagraph);
             
             // Replace text in original paragraph
             textSelection.GetAsOneRange().Text = replacementText;
@@ -123,7 +123,7 @@ internal static class CoverSheetProcessor
                     replacementText, barcodeFont.Value);
                 
                 // Insert the barcode paragraph after the original
-                section.Paragraphs.Insert(paragraphIndex + 1, barcodeParagraph);
+                textBody.Paragraphs.Insert(paragraphIndex + 1, barcodeParagraph);
             }
             
             // Find next occurrence
@@ -147,8 +147,8 @@ internal static class CoverSheetProcessor
         if (textSelection != null)
         {
             var placeholderParagraph = textSelection.GetAsOneRange().OwnerParagraph;
-            var section = placeholderParagraph.OwnerTextBody.Owner as WSection;
-            int paragraphIndex = section.Paragraphs.IndexOf(placeholderParagraph);
+            var textBody = placeholderParagraph.OwnerTextBody;
+            int paragraphIndex = textBody.Paragraphs.IndexOf(placeholderParagraph);
             
             // Get the style of the placeholder paragraph
             var originalStyle = placeholderParagraph.StyleName;
@@ -168,7 +168,7 @@ internal static class CoverSheetProcessor
                     placeholderParagraph.ParagraphFormat, originalFont);
                 
                 // Insert the field paragraph
-                section.Paragraphs.Insert(insertIndex, fieldParagraph);
+                textBody.Paragraphs.Insert(insertIndex, fieldParagraph);
                 insertIndex++;
                 
                 // If barcode font is selected, add barcode paragraph after field
@@ -177,16 +177,16 @@ internal static class CoverSheetProcessor
                     var barcodeParagraph = CreateBarcodeParagraph(document, placeholderParagraph, 
                         fieldText, barcodeFont.Value);
                     
-                    section.Paragraphs.Insert(insertIndex, barcodeParagraph);
+                    textBody.Paragraphs.Insert(insertIndex, barcodeParagraph);
                     insertIndex++;
                 }
             }
             
             // Remove the original placeholder paragraph
-            var indexToRemove = section.Paragraphs.IndexOf(placeholderParagraph);
+            var indexToRemove = textBody.Paragraphs.IndexOf(placeholderParagraph);
             if (indexToRemove >= 0)
             {
-                section.Paragraphs.RemoveAt(indexToRemove);
+                textBody.Paragraphs.RemoveAt(indexToRemove);
             }
         }
         else

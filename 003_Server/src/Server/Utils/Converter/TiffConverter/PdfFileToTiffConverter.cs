@@ -54,7 +54,9 @@ public static class PdfToTiffConverter
             {
                 for (int i = 0; i < pdfDocument.Pages.Count; i++)
                 {
-                    var imgStream = pdfConverter.Convert(i, true, false);
+                    //Rendered at the dpi the TIFF page is tagged with: the page's size in points times dpi / 72
+                    var pageSize = pdfDocument.Pages[i].Size;
+                    var imgStream = pdfConverter.Convert(i, new Syncfusion.Drawing.SizeF(pageSize.Width * dpi / 72f, pageSize.Height * dpi / 72f), true, true, false);
                     if (imgStream != null)
                     {
                         imageStreams.Add(imgStream);

@@ -119,7 +119,20 @@ internal class XmlFileToTiffConverter : IFileConverter
                     lines.Add(currentLine.ToString());
                     currentLine.Clear();
                 }
-                currentLine.Append(word);
+
+                // A word wider than a line is broken across lines: each takes as much of it as fits
+                var rest = word;
+                while (rest.Length > 1 && font.MeasureString(rest).Width > maxWidth)
+                {
+                    var fit = 1;
+                    while (font.MeasureString(rest[..(fit + 1)]).Width <= maxWidth)
+                    {
+                        fit++;
+                    }
+                    lines.Add(rest[..fit]);
+                    rest = rest[fit..];
+                }
+                currentLine.Append(rest);
             }
         }
 

@@ -95,11 +95,15 @@ internal class HtmlFileToTiffConverter : IFileConverter
 
 			for (var pageIndex = 0; pageIndex < loadedDocument.Pages.Count; pageIndex++)
 			{
-				var imageStream = imageConverter.Convert(pageIndex, true, false);
+				//	Rendered at the dpi the page is tagged with: the page's size in points times dpi / 72
+				var pageSize = loadedDocument.Pages[pageIndex].Size;
+				var imageStream = imageConverter.Convert(pageIndex, new Syncfusion.Drawing.SizeF(pageSize.Width * dpi / 72f, pageSize.Height * dpi / 72f), true, true, false);
 				if (imageStream != null)
 				{
 					imageStreams.Add(imageStream);
-					var bitmap = new Bitmap(imageStream);
+					//	A copy: its stream is disposed below, before the TIFF is built from the bitmap
+					using var pageImage = new Bitmap(imageStream);
+					var bitmap = new Bitmap(pageImage);
 					bitmap.SetResolution(dpi, dpi);
 					bitmaps.Add(bitmap);
 				}
