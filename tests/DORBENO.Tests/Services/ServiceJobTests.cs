@@ -176,6 +176,8 @@ public class ServiceJobTests : IDisposable
         Assert.Equal(ResponseCode.OK, r.ResponseCode);
         Assert.Equal((1, "alice", "Approve", "approved", "Arrived in Review"), r.Data.Select(t => (t.EventId, t.UserName, t.LastAction, t.Message, t.Description)).Single());
         Assert.Equal(ResponseCode.NotFound, (await _s.Get<ITrackingRecordService>().ListTrackingRecords(new TrackingRecordRequest { UserName = "alice", WorkItemReferenceId = 99 })).ResponseCode);
+        _s.Sql("UPDATE ATWorkItemReference SET QueueId = NULL WHERE WorkItemReferenceId = 1"); // forwarded, not yet in its next queue
+        Assert.Equal(ResponseCode.BadRequest, (await _s.Get<ITrackingRecordService>().ListTrackingRecords(new TrackingRecordRequest { UserName = "alice", WorkItemReferenceId = 1 })).ResponseCode);
     }
 
     [Fact]

@@ -59,7 +59,7 @@ namespace DORBENO.Services
                 var queue = await _queueRepository.FindAsync(q => q.Id == workItemReference.QueueId);
 
                 // Retrieve the EventDefinition
-                var eventDform = await _eventDefinitionRepository.FindAsync(atEvent => atEvent.EventId == queue.EventId && (atEvent.EventTypeId == (int)ATEventType.User || atEvent.EventTypeId == (int)ATEventType.Queue),includeEntities: atEvent=>atEvent.AtinboxEvents);
+                var eventDform = queue == null ? null : await _eventDefinitionRepository.FindAsync(atEvent => atEvent.EventId == queue.EventId && (atEvent.EventTypeId == (int)ATEventType.User || atEvent.EventTypeId == (int)ATEventType.Queue),includeEntities: atEvent=>atEvent.AtinboxEvents);
 
                 // Rights validation
                 if (eventDform?.EventTypeId == (int)ATEventType.User)
