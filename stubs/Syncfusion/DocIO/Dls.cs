@@ -25,15 +25,11 @@ public class WSection : Entity
 /// <summary>The text a paragraph stands in: the body, or a table cell or a text box.</summary>
 public class WTextBody : Entity
 {
-    internal WTextBody(Entity owner, XElement element)
+    internal WTextBody(XElement element)
     {
-        Owner = owner;
         Element = element;
         Paragraphs = new WParagraphCollection(element);
     }
-
-    /// <summary>The section, for a paragraph of the body; null for one in a table cell or a text box.</summary>
-    public Entity Owner { get; }
 
     public WParagraphCollection Paragraphs { get; }
 }
@@ -86,7 +82,7 @@ public class WParagraph : Entity
         Element = element;
     }
 
-    public WTextBody OwnerTextBody => new(Element.Parent == _document.Body ? _document.Sections[0] : null, Element.Parent);
+    public WTextBody OwnerTextBody => new(Element.Parent);
 
     /// <summary>The paragraph style's id, or null for the default style.</summary>
     public string StyleName => Element.Element(Docx.W + "pPr")?.Element(Docx.W + "pStyle")?.Attribute(Docx.W + "val")?.Value;
