@@ -7,7 +7,7 @@ using SqlServerStandIn;
 namespace DORBENO.Tests;
 
 /// <summary>
-/// A fresh GalveVik database for one test: a temporary database file built from 001_DORBENODatabaseAccess/schema.sql
+/// A fresh GalveVik database for one test: a temporary database file built from src/DORBENO.DatabaseAccess/schema.sql
 /// through the SQL Server stand-in (the way `sqlcmd -i schema.sql` builds it), with its connection string and an
 /// IConfiguration holding it as ConnectionStrings:GalveVik.
 /// </summary>
@@ -44,7 +44,7 @@ public sealed class TestDatabase : IDisposable
     private static string BuildTemplate()
     {
         var path = Path.Combine(Path.GetTempPath(), $"GalveVik-schema-{Guid.NewGuid():N}.db");
-        SqlScript.RunFile($"Data Source={path};Pooling=False", Path.Combine(RepositoryRoot, "001_DORBENODatabaseAccess", "schema.sql"));
+        SqlScript.RunFile($"Data Source={path};Pooling=False", Path.Combine(RepositoryRoot, "src", "DORBENO.DatabaseAccess", "schema.sql"));
         AppDomain.CurrentDomain.ProcessExit += (_, _) => File.Delete(path);
         return path;
     }
