@@ -14,7 +14,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
-using IxnoNex.Helpers.TriggerProcessors;
 using Serilog;
 using System.Data;
 using System.Text.RegularExpressions;

@@ -2,7 +2,6 @@ using DORBENO.Core.Enums;
 using DORBENO.Core.Models.TriggerAction;
 using Microsoft.Data.SqlClient;
 using Newtonsoft.Json;
-using IxnoNex.Helpers.TriggerProcessors;
 
 namespace DORBENO.Server.Helpers.TriggerProcessors;
 

@@ -6,7 +6,6 @@ using DORBENO.Core.Models.TriggerAction;
 using DORBENO.Services.Helpers;
 using Microsoft.Data.SqlClient;
 using Newtonsoft.Json;
-using IxnoNex.Helpers.TriggerProcessors;
 
 namespace DORBENO.Server.Helpers.TriggerProcessors;
 

@@ -1,7 +1,7 @@
 using Microsoft.Data.SqlClient;
 using System.Threading.Tasks;
 
-namespace IxnoNex.Helpers.TriggerProcessors
+namespace DORBENO.Server.Helpers.TriggerProcessors
 {
     public interface ITriggerProcessor
     {

@@ -3,7 +3,7 @@ using Microsoft.Data.SqlClient;
 using Newtonsoft.Json;
 using System.Data;
 
-namespace IxnoNex.Helpers.TriggerProcessors
+namespace DORBENO.Server.Helpers.TriggerProcessors
 {
     public class MoveToProcessTriggerProcessor : ITriggerProcessor
     {

@@ -1,8 +1,7 @@
 using DORBENO.Core.Enums;
 using DORBENO.Core.Helpers;
-using DORBENO.Server.Helpers.TriggerProcessors;
 
-namespace IxnoNex.Helpers.TriggerProcessors
+namespace DORBENO.Server.Helpers.TriggerProcessors
 {
     internal static class TriggerProcessorFactory
     {
