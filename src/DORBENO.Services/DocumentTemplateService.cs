@@ -61,7 +61,7 @@ namespace DORBENO.Services
 
         }
 
-        public async Task<Response<List<DocumentTemplateLitimResponseDTO>>> GetLimitDocumentTemplatesDataById(GetDocumentLimitTemplatesRequest request)
+        public async Task<Response<List<DocumentTemplateLimitResponseDTO>>> GetLimitDocumentTemplatesDataById(GetDocumentLimitTemplatesRequest request)
         {
             _logger.Information("Retrieving all limit document templates");
             var limitTemplatesData = await _processDocumentTemplateRightsService.ListProcessLimitTemplate(request.ProcessId);
@@ -76,7 +76,7 @@ namespace DORBENO.Services
 
             _logger.Information("Processing allowed templates specific logic");
             var documentTemplatesData = result
-                .Select(template => new DocumentTemplateLitimResponseDTO
+                .Select(template => new DocumentTemplateLimitResponseDTO
                 {
                     TemplateId = template.ObjectId,
                     TemplateName = template.CabinetName,
@@ -96,11 +96,11 @@ namespace DORBENO.Services
             if (documentTemplatesData == null)
             {
                 _logger.Error("No limit document template were found");
-                return new Response<List<DocumentTemplateLitimResponseDTO>>
+                return new Response<List<DocumentTemplateLimitResponseDTO>>
                     (null, false, "Limit document templates were not found.");
             }
 
-            return new Response<List<DocumentTemplateLitimResponseDTO>>
+            return new Response<List<DocumentTemplateLimitResponseDTO>>
                 (documentTemplatesData, true);
         }
 

@@ -19,10 +19,10 @@ public class ProcessDocumentTemplateRightsService : IProcessDocumentTemplateRigh
         _logger = logger;
     }
 
-    public async Task UpdateProcessLimitTemplate(List<UpdateProcessDefaultTemplateRequest> baseRequest)
+    public async Task UpdateProcessLimitTemplate(List<UpdateProcessDefaultTemplateRequest> requests)
     {
-        await _processDocumentTemplateRightsRepository.UpdateLimitTemplate(baseRequest);
-        _logger.Information("Successfully updated limit template for process {ProcessId}", baseRequest.FirstOrDefault()?.ProcessId);
+        await _processDocumentTemplateRightsRepository.UpdateLimitTemplate(requests);
+        _logger.Information("Successfully updated limit template for process {ProcessId}", requests.FirstOrDefault()?.ProcessId);
     }
 
     public async Task<List<ProcessDocumentTemplateRightsDTO>> ListProcessLimitTemplate(Guid processId)

@@ -59,15 +59,15 @@ namespace DORBENO.Services
         }
 
         public async Task<Response<ATRightAllowRight[]>> ListProcessesPermissions(
-            ListProcessAllowedRights listProcessAllowedTemplatesRequest)
+            ListProcessAllowedRights listProcessAllowedRightsRequest)
         {
             var processesAllowedRights =
-                await _processRepository.ListProcessesAllowedRights(listProcessAllowedTemplatesRequest);
+                await _processRepository.ListProcessesAllowedRights(listProcessAllowedRightsRequest);
 
             if (processesAllowedRights.Length == 0)
             {
                 _logger.Error("No process permissions found for User {UserName}",
-                    listProcessAllowedTemplatesRequest.UserName);
+                    listProcessAllowedRightsRequest.UserName);
 
                 return new Response<ATRightAllowRight[]>(Array.Empty<ATRightAllowRight>(), false);
             }

@@ -6,7 +6,7 @@ namespace DORBENO.Core.DTO
     /// Data Transfer Object representing response containing template identification information
     /// and permission fields.
     /// </summary>
-    public class DocumentTemplateLitimResponseDTO
+    public class DocumentTemplateLimitResponseDTO
     {
         public Guid TemplateId { get; set; }
         

@@ -18,8 +18,8 @@ namespace DORBENO.Core.Helpers
                  _ => typeof(string)
              };
         
-        public static string GetSqlType(ATDocumentFieldType fieldInstanceType, int? size = null) =>
-            fieldInstanceType switch 
+        public static string GetSqlType(ATDocumentFieldType fieldType, int? size = null) =>
+            fieldType switch 
             { 
                 ATDocumentFieldType.Boolean => "BIT", 
                 ATDocumentFieldType.Integer => "INT", 
@@ -29,11 +29,11 @@ namespace DORBENO.Core.Helpers
                 _ => "NVARCHAR(MAX)" 
             };
         
-        public static bool IsParsable(this ATDocumentFieldType fieldInstanceType, string fieldValue)
+        public static bool IsParsable(this ATDocumentFieldType fieldType, string fieldValue)
         {
             try
             {
-                return fieldInstanceType switch
+                return fieldType switch
                 {
                     ATDocumentFieldType.String => true,
                     ATDocumentFieldType.Boolean => bool.TryParse(fieldValue, out _) || fieldValue == "0" || fieldValue == "1",

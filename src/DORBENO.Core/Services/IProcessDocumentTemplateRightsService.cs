@@ -5,6 +5,6 @@ namespace DORBENO.Core.Services;
 
 public interface IProcessDocumentTemplateRightsService
 {
-    public Task UpdateProcessLimitTemplate(List<UpdateProcessDefaultTemplateRequest> baseRequest);
+    public Task UpdateProcessLimitTemplate(List<UpdateProcessDefaultTemplateRequest> requests);
     Task<List<ProcessDocumentTemplateRightsDTO>> ListProcessLimitTemplate(Guid processId);
 }

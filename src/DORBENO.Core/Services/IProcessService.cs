@@ -9,7 +9,7 @@ namespace DORBENO.Core.Services;
 public interface IProcessService
 {
     Task<Response<List<ProcessListItemDTO>>> ListProcesses(ListProcessRequest listProcessRequest);
-    Task<Response<ATRightAllowRight[]>> ListProcessesPermissions(ListProcessAllowedRights listProcessAllowedTemplatesRequest);
+    Task<Response<ATRightAllowRight[]>> ListProcessesPermissions(ListProcessAllowedRights listProcessAllowedRightsRequest);
     Task UpdateProcessDefaultTemplate(UpdateProcessDefaultTemplateRequest updateProcessDefaultTemplateRequest);
     Task<Response<ProcessAllowedTemplateListDTO>> ListProcessesAllowedTemplates(ListProcessAllowedTemplatesRequest listProcessAllowedTemplatesRequest);
 }
