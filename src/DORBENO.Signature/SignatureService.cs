@@ -29,10 +29,10 @@ namespace DORBENO.Signature
         private IButtonRepository _buttonRepository;
         private ILogger _logger;
         private IValidator<SignWorkitemListRequest> _signWorkitemListRequestValidator;
-        public SignatureService(IDocumentRepository documentRepository, IWorkItemReferenceRepository workItemReference, IButtonRepository buttonRepository,ILogger logger, IValidator<SignWorkitemListRequest> signWorkitemListRequestValidator)
+        public SignatureService(IDocumentRepository documentRepository, IWorkItemReferenceRepository workItemReferenceRepository, IButtonRepository buttonRepository,ILogger logger, IValidator<SignWorkitemListRequest> signWorkitemListRequestValidator)
         {
             this._documentRepository = documentRepository;
-            this._workItemReferenceRepository = workItemReference;
+            this._workItemReferenceRepository = workItemReferenceRepository;
             this._buttonRepository = buttonRepository;
             this._logger = logger;
             this._signWorkitemListRequestValidator = signWorkitemListRequestValidator;
@@ -48,23 +48,23 @@ namespace DORBENO.Signature
             foreach (var workitemRefId in signRequest.WorkItemIds)
             {
                 // Знаходження WorkItemReference
-                var workItem = await _workItemReferenceRepository
+                var workItemReference = await _workItemReferenceRepository
                     .FindAsync(wReference => wReference.WorkItemReferenceId == workitemRefId, wRef => wRef.WorkItem, wRef => wRef.Queue);
-                if (!string.IsNullOrEmpty(workItem.WorkItem.LockedBy) && workItem.WorkItem.LockedBy != userName)
+                if (!string.IsNullOrEmpty(workItemReference.WorkItem.LockedBy) && workItemReference.WorkItem.LockedBy != userName)
                 {
                     _logger.Error("User {UserName} is not allowed to sign documents for WorkItemId {WorkItemId} because it is locked",
-                        userName, workItem.WorkItemId);
-                    throw new InvalidOperationException($"User {userName} is not allowed to sign documents for WorkItemId {workItem.WorkItemId} because it is locked");
+                        userName, workItemReference.WorkItemId);
+                    throw new InvalidOperationException($"User {userName} is not allowed to sign documents for WorkItemId {workItemReference.WorkItemId} because it is locked");
 
                 }
                 // Знаходження всіх документів для WorkItem
                 var documents = await _documentRepository.ListAsync(doc =>
-                    doc.WorkItemId == workItem.WorkItemId);
+                    doc.WorkItemId == workItemReference.WorkItemId);
 
                 if (documents.Count == 0)
                 {
-                    _logger.Error("No documents found for WorkItemId {WorkItemId}", workItem.WorkItemId);
-                    response.SkippedWorkItems.Add(workItem.WorkItemReferenceId);
+                    _logger.Error("No documents found for WorkItemId {WorkItemId}", workItemReference.WorkItemId);
+                    response.SkippedWorkItems.Add(workItemReference.WorkItemReferenceId);
                     continue;
                 }
                 foreach (var doc in documents)
@@ -77,8 +77,8 @@ namespace DORBENO.Signature
                     doc.SignedBy = (doc.SignedBy + "," + userName).TrimStart(',');
                     signedDocuments.Add(doc);
                 }
-                signedWorkItems.Add(workItem);
-                response.SignedWorkItems.Add(workItem.WorkItemReferenceId);
+                signedWorkItems.Add(workItemReference);
+                response.SignedWorkItems.Add(workItemReference.WorkItemReferenceId);
             }
 
             _documentRepository.UpdateRangeAsync(signedDocuments);
@@ -111,7 +111,7 @@ namespace DORBENO.Signature
             IEUSignCP.SetUIMode(false);
             IEUSignCP.Initialize();
             IEUSignCP.SetRuntimeParameter("SaveSettings", 0);
-            IEUSignCP.SetRuntimeParameter("SignType", 1);
+            IEUSignCP.SetRuntimeParameter("SignType", EU_SIGN_TYPE_CADES_BES);
             IEUSignCP.SetUIMode(false);
             IEUSignCP.SetModeSettings(false);
             IEUSignCP.SetFileStoreSettings("", false, true, false, false, false, false, 3600);
@@ -236,7 +236,7 @@ namespace DORBENO.Signature
                             }
                             catch (IEUSignCP.EUSignCPException e)
                             {
-                                if (e.errorCode != 7)
+                                if (e.errorCode != EU_WARNING_END_OF_ENUM)
                                     throw e;
                                 else
                                     break;
@@ -263,7 +263,7 @@ namespace DORBENO.Signature
                 try
                 {
                     IEUSignCP.CtxGetOwnCertificate(pkContext,
-                            1, 1,
+                            1, EU_KEY_USAGE_DIGITAL_SIGNATURE,
                             out pkCertInfo, out pkSignCert);
                 }
                 catch (Exception)
@@ -274,7 +274,7 @@ namespace DORBENO.Signature
                 try
                 {
                     IEUSignCP.CtxGetOwnCertificate(pkContext,
-                            1, 16,
+                            1, EU_KEY_USAGE_KEY_AGREEMENT,
                             out pkCertInfo, out pkEnvelopCert);
                 }
                 catch (Exception)
@@ -386,11 +386,11 @@ namespace DORBENO.Signature
                         GetSignDataCAdESType(data) == EU_CADES_TYPE.ENVELOPED)
                 {
                     // Получить подержимое
-                    byte[]? _data = null;
-                    int result = IEUSignCP.CtxGetDataFromSignedData(context, data, out _data);
+                    byte[]? content = null;
+                    int result = IEUSignCP.CtxGetDataFromSignedData(context, data, out content);
                     if (result != EU_ERROR_NONE)
                         throw new SignatureException($"CtxGetDataFromSignedData error: {result}");
-                    data = _data;
+                    data = content;
                     VerifyData(EU_CADES_TYPE.ENVELOPED, signedData, data, signInfos);
                 }
                 return signInfos;
@@ -403,8 +403,8 @@ namespace DORBENO.Signature
         // Вспомагательная функция: перевод даты и времени из формата SYSTEMTIME в строку.
         private string DateToString(SYSTEMTIME time)
         {
-            DateTime date = new DateTime((int)time.wYear, (int)time.wMonth, (int)time.wDay,
-                                            (int)time.wHour, (int)time.wMinute, (int)time.wSecond);
+            DateTime date = new DateTime(time.wYear, time.wMonth, time.wDay,
+                                            time.wHour, time.wMinute, time.wSecond);
             return date.ToString("dd.MM.yyyy HH:mm:ss");
         }
         private byte[] SignPdf(byte[] pdfBytes, byte[] jksBytes, string jksPassword, string caIssuerCN)
@@ -414,7 +414,7 @@ namespace DORBENO.Signature
             // Створюємо CAdES-підпис
             byte[] cadesSignature = SignData(pdfBytes, true); // true = detached CAdES
 
-            var info = VerifyData(cadesSignature, pdfBytes);
+            var signInfos = VerifyData(cadesSignature, pdfBytes);
             // Завантажуємо PDF
             using var loadedDoc = new PdfLoadedDocument(new MemoryStream(pdfBytes));
             PdfLoadedPage page = (PdfLoadedPage)loadedDoc.Pages[loadedDoc.Pages.Count - 1];
@@ -449,46 +449,46 @@ namespace DORBENO.Signature
             // Установлюємо рівень корекції помилок
             barcode.ErrorCorrectionLevel = PdfErrorCorrectionLevel.Medium;
             // Устанавлиємо "спокійну" зону навколо штр. коду. її геометричні параметри.
-            PdfBarcodeQuietZones quit = new PdfBarcodeQuietZones();
-            quit.All = 4;
-            barcode.QuietZone = quit;
+            PdfBarcodeQuietZones quietZones = new PdfBarcodeQuietZones();
+            quietZones.All = 4;
+            barcode.QuietZone = quietZones;
             barcode.Size = new SizeF(50f, 50f);
 
-            foreach (var s in info)
+            foreach (var signInfo in signInfos)
             {
                 // Малюємо підпис на сторінці PDF
                 if (signedCount > 0)
                 {
-                    int v = signedCount % 2;
-                    x = 300 * (v);
-                    if (v == 0)
+                    int column = signedCount % 2;
+                    x = 300 * column;
+                    if (column == 0)
                         x = 20;
                     if (signedCount >= 2 && signedCount <= 3)
                         y += 50;
                     else if (signedCount >= 4 && signedCount <= 5)
                         y += 100;
                 }
-                if (s.timeInfo.timeAvail)
-                    graphics.DrawString((s.timeInfo.timeStamp ? "Time stamp(data):" : "Sign time:") + " " + DateToString(s.timeInfo.time),
+                if (signInfo.timeInfo.timeAvail)
+                    graphics.DrawString((signInfo.timeInfo.timeStamp ? "Time stamp(data):" : "Sign time:") + " " + DateToString(signInfo.timeInfo.time),
                         font, brush, new PointF(x, page.Size.Height - y));
-                if (s.timeInfo.signTimeStampAvail)
-                    graphics.DrawString("Time stamp(signature): " + DateToString(s.timeInfo.signTimeStamp),
+                if (signInfo.timeInfo.signTimeStampAvail)
+                    graphics.DrawString("Time stamp(signature): " + DateToString(signInfo.timeInfo.signTimeStamp),
                         font, brush, new PointF(x, page.Size.Height - y));
-                if (!s.timeInfo.timeAvail && !s.timeInfo.signTimeStampAvail)
+                if (!signInfo.timeInfo.timeAvail && !signInfo.timeInfo.signTimeStampAvail)
                     graphics.DrawString("Sign time: not available",
                         font, brush, new PointF(x, page.Size.Height - y));
                 y += 15;
-                graphics.DrawString("Issuer: " + s.signerInfo.issuerCN, font, brush,
+                graphics.DrawString("Issuer: " + signInfo.signerInfo.issuerCN, font, brush,
                     new PointF(x, page.Size.Height - y));
                 y += 15;
-                graphics.DrawString("Subject: " + s.signerInfo.subjCN, font, brush,
+                graphics.DrawString("Subject: " + signInfo.signerInfo.subjCN, font, brush,
                     new PointF(x, page.Size.Height - y));
                 y += 20;
 
-                paiv.uklatn.UkrainianLatin uKl = new paiv.uklatn.UkrainianLatin();
-                string issuerCN = uKl.Encode(s.signerInfo.issuerCN, paiv.uklatn.UkrainianLatin.Table.DSTU_9112_B);
-                string subjCN = uKl.Encode(s.signerInfo.subjCN, paiv.uklatn.UkrainianLatin.Table.DSTU_9112_B);
-                barcode.Text = $"Issuer:{issuerCN}; Subject:{subjCN}; Expired:{DateToString(s.signerInfo.certEndTime)}";
+                paiv.uklatn.UkrainianLatin ukrainianLatin = new paiv.uklatn.UkrainianLatin();
+                string issuerCN = ukrainianLatin.Encode(signInfo.signerInfo.issuerCN, paiv.uklatn.UkrainianLatin.Table.DSTU_9112_B);
+                string subjCN = ukrainianLatin.Encode(signInfo.signerInfo.subjCN, paiv.uklatn.UkrainianLatin.Table.DSTU_9112_B);
+                barcode.Text = $"Issuer:{issuerCN}; Subject:{subjCN}; Expired:{DateToString(signInfo.signerInfo.certEndTime)}";
                 barcode.Draw(page, new PointF(x + 210, page.Size.Height - y + 20));
             }
 
@@ -496,9 +496,7 @@ namespace DORBENO.Signature
             using var output = new MemoryStream();
             loadedDoc.Save(output);
 
-            byte[] signedPdf = output.ToArray();
-
-            return signedPdf;
+            return output.ToArray();
         }
         private int CountSignaturesOnPage(PdfLoadedDocument doc, PdfLoadedPage page)
         {
