@@ -61,7 +61,7 @@ namespace DORBENO.LdapClient
                     using (DirectorySearcher searcher = new DirectorySearcher(entry))
                     {
                         searcher.Filter = $"(&(objectClass=user)(objectCategory=person)({LdapAttributes.SAMAccountName}={EscapeLdapFilterValue(ldapLogInRequest.UserName)}))";
-                        string[] property =
+                        string[] propertiesToLoad =
                         {
                             LdapAttributes.GivenName,
                             LdapAttributes.SurName,
@@ -71,7 +71,7 @@ namespace DORBENO.LdapClient
                             LdapAttributes.MemberOf,
                             LdapAttributes.ObjectSid
                         };
-                        searcher.PropertiesToLoad.AddRange(property);
+                        searcher.PropertiesToLoad.AddRange(propertiesToLoad);
                         SearchResult searchResult = searcher.FindOne();
                         if (searchResult == null)
                         {
@@ -96,11 +96,11 @@ namespace DORBENO.LdapClient
                                 sid = new SecurityIdentifier(sidBytes, 0).ToString();
                             }
                         }
-                        LdapUserGroup[] userGroup = searchResult.Properties[LdapAttributes.MemberOf].Count > 0
+                        LdapUserGroup[] userGroups = searchResult.Properties[LdapAttributes.MemberOf].Count > 0
                             ? searchResult.Properties[LdapAttributes.MemberOf].Cast<string>().ToArray().Select(item => ParseUserGroups(item)).ToArray()
                             : (new[] { new LdapUserGroup() });
-                        _log.Information($"LdapLogIn data {givenName},{surName}, {displayName}, {userGroup}, {samAccountName}, {userPrincipalName}");
-                        ldapLogInResponse = new LdapLogInResponse(givenName, surName, displayName, userGroup, samAccountName, userPrincipalName, sid);
+                        _log.Information($"LdapLogIn data {givenName},{surName}, {displayName}, {userGroups}, {samAccountName}, {userPrincipalName}");
+                        ldapLogInResponse = new LdapLogInResponse(givenName, surName, displayName, userGroups, samAccountName, userPrincipalName, sid);
                     }
                 }
                 return ldapLogInResponse;
@@ -163,7 +163,7 @@ namespace DORBENO.LdapClient
         /// <returns>Hold user group attribute.</returns>
         private LdapUserGroup ParseUserGroups(string rawValue)
         {
-            LdapUserGroup _ldapUserGroup = new LdapUserGroup();
+            LdapUserGroup ldapUserGroup = new LdapUserGroup();
 
             string[] parts = rawValue.Split(',');
 
@@ -172,22 +172,22 @@ namespace DORBENO.LdapClient
                 if (part.StartsWith("CN=", StringComparison.OrdinalIgnoreCase))
                 {
                     string commonName = part.Split('=')[1];
-                    _ldapUserGroup.CommonNames = _ldapUserGroup.CommonNames == null ? new[] { commonName }
-                        : _ldapUserGroup.CommonNames.Append(commonName).ToArray();
+                    ldapUserGroup.CommonNames = ldapUserGroup.CommonNames == null ? new[] { commonName }
+                        : ldapUserGroup.CommonNames.Append(commonName).ToArray();
                 }
                 else if (part.StartsWith("OU=", StringComparison.OrdinalIgnoreCase))
                 {
                     string ou = part.Split('=')[1];
-                    _ldapUserGroup.OrganizationalUnits = _ldapUserGroup.OrganizationalUnits == null ? new[] { ou }
-                        : _ldapUserGroup.OrganizationalUnits.Append(ou).ToArray();
+                    ldapUserGroup.OrganizationalUnits = ldapUserGroup.OrganizationalUnits == null ? new[] { ou }
+                        : ldapUserGroup.OrganizationalUnits.Append(ou).ToArray();
                 }
                 else if (part.StartsWith("DC=", StringComparison.OrdinalIgnoreCase))
                 {
-                    _ldapUserGroup.Domain = string.IsNullOrEmpty(_ldapUserGroup.Domain) ? part.Split('=')[1]
-                        : $"{_ldapUserGroup.Domain}.{part.Split('=')[1]}";
+                    ldapUserGroup.Domain = string.IsNullOrEmpty(ldapUserGroup.Domain) ? part.Split('=')[1]
+                        : $"{ldapUserGroup.Domain}.{part.Split('=')[1]}";
                 }
             }
-            return _ldapUserGroup;
+            return ldapUserGroup;
         }
         #endregion
     }
