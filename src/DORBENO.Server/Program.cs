@@ -13,18 +13,18 @@ string strSfPdfLicense = "YOUR-SYNCFUSION-LICENSE-KEY";
 
 SyncfusionLicenseProvider.RegisterLicense(strSfPdfLicense);
 
-var Services = builder.Services;
+var services = builder.Services;
 
 Log.Logger = new LoggerConfiguration()
     .ReadFrom.Configuration(builder.Configuration)
     .CreateLogger();
-Services.AddSingleton(Log.Logger);
-Services.AddSerilog();
+services.AddSingleton(Log.Logger);
+services.AddSerilog();
 
-Services.Configure<ProcessAgent>(builder.Configuration.GetSection("ProcessAgent"));
-Services.AddHostedService<Worker>();
+services.Configure<ProcessAgent>(builder.Configuration.GetSection("ProcessAgent"));
+services.AddHostedService<Worker>();
 
-Services.RegisterDependencies(builder.Configuration);
+services.RegisterDependencies(builder.Configuration);
 
 var host = builder.Build();
 host.Run();

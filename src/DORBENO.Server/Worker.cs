@@ -97,7 +97,7 @@ namespace DORBENO.Server
                     JOIN ATEventDefinition ed on wir.EventID = ed.EventID
                     Where ed.server = @processAgent And ServerRequest = @serverRequest";
 
-            // Step 1: Fetch all required data in one go
+            // Fetch all required data in one go
             var workItemsToProcess = new List<EventModel>();
 
             await using (var connection = new SqlConnection(_connectionString))
@@ -301,7 +301,7 @@ namespace DORBENO.Server
                     JOIN ATQueue q on wir.QueueId = q.Id
                     Where ed.server = @processAgent AND pwir.ExpirationTime < GETUTCDATE()";
 
-            // Step 1: Fetch all required data in one go
+            // Fetch all required data in one go
             var workItemsToProcess = new List<EventModel>();
 
             await using (var connection = new SqlConnection(_connectionString))
@@ -342,7 +342,7 @@ namespace DORBENO.Server
             }
         }
 
-        private async Task ProcessPendingWorkItemAsync(EventModel expiredWorkIteModel)
+        private async Task ProcessPendingWorkItemAsync(EventModel expiredWorkItemModel)
         {
             List<ATTriggerDefinition> triggerDefinitions = new();
 
@@ -350,13 +350,13 @@ namespace DORBENO.Server
             await using (var connection = new SqlConnection(_connectionString))
             {
                 await connection.OpenAsync();
-                triggerDefinitions = DefinitionRepository.GetTriggerDefinitions(connection, expiredWorkIteModel.CurrentEventId, ATTriggerHook.OnExpireWorkItem);
+                triggerDefinitions = DefinitionRepository.GetTriggerDefinitions(connection, expiredWorkItemModel.CurrentEventId, ATTriggerHook.OnExpireWorkItem);
             }
 
             //Execute trigger actions which are set to trigger on expiry of the event
             foreach (var triggerDefinition in triggerDefinitions.Where(trigger => trigger.Hook == ATTriggerHook.OnExpireWorkItem))
             {
-                await HandleTriggerAction(triggerDefinition, expiredWorkIteModel.CurrentEventType, expiredWorkIteModel.CurrentEventId, expiredWorkIteModel.WorkItemId, expiredWorkIteModel.SourceUser, expiredWorkIteModel.QueueId ?? 0, expiredWorkIteModel.SourceQueueId ?? 0, expiredWorkIteModel.LastAction);
+                await HandleTriggerAction(triggerDefinition, expiredWorkItemModel.CurrentEventType, expiredWorkItemModel.CurrentEventId, expiredWorkItemModel.WorkItemId, expiredWorkItemModel.SourceUser, expiredWorkItemModel.QueueId ?? 0, expiredWorkItemModel.SourceQueueId ?? 0, expiredWorkItemModel.LastAction);
             }            
 
             //The expiry is handled once: the pending work item is done (as a user's forward deletes it)
@@ -364,7 +364,7 @@ namespace DORBENO.Server
             {
                 await connection.OpenAsync();
                 await using var command = new SqlCommand("DELETE FROM ATPendingWorkItemReference WHERE PendingWorkItemReferenceId IN (SELECT WorkItemReferenceId FROM ATWorkItemReference WHERE WorkItemId = @workItemId)", connection);
-                command.Parameters.AddWithValue("@workItemId", expiredWorkIteModel.WorkItemId);
+                command.Parameters.AddWithValue("@workItemId", expiredWorkItemModel.WorkItemId);
                 await command.ExecuteNonQueryAsync();
             }
         }
@@ -430,14 +430,12 @@ namespace DORBENO.Server
                         //Get a count of Timer records for the current event In Timer - if there are any then stop we only want to add one record
                         sqlStr = "Select count(1) as recCnt from ATWorkItemReference WHERE WorkItemId = @workItemId AND PendEventId = @eventId";
 
-                        var timerRecCnt = await GetRecordValueAsync(sqlStr, new Dictionary<string, object>
+                        timerCount = await GetRecordValueAsync(sqlStr, new Dictionary<string, object>
                         {
                             {"@workItemId", eventModel.WorkItemId},
                             {"@processId", eventModel.CurrentProcessId ?? 0},
                             {"@eventId", eventModel.CurrentEventId }
                         });
-
-                        timerCount = timerRecCnt; 
                     }                
 
                     if (timerCount == "0")
@@ -446,29 +444,29 @@ namespace DORBENO.Server
 
                         if (trackingDefinition.EnabledExternal)
                         {
-                            var externalTrackingDefinition = TrackingRepository.GetExternalTrackingData(connection, trackingDefinition.Id);
+                            var externalTrackingTemplates = TrackingRepository.GetExternalTrackingData(connection, trackingDefinition.Id);
 
-                            foreach (var externalTracking in externalTrackingDefinition)
+                            foreach (var externalTrackingTemplate in externalTrackingTemplates)
                             {
-                                using var externalConnection = new SqlConnection(externalTracking.ConnectionString);
+                                using var externalConnection = new SqlConnection(externalTrackingTemplate.ConnectionString);
 
-                                var tableName = externalTracking.ExternalTrackingDefinitions.First().DbTableName;
-                                var columnNames = externalTracking.ExternalTrackingDefinitions.Select(def => def.DbColumnName.Replace("[", "").Replace("]", "")).ToList();
+                                var tableName = externalTrackingTemplate.ExternalTrackingDefinitions.First().DbTableName;
+                                var columnNames = externalTrackingTemplate.ExternalTrackingDefinitions.Select(def => def.DbColumnName.Replace("[", "").Replace("]", "")).ToList();
                                 var insertSql = $"INSERT INTO {tableName} ({string.Join(", ", columnNames.Select(c => "[" + c + "]"))}) VALUES ({string.Join(", ", columnNames.Select(c => "@" + c))})";
 
                                 var command = new SqlCommand(insertSql, externalConnection);
 
-                                foreach (var externalTrackingExternalTrackingDefinition in externalTracking.ExternalTrackingDefinitions)
+                                foreach (var externalTrackingDefinition in externalTrackingTemplate.ExternalTrackingDefinitions)
                                 {
                                     var valueToProcess = string.Empty;
 
-                                    switch (externalTrackingExternalTrackingDefinition.SourceType)
+                                    switch (externalTrackingDefinition.SourceType)
                                     {
                                         case ATExternalTrackingSourceType.PDSystemValue:
                                             {
                                                 valueToProcess = await messageProcessor.ProcessMessage(new MessageModel
                                                 {
-                                                    Message = "{{" + externalTrackingExternalTrackingDefinition.SourceValue + "}}",
+                                                    Message = "{{" + externalTrackingDefinition.SourceValue + "}}",
                                                     WorkItemId = eventModel.WorkItemId,
                                                     SourceUser = eventModel.SourceUser,
                                                     SourceQueueId = eventModel.SourceQueueId ?? 0,
@@ -480,20 +478,20 @@ namespace DORBENO.Server
                                             }
                                         case ATExternalTrackingSourceType.FolderField:
                                             {
-                                                valueToProcess = FolderFieldRepository.GetFolderFieldInstanceValue(connection, eventModel.WorkItemId, externalTrackingExternalTrackingDefinition.SourceValue, eventModel.CurrentProcessId ?? 0);
+                                                valueToProcess = FolderFieldRepository.GetFolderFieldInstanceValue(connection, eventModel.WorkItemId, externalTrackingDefinition.SourceValue, eventModel.CurrentProcessId ?? 0);
                                                 break;
                                             }
                                         case ATExternalTrackingSourceType.TextEntry:
                                             {
-                                                valueToProcess = externalTrackingExternalTrackingDefinition.SourceValue;
+                                                valueToProcess = externalTrackingDefinition.SourceValue;
                                                 break;
                                             }
                                     }
 
                                     // Process the value based on the SQL data type
-                                    var parsedValue = ParseValueBySqlDbType(valueToProcess, externalTrackingExternalTrackingDefinition.DbDataType);
+                                    var parsedValue = ParseValueBySqlDbType(valueToProcess, externalTrackingDefinition.DbDataType);
 
-                                    var columnName = externalTrackingExternalTrackingDefinition.DbColumnName.Replace("[", "").Replace("]", "");
+                                    var columnName = externalTrackingDefinition.DbColumnName.Replace("[", "").Replace("]", "");
                                     command.Parameters.AddWithValue("@" + columnName, parsedValue);
                                 }
 
@@ -672,10 +670,10 @@ namespace DORBENO.Server
                 success = await emailProcessor.ProcessTrigger(connection, triggerDefinition.TriggerAction, 
                     workItemId, sourceUser, sourceQueueId, eventId, lastAction, knownQueueId);
             }
-            else if (triggerProcessor is MoveToEventTriggerProcessor moveToProcessor && isTargetEvent)
+            else if (triggerProcessor is MoveToEventTriggerProcessor moveToEventProcessor && isTargetEvent)
             {
                 var knownQueueId = Repository.GetQueueId(connection, eventId);
-                success = await moveToProcessor.ProcessTrigger(connection, triggerDefinition.TriggerAction, workItemId, knownQueueId);
+                success = await moveToEventProcessor.ProcessTrigger(connection, triggerDefinition.TriggerAction, workItemId, knownQueueId);
             }
             else
             {

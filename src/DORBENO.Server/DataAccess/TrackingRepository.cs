@@ -38,14 +38,11 @@ namespace DORBENO.Server.DataAccess
 
             DataRow row = dataSet.Tables[0].Rows[0];
            
-            int rowId;
-            bool rowEnableExternal;
-
             trackingDefinition = new TrackingDefinition
             {
-                Id = int.TryParse(row["Id"].ToString(), out rowId) ? rowId : 0,
+                Id = int.TryParse(row["Id"].ToString(), out var rowId) ? rowId : 0,
                 Message = row["Message"].ToString(),
-                EnabledExternal = bool.TryParse(row["EnableExternal"].ToString(), out rowEnableExternal) && rowEnableExternal
+                EnabledExternal = bool.TryParse(row["EnableExternal"].ToString(), out var rowEnableExternal) && rowEnableExternal
             };
 
             return trackingDefinition;
@@ -53,28 +50,28 @@ namespace DORBENO.Server.DataAccess
 
         internal static void InsertTrackingRecord(SqlConnection connection, int trackingDefinitionId, int workItemId, string lastAction, int sourceQueueId, string sourceUser, string buttonId,  string message)
         {
-            var updCommand = new SqlCommand(@$"
+            var insertCommand = new SqlCommand(@$"
             Insert Into ATTrackingRecord (TrackingDate, WorkItemId, UserName, TrackingDefinitionId, LastActionId, Message) 
             Values (@trackingDate, @workItemId,@userName, @trackingDefinitionId, @lastActionid, @message)", connection);
-            updCommand.Parameters.AddWithValue("@trackingDate",  DateTime.Now);
-            updCommand.Parameters.AddWithValue("@workItemId", workItemId);
+            insertCommand.Parameters.AddWithValue("@trackingDate",  DateTime.Now);
+            insertCommand.Parameters.AddWithValue("@workItemId", workItemId);
 
             if ((sourceQueueId > 0 || string.IsNullOrEmpty(lastAction)) && !string.IsNullOrEmpty(sourceUser))
-                updCommand.Parameters.AddWithValue("@userName", sourceUser);
+                insertCommand.Parameters.AddWithValue("@userName", sourceUser);
             else
-                updCommand.Parameters.AddWithValue("@userName", DBNull.Value);
+                insertCommand.Parameters.AddWithValue("@userName", DBNull.Value);
 
-            updCommand.Parameters.AddWithValue("@trackingDefinitionId", trackingDefinitionId);
+            insertCommand.Parameters.AddWithValue("@trackingDefinitionId", trackingDefinitionId);
 
             if (!string.IsNullOrEmpty(buttonId))         
-                 updCommand.Parameters.AddWithValue("@lastActionId", buttonId);
+                 insertCommand.Parameters.AddWithValue("@lastActionId", buttonId);
             else
-               updCommand.Parameters.AddWithValue("@lastActionId", DBNull.Value);
+               insertCommand.Parameters.AddWithValue("@lastActionId", DBNull.Value);
             
            
-            updCommand.Parameters.AddWithValue("@message", message);
+            insertCommand.Parameters.AddWithValue("@message", message);
 
-            updCommand.ExecuteNonQuery(); 
+            insertCommand.ExecuteNonQuery(); 
         }
    
         internal static List<ExternalTrackingTemplate> GetExternalTrackingData(SqlConnection connection, int trackingDefinitionId)

@@ -1,6 +1,7 @@
 using System.Data;
 using System.Diagnostics;
 using DORBENO.Core;
+using DORBENO.Core.Enums;
 using DORBENO.Core.Models.Processing;
 using Microsoft.Data.SqlClient;
 
@@ -53,7 +54,7 @@ public class CodeProcessor : EventProcessor
 
             await process.WaitForExitAsync();
 
-            var serverRequest = process.ExitCode == 0 ? 9 : 999;
+            var serverRequest = process.ExitCode == 0 ? (int)ServerRequest.ForwardExistingWorkItem : (int)ServerRequest.ErrorWorkItem;
 
             Sql =
                 "UPDATE ATWorkItemReference SET EventID = @nextEventId, ServerRequest = @serverRequest, ServerRequestParam = NULL, LastActionDate = @lastActionDate WHERE WorkItemID = @workItemId";

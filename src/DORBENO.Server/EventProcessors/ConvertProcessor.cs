@@ -1,4 +1,5 @@
 #nullable disable
+using DORBENO.Core.Enums;
 using DORBENO.Server.DataAccess;
 using DORBENO.Server.Models.DocumentConversion;
 using DORBENO.Server.Models.Export;
@@ -287,7 +288,7 @@ namespace DORBENO.Server.EventProcessors
                         {
                             cmd2.Parameters.AddWithValue("@eventId", eventData.NextEventId);
                             cmd2.Parameters.AddWithValue("@workItemId", eventData.WorkItemId);
-                            cmd2.Parameters.AddWithValue("@serverRequest", 9);
+                            cmd2.Parameters.AddWithValue("@serverRequest", (int)ServerRequest.ForwardExistingWorkItem);
                             cmd2.Parameters.AddWithValue("@lastActionDate", DateTime.Now);
                             await cmd2.ExecuteNonQueryAsync();
                         }
@@ -374,7 +375,7 @@ namespace DORBENO.Server.EventProcessors
             Microsoft.Data.SqlClient.SqlTransaction transaction,
             DORBENO.Core.Models.Processing.EventModel eventData)
         {
-            using (Microsoft.Data.SqlClient.SqlCommand cmd2 = new Microsoft.Data.SqlClient.SqlCommand(@"
+            using (Microsoft.Data.SqlClient.SqlCommand cmd = new Microsoft.Data.SqlClient.SqlCommand(@"
                     Update ATWorkItemReference 
                     SET EventID = @eventId,
                         PendEventId = 0, 
@@ -385,11 +386,11 @@ namespace DORBENO.Server.EventProcessors
                         LastActionDate = @lastActionDate
                     WHERE WorkItemID = @workItemId", sqlConnection, transaction))
             {
-                cmd2.Parameters.AddWithValue("@eventId", eventData.NextEventId);
-                cmd2.Parameters.AddWithValue("@workItemId", eventData.WorkItemId);
-                cmd2.Parameters.AddWithValue("@serverRequest", 9);
-                cmd2.Parameters.AddWithValue("@lastActionDate", DateTime.Now);
-                await cmd2.ExecuteNonQueryAsync();
+                cmd.Parameters.AddWithValue("@eventId", eventData.NextEventId);
+                cmd.Parameters.AddWithValue("@workItemId", eventData.WorkItemId);
+                cmd.Parameters.AddWithValue("@serverRequest", (int)ServerRequest.ForwardExistingWorkItem);
+                cmd.Parameters.AddWithValue("@lastActionDate", DateTime.Now);
+                await cmd.ExecuteNonQueryAsync();
             }
         }
     }

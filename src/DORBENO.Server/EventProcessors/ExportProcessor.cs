@@ -73,39 +73,39 @@ public class ExportProcessor(ILogger logger, IConfiguration configuration)
             var processName = dataSet.Tables[1].Rows[0]["ProcessName"].ToString()!;
             Logger.Debug("Process name for export: {ProcessName}", processName);
 
-            // 2. Fetch export templates and export definitions
+            // Fetch export templates and export definitions
             Logger.Debug("Retrieving export event templates for EventId: {EventId}", eventData.CurrentEventId);
             
             string queryTemplate = "Select TemplateId from ATExportEvent where EventId = @currentEventId";
             await using var cmdTemplate = new SqlCommand(queryTemplate, sqlConnection);
             cmdTemplate.Parameters.AddWithValue("@currentEventId", eventData.CurrentEventId);
             using var daTemplate = new SqlDataAdapter(cmdTemplate);
-            var dataTable = new DataSet();
-            daTemplate.Fill(dataTable);
+            var templateDataSet = new DataSet();
+            daTemplate.Fill(templateDataSet);
 
-            if (dataTable.Tables[0].Rows.Count == 0)
+            if (templateDataSet.Tables[0].Rows.Count == 0)
             {
                 await UpdateWorkItemReference(sqlConnection, eventData);
                 Logger.Warning("No export templates found for EventId: {EventId}, updating work item reference", eventData.CurrentEventId);
                 return true;
             }
 
-            var exportTemplates = new List<int>();
-            foreach (DataRow row in dataTable.Tables[0].Rows)
+            var exportTemplateIds = new List<int>();
+            foreach (DataRow row in templateDataSet.Tables[0].Rows)
             {
-                exportTemplates.Add(Convert.ToInt32(row["TemplateId"]));
+                exportTemplateIds.Add(Convert.ToInt32(row["TemplateId"]));
             }
             Logger.Information("Found {TemplateCount} export templates: [{Templates}]", 
-                exportTemplates.Count, string.Join(", ", exportTemplates));
+                exportTemplateIds.Count, string.Join(", ", exportTemplateIds));
 
             List<ATExportDefinition> exportDefinitions =
-                DefinitionRepository.GetExportDefinitions(sqlConnection, exportTemplates);
+                DefinitionRepository.GetExportDefinitions(sqlConnection, exportTemplateIds);
 
             if (exportDefinitions.Count == 0)
             {
                 await UpdateWorkItemReference(sqlConnection, eventData);
                 Logger.Warning("No export definitions found for templates: {Templates}, updating work item reference", 
-                    string.Join(", ", exportTemplates));
+                    string.Join(", ", exportTemplateIds));
                 return true;
             }
             
@@ -116,17 +116,17 @@ public class ExportProcessor(ILogger logger, IConfiguration configuration)
             Logger.Debug("Retrieving export locations for definition IDs: [{DefinitionIds}]", 
                 string.Join(", ", exportDefinitionIds));
             
-            string queryDefinitions = @"SELECT ExportDefinitionId, ATExportLocation.Name AS ExportLocation
+            string queryLocations = @"SELECT ExportDefinitionId, ATExportLocation.Name AS ExportLocation
                    FROM ATExportDefinition_ExportLocation
                    JOIN ATExportLocation ON ATExportDefinition_ExportLocation.ExportLocationId = ATExportLocation.Id
                    WHERE ExportDefinitionId IN (" + string.Join(", ", exportDefinitionIds) + ")";
 
-            await using var cmdDefinitions = new SqlCommand(queryDefinitions, sqlConnection);
-            using var daDefinitions = new SqlDataAdapter(cmdDefinitions);
-            var dataTableDefinitions = new DataSet();
-            daDefinitions.Fill(dataTableDefinitions);
+            await using var cmdLocations = new SqlCommand(queryLocations, sqlConnection);
+            using var daLocations = new SqlDataAdapter(cmdLocations);
+            var locationDataSet = new DataSet();
+            daLocations.Fill(locationDataSet);
 
-            if (dataTableDefinitions.Tables[0].Rows.Count == 0)
+            if (locationDataSet.Tables[0].Rows.Count == 0)
             {
                 await UpdateWorkItemReference(sqlConnection, eventData);
                 Logger.Warning("No export locations found for definitions: {DefinitionIds}, updating work item reference", 
@@ -134,9 +134,9 @@ public class ExportProcessor(ILogger logger, IConfiguration configuration)
                 return true;
             }
 
-            Logger.Debug("Found {LocationCount} export location mappings", dataTableDefinitions.Tables[0].Rows.Count);
+            Logger.Debug("Found {LocationCount} export location mappings", locationDataSet.Tables[0].Rows.Count);
 
-            foreach (DataRow row in dataTableDefinitions.Tables[0].Rows)
+            foreach (DataRow row in locationDataSet.Tables[0].Rows)
             {
                 var exportDefinitionId = (int)row["ExportDefinitionId"];
                 var exportLocation = row["ExportLocation"].ToString()!;
@@ -147,7 +147,7 @@ public class ExportProcessor(ILogger logger, IConfiguration configuration)
                     exportLocation, exportDefinitionId);
             }
 
-            // 3. Perform the export
+            // Perform the export
             var activeExportDefinitions = exportDefinitions.Where(ed => ed.ExportLocations.Count > 0).ToList();
             Logger.Information("Processing {ActiveDefinitionCount} export definitions with locations", activeExportDefinitions.Count);
             
@@ -212,7 +212,7 @@ public class ExportProcessor(ILogger logger, IConfiguration configuration)
 
     private static async Task UpdateWorkItemReference(SqlConnection sqlConnection, EventModel eventData)
     {
-        const string queryUpdate2 = """
+        const string queryUpdate = """
                                         Update ATWorkItemReference 
                                         SET EventID = @eventId,
                                             PendEventId = 0, 
@@ -224,11 +224,11 @@ public class ExportProcessor(ILogger logger, IConfiguration configuration)
                                         WHERE WorkItemID = @workItemId
                                     """;
 
-        await using var cmd2 = new SqlCommand(queryUpdate2, sqlConnection);
-        cmd2.Parameters.AddWithValue("@eventId", eventData.NextEventId);
-        cmd2.Parameters.AddWithValue("@workItemId", eventData.WorkItemId);
-        cmd2.Parameters.AddWithValue("@serverRequest", (int)serverRequestTypes.ServerRequestDecisionComplete);
-        cmd2.Parameters.AddWithValue("@lastActionDate", DateTime.Now);
-        await cmd2.ExecuteNonQueryAsync();
+        await using var cmd = new SqlCommand(queryUpdate, sqlConnection);
+        cmd.Parameters.AddWithValue("@eventId", eventData.NextEventId);
+        cmd.Parameters.AddWithValue("@workItemId", eventData.WorkItemId);
+        cmd.Parameters.AddWithValue("@serverRequest", (int)serverRequestTypes.ServerRequestDecisionComplete);
+        cmd.Parameters.AddWithValue("@lastActionDate", DateTime.Now);
+        await cmd.ExecuteNonQueryAsync();
     }
 }

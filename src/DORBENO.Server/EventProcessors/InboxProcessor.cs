@@ -68,10 +68,10 @@ public class InboxProcessor : EventProcessor
             }
             
             Logger.Debug("Found inbox assignment - Type: {AssignmentType}, Value: {AssignmentValue}", 
-                inboxAssignment.AtAssigmentType, inboxAssignment.AssigmentValue ?? "NULL");
+                inboxAssignment.AssignmentType, inboxAssignment.AssignmentValue ?? "NULL");
             
             // Process assignment based on type
-            switch (inboxAssignment.AtAssigmentType)
+            switch (inboxAssignment.AssignmentType)
             {
                 case ATAssignmentType.NoneSelected:
                     Logger.Debug("No assignment type selected, processing as queue event only");
@@ -80,40 +80,40 @@ public class InboxProcessor : EventProcessor
                     break;
                     
                 case ATAssignmentType.FolderField:
-                    Logger.Debug("Processing folder field assignment with field name: {FieldName}", inboxAssignment.AssigmentValue);
+                    Logger.Debug("Processing folder field assignment with field name: {FieldName}", inboxAssignment.AssignmentValue);
                     // Folder/field assignment
                     assignedTo = ProcessFolderFieldAssignment(sqlConnection, eventData.WorkItemId, 
-                        inboxAssignment.AssigmentValue!, eventData.CurrentProcessId.GetValueOrDefault());
+                        inboxAssignment.AssignmentValue!, eventData.CurrentProcessId.GetValueOrDefault());
                     Logger.Information("Folder field assignment result: {AssignedTo}", assignedTo ?? "NULL");
                     break;
                     
                 case ATAssignmentType.SystemVariable:
                     Logger.Debug("Processing system variable assignment with variable: {SystemVariable}", 
-                        inboxAssignment.AssigmentValue);
+                        inboxAssignment.AssignmentValue);
                     // System variable assignment (LastBy, LastAction, LastActionDate, EventCount)
                     assignedTo = ProcessSystemVariableAssignment(sqlConnection, eventData.WorkItemId, 
-                        inboxAssignment.AssigmentValue!);
+                        inboxAssignment.AssignmentValue!);
                     Logger.Information("System variable assignment result: {AssignedTo}", assignedTo ?? "NULL");
                     break;
                     
                 case ATAssignmentType.AssignedName:
                     Logger.Debug("Using direct name assignment");
                     // Direct name assignment
-                    assignedTo = inboxAssignment.AssigmentValue;
+                    assignedTo = inboxAssignment.AssignmentValue;
                     Logger.Information("Direct assignment result: {AssignedTo}", assignedTo);
                     break;
                     
                 default:
                     Logger.Error("Unknown assignment type: {AssignmentType}, WorkItemId: {WorkItemId}", 
-                        inboxAssignment.AtAssigmentType, eventData.WorkItemId);
+                        inboxAssignment.AssignmentType, eventData.WorkItemId);
                     return false;
             }
             
             // Allow processing without assignment (for ATAssignmentType.NoneSelected)
-            if (inboxAssignment.AtAssigmentType != ATAssignmentType.NoneSelected && string.IsNullOrWhiteSpace(assignedTo))
+            if (inboxAssignment.AssignmentType != ATAssignmentType.NoneSelected && string.IsNullOrWhiteSpace(assignedTo))
             {
                 Logger.Error("No assigned user determined for inbox assignment. WorkItemId: {WorkItemId}, AssignmentType: {AssignmentType}", 
-                    eventData.WorkItemId, inboxAssignment.AtAssigmentType);
+                    eventData.WorkItemId, inboxAssignment.AssignmentType);
                 return false;
             }
             
@@ -152,8 +152,8 @@ public class InboxProcessor : EventProcessor
         foreach (DataRow row in myDataSet.Tables[0].Rows)
         {
             inboxAssignment.EventId = (int)row[0];
-            inboxAssignment.AtAssigmentType = (ATAssignmentType)row[1];
-            inboxAssignment.AssigmentValue = row[2].ToString();
+            inboxAssignment.AssignmentType = (ATAssignmentType)row[1];
+            inboxAssignment.AssignmentValue = row[2].ToString();
         }
         
         Logger.Debug("Retrieved inbox assignment configuration successfully");
@@ -166,7 +166,7 @@ public class InboxProcessor : EventProcessor
         
         var parameters = new Dictionary<string, object>() { { "@fieldName", fieldName }, { "@processId", processId } };
         
-        // Step 1: Find field ID by field name and process ID
+        // Find field ID by field name and process ID
         var sqlQuery = "SELECT [FieldID] FROM [ATFieldDefinition] WHERE [FieldName] = @fieldName AND [ProcessID] = @processId";
         
         var fieldIdValue = Repository.GetRecordValue(connection, sqlQuery, parameters);
@@ -179,13 +179,13 @@ public class InboxProcessor : EventProcessor
         var fieldId = int.Parse(fieldIdValue);
         Logger.Debug("Found field definition with FieldId: {FieldId}", fieldId);
         
-        // Step 2: Get field data type
+        // Get field data type
         sqlQuery = "SELECT [DataType] FROM [ATFieldDefinition] WHERE [FieldName] = @fieldName AND [ProcessID] = @processId";
         
         var dataTypeValue = int.Parse(Repository.GetRecordValue(connection, sqlQuery, parameters));
         var dataType = (FieldInstanceType)Convert.ToByte(dataTypeValue);
         
-        // Step 3: Build field instance query based on data type
+        // Build field instance query based on data type
         switch (dataType)
         {
             case FieldInstanceType.String:
@@ -211,25 +211,25 @@ public class InboxProcessor : EventProcessor
             variableStringId, workItemId);
         
         // Convert the string enum reference to enum type
-        var enumVar = (ATUserSystemVariable)int.Parse(variableStringId);
-        Logger.Debug("Parsed system variable: {SystemVariable}", enumVar);
+        var systemVariable = (ATUserSystemVariable)int.Parse(variableStringId);
+        Logger.Debug("Parsed system variable: {SystemVariable}", systemVariable);
         
         string sqlQuery = String.Empty;
         
-        if (enumVar == ATUserSystemVariable.creator || enumVar == ATUserSystemVariable.lockedBy)
+        if (systemVariable == ATUserSystemVariable.creator || systemVariable == ATUserSystemVariable.lockedBy)
         {
-            sqlQuery = "SELECT [" + enumVar + "] FROM [ATWorkItem] WHERE [WorkItemID] = @workItemId";
+            sqlQuery = "SELECT [" + systemVariable + "] FROM [ATWorkItem] WHERE [WorkItemID] = @workItemId";
             Logger.Debug("Using ATWorkItem table for system variable lookup");
         }
-        else if (enumVar == ATUserSystemVariable.lastAction || enumVar == ATUserSystemVariable.sourceUser)
+        else if (systemVariable == ATUserSystemVariable.lastAction || systemVariable == ATUserSystemVariable.sourceUser)
         {
-            sqlQuery = "SELECT [" + enumVar + "] FROM [ATWorkItemReference] WHERE [WorkItemID] = @workItemId";
+            sqlQuery = "SELECT [" + systemVariable + "] FROM [ATWorkItemReference] WHERE [WorkItemID] = @workItemId";
             Logger.Debug("Using ATWorkItemReference table for system variable lookup");
         }
         else
         {
             Logger.Error("Unsupported system variable for assignment: {SystemVariable}, WorkItemId: {WorkItemId}", 
-                enumVar, workItemId);
+                systemVariable, workItemId);
             return null;
         }
         
@@ -239,7 +239,7 @@ public class InboxProcessor : EventProcessor
         Logger.Debug("Retrieved system variable raw value: {RawValue}", systemValue ?? "NULL");
         
         // Special case for LastAction variable: take content before first colon
-        if (!string.IsNullOrWhiteSpace(systemValue) && enumVar == ATUserSystemVariable.lastAction)
+        if (!string.IsNullOrWhiteSpace(systemValue) && systemVariable == ATUserSystemVariable.lastAction)
         {
             var colonIndex = systemValue.IndexOf(':');
             if (colonIndex > 0 && colonIndex < systemValue.Length - 1)

@@ -40,11 +40,11 @@ public class MailProcessor : EventProcessor
             
             Logger.Debug("Retrieving mail configuration for ProcessId: {ProcessId}, EventId: {EventId}", 
                 eventData.CurrentProcessId, eventData.CurrentEventId);
-            var mailTask = await _mailRepository.FindAsync(
+            var mailConfiguration = await _mailRepository.FindAsync(
                 atMail => atMail.ProcessId == eventData.CurrentProcessId
                           && atMail.EventId == eventData.CurrentEventId);
             
-            if (mailTask == null)
+            if (mailConfiguration == null)
             {
                 Logger.Warning("No mail configuration found for ProcessId: {ProcessId}, EventId: {EventId}", 
                     eventData.CurrentProcessId, eventData.CurrentEventId);
@@ -53,28 +53,28 @@ public class MailProcessor : EventProcessor
             
             Logger.Debug("Found mail configuration record");
             
-            var mailRecord = new MailTask
+            var mailTask = new MailTask
             {
-                ServerId = mailTask.ConnectionId!.Value,
-                Recipients = mailTask.Recipient.Split([';'], StringSplitOptions.RemoveEmptyEntries),
-                From = mailTask.From,
-                ReplyTo = mailTask.Reply,
-                CC = mailTask.Cc.Split([';'], StringSplitOptions.RemoveEmptyEntries),
-                BCC = mailTask.Bcc.Split([';'], StringSplitOptions.RemoveEmptyEntries),
-                Subject = mailTask.Subject,
-                Message = mailTask.Message,
-                Enabled = mailTask.Enable,
-                Priority = (MailPriority)Enum.Parse(typeof(MailPriority), mailTask.Priority.ToString())
+                ServerId = mailConfiguration.ConnectionId!.Value,
+                Recipients = mailConfiguration.Recipient.Split([';'], StringSplitOptions.RemoveEmptyEntries),
+                From = mailConfiguration.From,
+                ReplyTo = mailConfiguration.Reply,
+                CC = mailConfiguration.Cc.Split([';'], StringSplitOptions.RemoveEmptyEntries),
+                BCC = mailConfiguration.Bcc.Split([';'], StringSplitOptions.RemoveEmptyEntries),
+                Subject = mailConfiguration.Subject,
+                Message = mailConfiguration.Message,
+                Enabled = mailConfiguration.Enable,
+                Priority = (MailPriority)Enum.Parse(typeof(MailPriority), mailConfiguration.Priority.ToString())
             };
             
             Logger.Debug("Mail task configuration - ServerId: {ServerId}, Recipients: {RecipientCount}, From: {From}, Priority: {Priority}, Enabled: {Enabled}",
-                mailRecord.ServerId, mailRecord.Recipients?.Length ?? 0, mailRecord.From, mailRecord.Priority, mailRecord.Enabled);
+                mailTask.ServerId, mailTask.Recipients?.Length ?? 0, mailTask.From, mailTask.Priority, mailTask.Enabled);
             
             // Process message templates for dynamic content
             Logger.Debug("Processing message templates for Subject and Message");
-            mailRecord.Subject = await _msgProcessor.ProcessMessage(new MessageModel
+            mailTask.Subject = await _msgProcessor.ProcessMessage(new MessageModel
             {
-                Message = mailRecord.Subject,
+                Message = mailTask.Subject,
                 WorkItemId = eventData.WorkItemId,
                 SourceUser = eventData.SourceUser,
                 SourceQueueId = eventData.SourceQueueId ?? 0,
@@ -82,9 +82,9 @@ public class MailProcessor : EventProcessor
                 LastAction = eventData.LastAction,
             });
             
-            mailRecord.Message = await _msgProcessor.ProcessMessage(new MessageModel
+            mailTask.Message = await _msgProcessor.ProcessMessage(new MessageModel
             {
-                Message = mailRecord.Message,
+                Message = mailTask.Message,
                 WorkItemId = eventData.WorkItemId,
                 SourceUser = eventData.SourceUser,
                 SourceQueueId = eventData.SourceQueueId ?? 0,
@@ -95,7 +95,7 @@ public class MailProcessor : EventProcessor
 
             var recipientsValue = await _msgProcessor.ProcessMessage(new MessageModel
             {
-                Message = String.Join(";", mailRecord.Recipients),
+                Message = String.Join(";", mailTask.Recipients),
                 WorkItemId = eventData.WorkItemId,
                 SourceUser = eventData.SourceUser,
                 SourceQueueId = eventData.SourceQueueId ?? 0,
@@ -103,27 +103,27 @@ public class MailProcessor : EventProcessor
                 LastAction = eventData.LastAction,
             });
             
-            mailRecord.Recipients = recipientsValue
+            mailTask.Recipients = recipientsValue
                 .Split([';'], StringSplitOptions.RemoveEmptyEntries)
                 .Select(email => email.Trim())
                 .Where(email => IsValidEmail(email))
                 .ToArray();
             
             Logger.Debug("Processed message templates - Subject: {Subject}, MessageLength: {MessageLength}", 
-                mailRecord.Subject, mailRecord.Message?.Length ?? 0);
+                mailTask.Subject, mailTask.Message?.Length ?? 0);
 
-            if (mailRecord.Enabled)
+            if (mailTask.Enabled)
             {
                 Logger.Debug("Retrieving mail server configuration for ConnectionId: {ConnectionId}", 
-                    mailRecord.ServerId);
+                    mailTask.ServerId);
                 var server = await _connectionRepository.FindAsync(
-                    atConn => atConn.Id == mailRecord.ServerId
+                    atConn => atConn.Id == mailTask.ServerId
                 );
 
                 if (server == null)
                 {
                     Logger.Error("Mail server configuration not found for ConnectionId: {ConnectionId}, WorkItemId: {WorkItemId}", 
-                        mailRecord.ServerId, eventData.WorkItemId);
+                        mailTask.ServerId, eventData.WorkItemId);
                     return false;
                 }
                 
@@ -131,9 +131,9 @@ public class MailProcessor : EventProcessor
                     server.UserName, server.ConnectionString?.Length ?? 0);
                 
                 Logger.Information("Sending email for WorkItemId: {WorkItemId} to {RecipientCount} recipient(s)",
-                    eventData.WorkItemId, mailRecord.Recipients?.Length ?? 0);
+                    eventData.WorkItemId, mailTask.Recipients?.Length ?? 0);
                 
-                var mailSent = MailSender.SendEmail(mailRecord, server.ConnectionString, server.UserName, server.Password);
+                var mailSent = MailSender.SendEmail(mailTask, server.ConnectionString, server.UserName, server.Password);
 
                 if (mailSent)
                 {

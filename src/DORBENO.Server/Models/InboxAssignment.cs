@@ -5,6 +5,6 @@ namespace DORBENO.Server.Models;
 public class InboxAssignment
 {
     public int EventId { get; set; }
-    public ATAssignmentType AtAssigmentType { get; set; }
-    public string? AssigmentValue { get; set; }
+    public ATAssignmentType AssignmentType { get; set; }
+    public string? AssignmentValue { get; set; }
 }

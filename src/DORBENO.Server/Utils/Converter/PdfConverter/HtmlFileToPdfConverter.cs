@@ -15,7 +15,7 @@ public class HtmlFileToPdfConverter : IFileConverter
     /// </summary>
     private static readonly HashSet<string> Extensions = new(StringComparer.OrdinalIgnoreCase)
     {
-        "html".ToLowerInvariant()
+        "html"
     };
 
     /// <summary>

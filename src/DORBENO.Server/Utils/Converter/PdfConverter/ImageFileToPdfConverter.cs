@@ -8,9 +8,9 @@ public class ImageFileToPdfConverter : IFileConverter
 {
     private static readonly HashSet<string> Extensions = new(StringComparer.OrdinalIgnoreCase)
     {
-        "jpeg".ToLowerInvariant(),
-        "jpg".ToLowerInvariant(),
-        "png".ToLowerInvariant()
+        "jpeg",
+        "jpg",
+        "png"
     };
 
     public bool CanConvert(string sourceFileExtension, string targetFileExtension) =>

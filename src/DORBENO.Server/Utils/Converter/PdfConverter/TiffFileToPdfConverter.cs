@@ -8,8 +8,8 @@ public class TiffFileToPdfConverter : IFileConverter
 {
     private static readonly HashSet<string> Extensions = new(StringComparer.OrdinalIgnoreCase)
     {
-        "tif".ToLowerInvariant(),
-        "tiff".ToLowerInvariant()
+        "tif",
+        "tiff"
     };
 
     public bool CanConvert(string sourceFileExtension, string targetFileExtension) =>

@@ -8,8 +8,8 @@ public class WordFileToPdfConverter : IFileConverter
 {
     private static readonly HashSet<string> Extensions = new(StringComparer.OrdinalIgnoreCase)
     {
-        "doc".ToLowerInvariant(),
-        "docx".ToLowerInvariant()
+        "doc",
+        "docx"
     };
 
     public bool CanConvert(string sourceFileExtension, string targetFileExtension) =>

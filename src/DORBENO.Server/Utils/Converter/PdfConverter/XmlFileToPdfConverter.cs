@@ -11,7 +11,7 @@ public class XmlFileToPdfConverter : IFileConverter
 {
     private static readonly HashSet<string> Extensions = new(StringComparer.OrdinalIgnoreCase)
     {
-        "xml".ToLowerInvariant()
+        "xml"
     };
 
     public bool CanConvert(string sourceFileExtension, string targetFileExtension) =>

@@ -10,7 +10,7 @@ internal class HtmlFileToTiffConverter : IFileConverter
 {
 	private static readonly HashSet<string> Extensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
 	{
-		"html".ToLowerInvariant(),
+		"html",
 	};
 
 	public bool CanConvert(string sourceFileExtension, string targetFileExtension)
@@ -37,8 +37,7 @@ internal class HtmlFileToTiffConverter : IFileConverter
 			try
 			{
 				//	Create Tiff
-				var result = await TiffUtilities.CreateMultiPageTiffAsync(images, 200);
-				return result;
+				return await TiffUtilities.CreateMultiPageTiffAsync(images, 200);
 			}
 			finally
 			{

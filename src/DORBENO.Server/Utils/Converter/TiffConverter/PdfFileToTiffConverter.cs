@@ -10,7 +10,7 @@ internal class PdfFileToTiffConverter : IFileConverter
 {
     private static readonly HashSet<string> Extensions = new(StringComparer.OrdinalIgnoreCase)
     {
-        "pdf".ToLowerInvariant()
+        "pdf"
     };
 
     public bool CanConvert(string sourceFileExtension, string targetFileExtension) =>
@@ -69,8 +69,7 @@ public static class PdfToTiffConverter
                 if (bitmaps.Count == 0)
                     throw new InvalidOperationException("Failed to convert any PDF pages to images.");
 
-                var tiffBytes = await TiffUtilities.CreateMultiPageTiffAsync(bitmaps.ToArray(), dpi);
-                return tiffBytes;
+                return await TiffUtilities.CreateMultiPageTiffAsync(bitmaps.ToArray(), dpi);
             }
             finally
             {

@@ -9,8 +9,8 @@ internal class WordFileToTiffConverter : IFileConverter
 {
     private static readonly HashSet<string> Extensions = new(StringComparer.OrdinalIgnoreCase)
     {
-        "doc".ToLowerInvariant(),
-        "docx".ToLowerInvariant()
+        "doc",
+        "docx"
     };
 
     public bool CanConvert(string sourceFileExtension, string targetFileExtension) =>
