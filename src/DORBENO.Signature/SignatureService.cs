@@ -81,7 +81,7 @@ namespace DORBENO.Signature
                 response.SignedWorkItems.Add(workItemReference.WorkItemReferenceId);
             }
 
-            _documentRepository.UpdateRangeAsync(signedDocuments);
+            _documentRepository.UpdateRange(signedDocuments);
 
             if (signedWorkItems.Count == 0)
                 return new CodeResponse<SignatureResponseDTO>(Core.Enums.ResponseCode.OK, string.Empty, response);

@@ -9,11 +9,11 @@ namespace DORBENO.DatabaseAccess.Interfaces
         /// <summary>
         /// Saves DateTime value into an existing or a new <see cref="AtfieldInstanceDate"><c>AtfieldInstanceDate</c></see> record and returns true if successful.
         /// </summary>
-        /// <param name="fieldId"><see cref="AtfieldInstanceDate.OFieldId"><c>OFieldId</c></see> of the instance.</param>
-        /// <param name="workItemId"><see cref="AtfieldInstanceDate.OWorkItemId"><c>OWorkItemId</c></see> of the instance.</param>
-        /// <param name="newValue"><see cref="AtfieldInstanceDate.ODate"><c>ODate</c></see> of the instance.</param>
+        /// <param name="fieldId"><see cref="AtfieldInstanceDate.FieldId"><c>FieldId</c></see> of the instance.</param>
+        /// <param name="workItemId"><see cref="AtfieldInstanceDate.WorkItemId"><c>WorkItemId</c></see> of the instance.</param>
+        /// <param name="newValue"><see cref="AtfieldInstanceDate.FieldValue"><c>FieldValue</c></see> of the instance.</param>
         /// <remarks>
-        /// Both <see cref="AtfieldInstanceDate.OFieldId"><c>OFieldId</c></see> and <see cref="AtfieldInstanceDate.OWorkItemId"><c>OWorkItemId</c></see> are used to uniqualify the record,
+        /// Both <see cref="AtfieldInstanceDate.FieldId"><c>FieldId</c></see> and <see cref="AtfieldInstanceDate.WorkItemId"><c>WorkItemId</c></see> are used to uniqualify the record,
         /// therefore they are required parameters.
         /// </remarks>
         /// <returns>A boolean denoting that the operation has been successful</returns>

@@ -35,6 +35,6 @@ namespace DORBENO.DatabaseAccess.Interfaces
 
         Task SaveChangesAsync();
         
-        void UpdateRangeAsync(IEnumerable<T> entities);
+        void UpdateRange(IEnumerable<T> entities);
     }
 }

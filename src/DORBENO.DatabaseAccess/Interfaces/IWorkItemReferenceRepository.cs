@@ -94,9 +94,9 @@ namespace DORBENO.DatabaseAccess.Interfaces
         /// <summary>
         /// Deletes work items and all dependent records for the supplied work item IDs.
         /// </summary>
-        /// <param name="workItemIds">Work item IDs from AtworkItemReference.OWorkItemId.</param>
+        /// <param name="workItemIds">Work item IDs from AtworkItemReference.WorkItemId.</param>
         /// <param name="ct">Cancellation token.</param>
-        /// <returns>Number of work item entities attempted/deleted from Atwork_item.</returns>
+        /// <returns>Number of work item entities attempted/deleted from ATWorkItem.</returns>
         Task<int> DeleteWorkItemsAsync(IEnumerable<int> workItemIds, CancellationToken ct = default);
     }
 }

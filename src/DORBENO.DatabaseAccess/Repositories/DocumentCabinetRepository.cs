@@ -89,8 +89,8 @@ public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logg
             .Where(user => user.UserName == userName)
             .SelectMany(user => user.Parents)
             .SelectMany(parent => parent.Atrights)
-            .Where(right => right.ObjectType == 5
-                            && (right.AllowRights == 11 || right.AllowRights == 12))
+            .Where(right => right.ObjectType == (int)ObjectType.DocumentField
+                            && (right.AllowRights == (int)ATRightAllowRight.ViewDocField || right.AllowRights == (int)ATRightAllowRight.EditDocField))
             .Select(right => right.ObjectGuid);
         
         
@@ -176,7 +176,7 @@ public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logg
                         DefaultValue = templateDef.DefaultValue,
                         Display = templateDef.Display
                     })).ToArray()
-            }).FirstOrDefaultAsync(templateDef => templateDef.CabinetId == templateId);
+            }).FirstOrDefaultAsync(template => template.CabinetId == templateId);
     }
 
     public async Task CreateDocumentTemplate(CreateDocumentTemplateRequest request)
@@ -210,7 +210,7 @@ public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logg
                     FieldDataType = field.FieldType.ToString(),
                     FieldDataTypeId = (int)field.FieldType,
                     FieldSize = field.Size ?? 0,
-                    DefaultValue = field.DefaultValue?.ToString(),
+                    DefaultValue = field.DefaultValue,
                     Display = field.Display
                 };
                 _context.AtdocumentCabinetDefs.Add(atDocumentConfigDef);
@@ -271,12 +271,12 @@ public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logg
             var fieldsToAdd = requestFields
                 .Where(requestField => !existingFields.Any(existingField => existingField.FieldName == requestField.Name)).ToArray();
             
-            var fieldNamesToRemove = existingFields
+            var fieldsToRemove = existingFields
                 .Where(existingField => !requestFields.Any(requestField => requestField.Name == existingField.FieldName))
                 .ToList();
 
             _logger.Information("Identified {FieldsToAddCount} fields to add and {FieldsToRemoveCount} fields to remove for template: {TemplateId}", 
-                fieldsToAdd.Count(), fieldNamesToRemove.Count, request.TemplateId);
+                fieldsToAdd.Count(), fieldsToRemove.Count, request.TemplateId);
 
             var processedFields = new List<AtdocumentCabinetDef>();
 
@@ -304,9 +304,9 @@ public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logg
                 fieldsToAdd.Length, request.TemplateId);
 
             // Remove fields that are not in the request
-            _context.AtdocumentCabinetDefs.RemoveRange(fieldNamesToRemove);
+            _context.AtdocumentCabinetDefs.RemoveRange(fieldsToRemove);
             _logger.Information("Removed {FieldsToRemoveCount} fields from context for template: {TemplateId}", 
-                fieldNamesToRemove.Count, request.TemplateId);
+                fieldsToRemove.Count, request.TemplateId);
 
             _context.SaveChanges();
             _logger.Information("Saved changes to context for template: {TemplateId}", request.TemplateId);
@@ -320,13 +320,13 @@ public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logg
             var addColumnOperations = CreateAddColumnOperations(tableName, fieldsToAdd);
             migrationBuilder.Operations.AddRange(addColumnOperations);
 
-            var dropColumnOperations = CreateDropColumnOperations(tableName, fieldNamesToRemove.Select(field => field.FieldName).ToArray());
+            var dropColumnOperations = CreateDropColumnOperations(tableName, fieldsToRemove.Select(field => field.FieldName).ToArray());
             migrationBuilder.Operations.AddRange(dropColumnOperations);
 
-            var sqlGenerator = _context.GetService<IMigrationsSqlGenerator>()
+            var migrationCommands = _context.GetService<IMigrationsSqlGenerator>()
                 .Generate(migrationBuilder.Operations, _context.Model);
 
-            var sql = string.Join(" ", sqlGenerator.Select(c => c.CommandText));
+            var sql = string.Join(" ", migrationCommands.Select(c => c.CommandText));
             _logger.Information("Generated SQL query: {sql}", sql);
 
             _logger.Information("Executing SQL to update table: {TableName}", tableName);
@@ -378,10 +378,10 @@ public class DocumentCabinetRepository(GalveVik2015Context context, ILogger logg
         var addColumnOperations = CreateAddColumnOperations(tableName, fields);
         migrationBuilder.Operations.AddRange(addColumnOperations);
 
-        var sqlGenerator = _context.GetService<IMigrationsSqlGenerator>()
+        var migrationCommands = _context.GetService<IMigrationsSqlGenerator>()
             .Generate(migrationBuilder.Operations, _context.Model);
 
-        var sql = string.Join(" ", sqlGenerator.Select(c => c.CommandText));
+        var sql = string.Join(" ", migrationCommands.Select(c => c.CommandText));
         _logger.Information("Generated query: {sql}", sql);
 
         _logger.Information("Executing SQL to create table: {TableName}", tableName);

@@ -1,4 +1,5 @@
 using DORBENO.Core.Constants;
+using DORBENO.Core.Enums;
 using DORBENO.Core.Models.Request;
 using DORBENO.DatabaseAccess.Interfaces;
 using DORBENO.DatabaseAccess.FenvozoDataContext;
@@ -36,13 +37,11 @@ where d.WorkItemId = (select WorkItemId from ATWorkItemReference where WorkItemR
                 SQLStatement += "and d.ReviewStatusId in (" + string.Join(",", documentRequest.ReviewStatusIds) + ") ";
             }
 
-            var myDocList = await _context.Atdocuments
+            return await _context.Atdocuments
                 .FromSqlRaw(SQLStatement, new SqlParameter("@WorkItemReference", documentRequest.WorkItemReferenceId))
                 .Include(d => d.Cabinet).ThenInclude(c => c.AtdocumentCabinetDefs)
                 .OrderBy(d => d.DisplayOrder)  // add this just so it is consistent when viewing in the debugger.   the re-ordering still occurs.
                 .ToListAsync();
-
-            return myDocList;
         }
 
         public async Task<List<Dictionary<string, object>>> GetTemplateDataAsync(string tableName, List<string> fields, int[] documentIds)
@@ -327,7 +326,7 @@ where d.WorkItemId = (select WorkItemId from ATWorkItemReference where WorkItemR
         {
             // Mark document as deleted (i.e., the value 10 is the delete review status).
             var deletedStatus = await _context.AtdocumenctReviewStatuses
-                .FirstOrDefaultAsync(status => status.Id == 10);
+                .FirstOrDefaultAsync(status => status.Id == (int)ATDocumenctReviewStatus.Deleted);
 
             if (deletedStatus == null)
             {

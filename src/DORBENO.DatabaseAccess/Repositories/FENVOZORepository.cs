@@ -85,5 +85,5 @@ public class FENVOZORepository<T> : IIWSRepository<T> where T : class
     }
 
     public async Task SaveChangesAsync() => await _context.SaveChangesAsync();
-    public void UpdateRangeAsync(IEnumerable<T> entities) => _context.UpdateRange(entities);
+    public void UpdateRange(IEnumerable<T> entities) => _context.UpdateRange(entities);
 }

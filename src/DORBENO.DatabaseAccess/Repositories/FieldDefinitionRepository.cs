@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.ConstrainedExecution;
 using System.Threading.Tasks;
+using DORBENO.Core.Enums;
 using DORBENO.Core.Models.Request;
 using DORBENO.DatabaseAccess.FenvozoDataContext;
 using DORBENO.DatabaseAccess.FenvozoDataModels;
@@ -30,7 +31,7 @@ public class FieldDefinitionRepository: FENVOZORepository<AtfieldDefinition>, IF
         IQueryable<Guid> allowedFields = _dbContext.Atusers
             .Where(atUser => atUser.UserName == userName).SelectMany(atUser => atUser.Parents)
             .SelectMany(atParent => atParent.Atrights)
-            .Where(atRight => atRight.ObjectType == 4 && atRight.AllowRights == 1)
+            .Where(atRight => atRight.ObjectType == (int)ObjectType.FolderField && atRight.AllowRights == (int)ATRightAllowRight.ViewFolderField)
             .Select(atRight => atRight.ObjectGuid);
 
         int currentProcessId = await _dbContext.AtworkItemReferences
@@ -43,7 +44,7 @@ public class FieldDefinitionRepository: FENVOZORepository<AtfieldDefinition>, IF
             .Select(wiReference => wiReference.WorkItem.WorkItemId)
             .FirstOrDefaultAsync();
 
-        List<AtfieldDefinition> fieldsAndValues = await _dbContext.AtfieldDefinitions
+        return await _dbContext.AtfieldDefinitions
             .Include(field => field.AtfieldInstanceDates
                 .Where(fid => fid.WorkItemId == workItemId))
             .Include(field => field.AtfieldInstanceNumbers
@@ -56,8 +57,6 @@ public class FieldDefinitionRepository: FENVOZORepository<AtfieldDefinition>, IF
                          && fd.Display == true
                          && allowedFields.Contains(fd.ObjectId))
             .ToListAsync();
-
-        return fieldsAndValues;
     }
 
     public async Task<List<AtfieldDefinition>> ListFieldDefinitionsAndInstancesByWorkItemIdAndQueueIdAsync(
@@ -66,7 +65,7 @@ public class FieldDefinitionRepository: FENVOZORepository<AtfieldDefinition>, IF
         IQueryable<Guid> allowedFields = _dbContext.Atusers
             .Where(atUser => atUser.UserName == userName).SelectMany(atUser => atUser.Parents)
             .SelectMany(atParent => atParent.Atrights)
-            .Where(atRight => atRight.ObjectType == 4 && atRight.AllowRights == 1)
+            .Where(atRight => atRight.ObjectType == (int)ObjectType.FolderField && atRight.AllowRights == (int)ATRightAllowRight.ViewFolderField)
             .Select(atRight => atRight.ObjectGuid);
 
         int currentProcessId = await _dbContext.Atqueues
@@ -74,7 +73,7 @@ public class FieldDefinitionRepository: FENVOZORepository<AtfieldDefinition>, IF
             .Select(q => q.ProcessId)
             .FirstOrDefaultAsync();
 
-        List<AtfieldDefinition> fieldsAndValues = await _dbContext.AtfieldDefinitions
+        return await _dbContext.AtfieldDefinitions
             .Include(field => field.AtfieldInstanceDates
                 .Where(fid => workItemIds.Contains(fid.WorkItemId)))
             .Include(field => field.AtfieldInstanceNumbers
@@ -87,8 +86,6 @@ public class FieldDefinitionRepository: FENVOZORepository<AtfieldDefinition>, IF
                          && fd.Display == true
                          && allowedFields.Contains(fd.ObjectId))
             .ToListAsync();
-
-        return fieldsAndValues;
     }
 
     public async Task<int> UpdateFieldListOfValues(List<UpdateFolderFieldValueRequest> dateFields,

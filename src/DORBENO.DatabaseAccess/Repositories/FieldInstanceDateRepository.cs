@@ -22,21 +22,19 @@ public class FieldInstanceDateRepository: FENVOZORepository<AtfieldInstanceDate>
 
     public async Task<bool> UpdateOrInsertValueAsync(int fieldId, int workItemId, DateTime newValue)
     {
-        AtfieldInstanceDate tableToUpdate =
+        AtfieldInstanceDate fieldInstance =
             await _dbContext.AtfieldInstanceDates.FirstOrDefaultAsync(fis => fis.WorkItemId == workItemId && fis.FieldId == fieldId);
 
-        if (tableToUpdate == null)
+        if (fieldInstance == null)
         {
-            tableToUpdate = new AtfieldInstanceDate
+            fieldInstance = new AtfieldInstanceDate
                 { WorkItemId = workItemId, FieldId = fieldId, FieldValue = newValue };
-            _dbContext.AtfieldInstanceDates.Add(tableToUpdate);
-            int changesDateInsert = await _dbContext.SaveChangesAsync();
-            return changesDateInsert > 0;
+            _dbContext.AtfieldInstanceDates.Add(fieldInstance);
+            return await _dbContext.SaveChangesAsync() > 0;
         }
 
-        tableToUpdate.FieldValue = newValue;
-        int changes = await _dbContext.SaveChangesAsync();
-        return changes > 0;
+        fieldInstance.FieldValue = newValue;
+        return await _dbContext.SaveChangesAsync() > 0;
     }
     
 }

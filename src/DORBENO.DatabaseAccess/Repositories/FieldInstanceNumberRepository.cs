@@ -20,18 +20,18 @@ public class FieldInstanceNumberRepository: FENVOZORepository<AtfieldInstanceNum
     
     public async Task<bool> UpdateOrInsertValueAsync(int fieldId, int workItemId, decimal newValue)
     {
-        AtfieldInstanceNumber tableToUpdate =
+        AtfieldInstanceNumber fieldInstance =
             await _dbContext.AtfieldInstanceNumbers.FirstOrDefaultAsync(fis => fis.WorkItemId == workItemId && fis.FieldId == fieldId);
         
-        if (tableToUpdate == null)
+        if (fieldInstance == null)
         {
-            tableToUpdate = new AtfieldInstanceNumber
+            fieldInstance = new AtfieldInstanceNumber
                 { WorkItemId = workItemId, FieldId = fieldId, FieldValue = newValue };
-            _dbContext.AtfieldInstanceNumbers.Add(tableToUpdate);
+            _dbContext.AtfieldInstanceNumbers.Add(fieldInstance);
             return await _dbContext.SaveChangesAsync() > 0;
         }
         
-        tableToUpdate.FieldValue = newValue;
+        fieldInstance.FieldValue = newValue;
         return await _dbContext.SaveChangesAsync() > 0;
     }
 }

@@ -20,18 +20,18 @@ public class FieldInstanceOptionRepository: FENVOZORepository<AtfieldInstanceOpt
     
     public async Task<bool> UpdateOrInsertValueAsync(int fieldId, int workItemId, string newValue)
     {
-        AtfieldInstanceOption tableToUpdate =
+        AtfieldInstanceOption fieldInstance =
             await _dbContext.AtfieldInstanceOptions.FirstOrDefaultAsync(fis => fis.WorkItemId == workItemId && fis.FieldId == fieldId);
         
-        if (tableToUpdate == null)
+        if (fieldInstance == null)
         {
-            tableToUpdate = new AtfieldInstanceOption
+            fieldInstance = new AtfieldInstanceOption
                 { WorkItemId = workItemId, FieldId = fieldId, FieldValue = newValue };
-            _dbContext.AtfieldInstanceOptions.Add(tableToUpdate);
+            _dbContext.AtfieldInstanceOptions.Add(fieldInstance);
             return await _dbContext.SaveChangesAsync() > 0;
         }
         
-        tableToUpdate.FieldValue = newValue;
+        fieldInstance.FieldValue = newValue;
         return await _dbContext.SaveChangesAsync() > 0;
     }
 }

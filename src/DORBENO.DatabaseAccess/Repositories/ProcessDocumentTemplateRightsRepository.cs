@@ -1,3 +1,4 @@
+using DORBENO.Core.Enums;
 using DORBENO.Core.Models.Request.Process;
 using DORBENO.DatabaseAccess.Interfaces;
 using DORBENO.DatabaseAccess.FenvozoDataContext;
@@ -82,7 +83,7 @@ public partial class ProcessDocumentTemplateRightsRepository : FENVOZORepository
                 {
                     ProcessObjectId = req.ProcessId,
                     DocumentTemplateObjectid = req.DocumentTemplateTypeId,
-                    AllowRights = 10
+                    AllowRights = (int)ATRightAllowRight.ProcessUseTemplate
                 })
                 .ToList();
 

@@ -42,7 +42,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                 (from user in _fenvozoDataContext.Atusers.AsNoTracking()
                  from right in user.Parents.SelectMany(parent => parent.Atrights)
                  where user.UserName.ToLower() == userName.ToLower()
-                     && right.ObjectType == 1
+                     && right.ObjectType == (int)ObjectType.Process
                      && right.AllowRights == (int)ATRightAllowRight.UseProcess
                  select right.ObjectGuid)
                 .Distinct();
@@ -128,7 +128,7 @@ namespace DORBENO.DatabaseAccess.Repositories
             _logger.Information("Starting ListProcessesAllowedTemplates for ProcessId {ProcessId}", listProcessAllowedTemplatesRequest.ProcessId);
             var query = _fenvozoDataContext.AtprocessDefinitions.Where(process => process.ProcessId == listProcessAllowedTemplatesRequest.ProcessId)
                      .Include(process => process.DefaultDocTemplateNavigation)
-                     .Include(process => process.AtprocessDocumentTemplateRights.Where(right => right.AllowRights == 10))
+                     .Include(process => process.AtprocessDocumentTemplateRights.Where(right => right.AllowRights == (int)ATRightAllowRight.ProcessUseTemplate))
                      .ThenInclude(right => right.DocumentTemplateObject)
                      .Select(process => new AtprocessDefinition
                      {
@@ -136,7 +136,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                          ProcessName = process.ProcessName,
                          DefaultDocTemplate = process.DefaultDocTemplate,
                          AtprocessDocumentTemplateRights = process.AtprocessDocumentTemplateRights
-                             .Where(right => right.AllowRights == 10)
+                             .Where(right => right.AllowRights == (int)ATRightAllowRight.ProcessUseTemplate)
                              .Select(right => new AtprocessDocumentTemplateRight
                              {
                                  DocumentTemplateObjectid = right.DocumentTemplateObjectid,
@@ -150,8 +150,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                      });
 
             // Log the generated SQL query
-            string query1 = query.ToQueryString();
-            _logger.Information("Generated SQL query: {Query}", query1);
+            _logger.Information("Generated SQL query: {Query}", query.ToQueryString());
 
             AtprocessDefinition? processDefinition = await query.FirstOrDefaultAsync();
 

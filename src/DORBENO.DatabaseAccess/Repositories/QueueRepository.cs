@@ -55,8 +55,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                          });
 
             // Log the generated SQL query
-            string query1 = query.ToQueryString();
-            _logger.Information("Generated SQL query: {Query}", query1);
+            _logger.Information("Generated SQL query: {Query}", query.ToQueryString());
 
             var queueList = await query.ToListAsync();
 

@@ -128,10 +128,10 @@ namespace DORBENO.DatabaseAccess.Repositories
                             _logger.Information("Inserting right for ObjectId: {ObjectId}, ObjectType: {ObjectType}, AllowRight: {AllowRight}, GroupId: {GroupId}", item.ObjectId, item.ObjectType, item.AllowRight, item.GroupId);
                             _context.Atrights.Add(new Atright
                             {
-                                AllowRights = (int)item.AllowRight!,
-                                ObjectGuid = item.ObjectId!,
-                                ObjectType = (int)item.ObjectType!,
-                                UserGuid = item.GroupId!,
+                                AllowRights = (int)item.AllowRight,
+                                ObjectGuid = item.ObjectId,
+                                ObjectType = (int)item.ObjectType,
+                                UserGuid = item.GroupId,
                             });
                         }
                     }

@@ -123,7 +123,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                 _galveVik2015Context.AtworkItems.Add(newWorkItem);
                 _galveVik2015Context.SaveChanges();
 
-                AteventDefinition startEvent = _galveVik2015Context.AteventDefinitions.FirstOrDefault(eventDef => eventDef.ProcessId == createWorkItemRequest.ProcessId && eventDef.EventTypeId == 0)!;
+                AteventDefinition startEvent = _galveVik2015Context.AteventDefinitions.FirstOrDefault(eventDef => eventDef.ProcessId == createWorkItemRequest.ProcessId && eventDef.EventTypeId == (int)ATEventType.Start)!;
 
                 var newWorkItemReference = new AtworkItemReference
                 {
@@ -131,7 +131,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                     Expired = 0,
                     Status = 0,
                     EventId = startEvent.EventId,
-                    ServerRequest = 1,
+                    ServerRequest = (int)ServerRequest.NewWorkItem,
                     ServerRequestParam = createWorkItemRequest.ProcessId
                 };
                 _galveVik2015Context.AtworkItemReferences.Add(newWorkItemReference);
@@ -576,7 +576,7 @@ namespace DORBENO.DatabaseAccess.Repositories
             workItemReference.SourceQueueId = workItemReference.QueueId;
             workItemReference.QueueId = null;
             workItemReference.SourceUser = userName;
-            workItemReference.ServerRequest = 9;
+            workItemReference.ServerRequest = (int)ServerRequest.ForwardExistingWorkItem;
             workItemReference.ServerRequestParam = 0;
             workItemReference.LastAction = userName + ":" + forwardWorkItemRequest.ActionFromDropDown;
             workItemReference.LastActionDate = DateTime.Now;
@@ -617,7 +617,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                 workItemReference.QueueId = null;
                 workItemReference.Queue = null!;
                 workItemReference.SourceUser = userName;
-                workItemReference.ServerRequest = 9;
+                workItemReference.ServerRequest = (int)ServerRequest.ForwardExistingWorkItem;
                 workItemReference.ServerRequestParam = 0;
                 workItemReference.LastAction = userName + ":" + action;
                 workItemReference.LastActionDate = DateTime.Now;
@@ -668,16 +668,16 @@ namespace DORBENO.DatabaseAccess.Repositories
             ATEventType eventType,
             int processId)
         {
-            var startEvent = await _galveVik2015Context.AteventDefinitions.FirstOrDefaultAsync(ed => ed.EventTypeId == (int)eventType && ed.ProcessId == processId);
+            var eventDefinition = await _galveVik2015Context.AteventDefinitions.FirstOrDefaultAsync(ed => ed.EventTypeId == (int)eventType && ed.ProcessId == processId);
             var workItemToUpdate = await _galveVik2015Context.AtworkItems.FirstOrDefaultAsync(w => w.WorkItemId == workItemId);
             var workItemReference = await _galveVik2015Context.AtworkItemReferences.FirstOrDefaultAsync(w => w.WorkItemId == workItemId);
 
             workItemToUpdate.ProcessId = processId;
-            workItemReference.EventId = startEvent.EventId;
+            workItemReference.EventId = eventDefinition.EventId;
             workItemReference.QueueId = null;
             workItemReference.SourceQueueId = null;
             workItemReference.SourceUser = null;
-            workItemReference.ServerRequest = 9;
+            workItemReference.ServerRequest = (int)ServerRequest.ForwardExistingWorkItem;
             workItemReference.ServerRequestParam = null;
             workItemReference.LastActionDate = DateTime.Now;
 
@@ -695,7 +695,7 @@ namespace DORBENO.DatabaseAccess.Repositories
             workItemReference.QueueId = newQueue?.Id;
             workItemReference.SourceQueueId = null;
             workItemReference.SourceUser = null;
-            workItemReference.ServerRequest = 9;
+            workItemReference.ServerRequest = (int)ServerRequest.ForwardExistingWorkItem;
             workItemReference.ServerRequestParam = null;
             workItemReference.LastActionDate = DateTime.Now;
 
@@ -887,7 +887,7 @@ namespace DORBENO.DatabaseAccess.Repositories
                     wiIds,
                     ct);
 
-                await ExecuteUpdateInListAsyncString(
+                await ExecuteUpdateInStringListAsync(
                     _galveVik2015Context,
                     @"UPDATE r SET r.WORKITEM_ID = NULL
 FROM [dbo].[REDIRECT] r
@@ -970,7 +970,7 @@ WHERE p.WorkItemId IN ({0})",
         }
 
 
-        private static async Task<int> ExecuteUpdateInListAsyncString(
+        private static async Task<int> ExecuteUpdateInStringListAsync(
             DbContext db,
             string templateSqlWithPlaceholder,
             IEnumerable<string> values,

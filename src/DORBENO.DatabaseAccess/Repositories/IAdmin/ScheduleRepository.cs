@@ -1,3 +1,4 @@
+using DORBENO.Core.Enums.IAdmin;
 using Microsoft.EntityFrameworkCore;
 using DORBENO.DatabaseAccess.Interfaces.IAdmin;
 using DORBENO.DatabaseAccess.FenvozoDataModels;
@@ -74,9 +75,9 @@ namespace DORBENO.DatabaseAccess.Repositories.IAdmin
                 .FirstOrDefaultAsync(s => s.ScheduleId == scheduleId);
             if (schedule == null) return false;
 
-            schedule.StatusId = 2;
+            schedule.StatusId = (int)ScheduleStatus.Running;
             schedule.LastRun = DateTime.UtcNow;
-            schedule.StatusId = 3;
+            schedule.StatusId = (int)ScheduleStatus.Completed;
             schedule.UpdatedAt = DateTime.UtcNow;
             
             await _context.SaveChangesAsync();

@@ -32,7 +32,7 @@ namespace DORBENO.DatabaseAccess.Repositories.Importer
 
                     ProcessId = g.Key,
                     FieldName = f.FieldName,
-                    DataType = (int)f.DataType,
+                    DataType = f.DataType,
                     Id = f.FieldId
                 }).ToList());
         }

@@ -76,7 +76,7 @@ namespace DORBENO.DatabaseAccess.Repositories.Importer
                             Expired = 0,
                             Status = 0,
                             EventId = eventDefinition.EventId,
-                            ServerRequest = 1,
+                            ServerRequest = (int)ServerRequest.NewWorkItem,
                             ServerRequestParam = request.ProcessId
                         };
                         context.AtworkItemReferences.Add(workItemReference);
@@ -157,10 +157,10 @@ namespace DORBENO.DatabaseAccess.Repositories.Importer
 
                                 if (cabinet != null)
                                 {
-                                    var DocumentTableName = cabinet.CabinetName;
-                                    var DocumentId = documentEntities[request.Documents.IndexOf(document)].DocumentId;
+                                    var documentTemplateName = cabinet.CabinetName;
+                                    var documentId = documentEntities[request.Documents.IndexOf(document)].DocumentId;
 
-                                    await DocumentTemplateDefTableHelper.InsertRecordIntoTemplateTableAsync(DocumentTableName, DocumentId, document.DocumentFields ?? Enumerable.Empty<UpdateDocumentFieldRequest>(), context);
+                                    await DocumentTemplateDefTableHelper.InsertRecordIntoTemplateTableAsync(documentTemplateName, documentId, document.DocumentFields ?? Enumerable.Empty<UpdateDocumentFieldRequest>(), context);
                                 }
                             }
                         }
