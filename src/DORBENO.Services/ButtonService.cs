@@ -42,7 +42,7 @@ public class ButtonService : IButtonService
         }
         
         var eventDefinition = await _eventDefinitionRepository.FindAsync(atEvent => 
-                atEvent.EventId == queue.EventId && (atEvent.EventTypeId == 3 || atEvent.EventTypeId == 2), 
+                atEvent.EventId == queue.EventId && (atEvent.EventTypeId == (int)ATEventType.User || atEvent.EventTypeId == (int)ATEventType.Queue), 
             atEvent => atEvent.AtinboxEvents);
         if(eventDefinition == null)
         {
@@ -51,15 +51,15 @@ public class ButtonService : IButtonService
                 $"No event found matching the EventId {queue.EventId}");
         }
         
-        if (eventDefinition.EventTypeId == 2)
+        if (eventDefinition.EventTypeId == (int)ATEventType.Queue)
         {
             var allowedButtons = await _buttonRepository.GetButtonsAndRights(buttonRequest);
             
-            var response1 = allowedButtons.buttons.Select(button => new ButtonListItemDTO(button.ButtonName, button.ButtonValue, 
-                allowedButtons.acRights.Any(r => r.ObjectGuid == button.ObjectId && r.AllowRights == 22), 
+            var buttonListItems = allowedButtons.buttons.Select(button => new ButtonListItemDTO(button.ButtonName, button.ButtonValue, 
+                allowedButtons.acRights.Any(r => r.ObjectGuid == button.ObjectId && r.AllowRights == (int)ATRightAllowRight.ClickButton), 
                 button.ButtonIndex)).ToList();
         
-            return new CodeResponse<List<ButtonListItemDTO>>(ResponseCode.OK, data: response1);
+            return new CodeResponse<List<ButtonListItemDTO>>(ResponseCode.OK, data: buttonListItems);
         }
         
         

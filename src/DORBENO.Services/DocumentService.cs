@@ -74,11 +74,11 @@ public class DocumentService : IDocumentService
 
     public async Task<Response<List<DocumentListItemDTO>>> ListDocumentFields(DocumentsRequest documentRequest)
     {
-        var lockedByUserName = true;
+        var isLockedForUser = true;
 
         try
         {
-            lockedByUserName = await _workItemReferenceRepository.IsLockedForUserByWorkItemReferenceId(documentRequest.WorkItemReferenceId, documentRequest.UserName);
+            isLockedForUser = await _workItemReferenceRepository.IsLockedForUserByWorkItemReferenceId(documentRequest.WorkItemReferenceId, documentRequest.UserName);
         }
         catch (NotFoundException ex)
         {
@@ -86,7 +86,7 @@ public class DocumentService : IDocumentService
             throw;
         }
 
-        if (lockedByUserName)
+        if (isLockedForUser)
         {
             _logger.Error("User {UserName} is not allowed to view document fields values for WorkItemReferenceId {WorkItemReferenceId} because it is locked", documentRequest.UserName, documentRequest.WorkItemReferenceId);
             throw new InvalidOperationException($"User {documentRequest.UserName} is not allowed to view document fields values for WorkItemId {documentRequest.WorkItemReferenceId} because it is locked");
@@ -146,9 +146,9 @@ public class DocumentService : IDocumentService
 
         renameDocumentRequest.NewName += extension;
         
-        var lockedByUserName = await _workItemReferenceRepository.IsLockedForUserByWorkItemId(data.WorkItemId, userName);
+        var isLockedForUser = await _workItemReferenceRepository.IsLockedForUserByWorkItemId(data.WorkItemId, userName);
         
-        if(lockedByUserName) 
+        if(isLockedForUser) 
         {
             _logger.Error("User {UserName} is not allowed to edit document for WorkItemId {WorkItemId} because it is locked", userName, data.WorkItemId);
             return new CodeResponse<DocumentListItemDTO>(ResponseCode.Forbidden, $"User {userName} is not allowed to edit document for WorkItemId {data.WorkItemId} because it is locked", null);
@@ -187,9 +187,9 @@ public class DocumentService : IDocumentService
 
         var data = await _documentRepository.FindAsync(document => document.DocumentId == updateDocumentContentRequest.DocumentId);
 
-        var lockedByUserName = await _workItemReferenceRepository.IsLockedForUserByWorkItemId(data.WorkItemId, userName);
+        var isLockedForUser = await _workItemReferenceRepository.IsLockedForUserByWorkItemId(data.WorkItemId, userName);
 
-        if(lockedByUserName)
+        if(isLockedForUser)
         {
             _logger.Error("User {UserName} is not allowed to edit document for WorkItemId {WorkItemId} because it is locked", userName, data.WorkItemId);
             return new CodeResponse<DocumentListItemDTO>(ResponseCode.Forbidden, $"User {userName} is not allowed to edit document for WorkItemId {data.WorkItemId} because it is locked", null);
@@ -208,9 +208,9 @@ public class DocumentService : IDocumentService
     {
         var data = await _documentRepository.FindAsync(document => document.DocumentId == updateDocumentFieldListRequest.DocumentId, document => document.Cabinet);
 
-        var lockedByUserName = await _workItemReferenceRepository.IsLockedForUserByWorkItemId(data.WorkItemId, userName);
+        var isLockedForUser = await _workItemReferenceRepository.IsLockedForUserByWorkItemId(data.WorkItemId, userName);
 
-        if(lockedByUserName)
+        if(isLockedForUser)
         {
             _logger.Error("User {UserName} is not allowed to view document for WorkItemId {WorkItemId} because it is locked", userName, data.WorkItemId);
             throw new InvalidOperationException($"User {userName} is not allowed to view document for WorkItemId {data.WorkItemId} because it is locked");

@@ -68,7 +68,7 @@ namespace DORBENO.Services
 
             _logger.Information("Retrieving all rights for document fields");
             var rights = await _rightsRepository
-                .ListAsync(right => ((right.UserGuid == request.GroupId) && (right.ObjectType == 5)));
+                .ListAsync(right => ((right.UserGuid == request.GroupId) && (right.ObjectType == (int)Core.Enums.ObjectType.DocumentField)));
 
             _logger.Information("Retrieving all rights for document fields");
             var result = await _documentCabinetRepository
@@ -81,12 +81,12 @@ namespace DORBENO.Services
                     TemplateId = template.ObjectId,
                     TemplateName = template.CabinetName,
                     Fields = template.AtdocumentCabinetDefs
-                        .Select(cabintDef => new ProcessFieldPermissionsDTO(
-                            cabintDef.FieldId,
-                            cabintDef.ObjectId,
-                            cabintDef.FieldName,
-                            rights.Any(right => right.ObjectType == 5 && right.ObjectGuid == cabintDef.ObjectId && right.AllowRights == 11),
-                            rights.Any(right => right.ObjectType == 5 && right.ObjectGuid == cabintDef.ObjectId && right.AllowRights == 12)
+                        .Select(cabinetDef => new ProcessFieldPermissionsDTO(
+                            cabinetDef.FieldId,
+                            cabinetDef.ObjectId,
+                            cabinetDef.FieldName,
+                            rights.Any(right => right.ObjectType == (int)Core.Enums.ObjectType.DocumentField && right.ObjectGuid == cabinetDef.ObjectId && right.AllowRights == (int)Core.Enums.ATRightAllowRight.ViewDocField),
+                            rights.Any(right => right.ObjectType == (int)Core.Enums.ObjectType.DocumentField && right.ObjectGuid == cabinetDef.ObjectId && right.AllowRights == (int)Core.Enums.ATRightAllowRight.EditDocField)
                         )).ToArray()
                 })
                 .ToList();

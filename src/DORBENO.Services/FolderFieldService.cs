@@ -62,17 +62,17 @@ public class FolderFieldService(
         }
 
         // Get fields for this work item
-        List<AtfieldDefinition> newDataResponse = await _fieldDefinitionRepository
+        List<AtfieldDefinition> fieldDefinitions = await _fieldDefinitionRepository
             .ListFieldDefinitionsAndInstancesByWorkItemReferenceIdAsync(folderFieldRequest.WorkItemReferenceId,
                 folderFieldRequest.UserName);
         
         var allowedRightsToEditFields = await _rightsRepository.ListUserRelatedRights(folderFieldRequest.UserName, ObjectType.FolderField, ATRightAllowRight.ViewFolderField, ATRightAllowRight.EditFolderField);
         HashSet<Guid> allowedToEditFields = allowedRightsToEditFields
-            .Where(right => right.AllowRights == 2)
+            .Where(right => right.AllowRights == (int)ATRightAllowRight.EditFolderField)
             .Select(right => right.ObjectGuid)
             .ToHashSet();
 
-        FolderFieldItem[] fieldList = await Task.WhenAll(newDataResponse.Select(async fDefinition =>
+        FolderFieldItem[] fieldList = await Task.WhenAll(fieldDefinitions.Select(async fDefinition =>
         {
             int? fieldInstanceId =
                 fDefinition.DataType switch
@@ -81,7 +81,7 @@ public class FolderFieldService(
                     FieldDataType.Number => fDefinition.AtfieldInstanceNumbers.FirstOrDefault()?.FieldInstanceId,
                     FieldDataType.String => fDefinition.AtfieldInstanceStrings.FirstOrDefault()?.FieldInstanceId,
                     FieldDataType.Option => fDefinition.AtfieldInstanceOptions.FirstOrDefault()?.FieldInstanceId,
-                    _ => (int?)null
+                    _ => null
                 };
 
             string? fieldValue =
@@ -110,7 +110,7 @@ public class FolderFieldService(
                 FieldName = fDefinition.FieldName,
                 InstanceType = (FieldInstanceType)fDefinition.DataType,
                 FieldValue = fieldValue,
-                DataType = (int)fDefinition.DataType,
+                DataType = fDefinition.DataType,
                 Index = fDefinition.Index,
                 Alias = fDefinition.Alias,
                 InitialValue = fDefinition.DataType != FieldDataType.Option ? fDefinition.InitialValue : null,
@@ -140,11 +140,11 @@ public class FolderFieldService(
 
         var rightsToView = await _rightsRepository.ListUserRelatedRights(request.UserName, ObjectType.FolderField, ATRightAllowRight.ViewFolderField, ATRightAllowRight.EditFolderField);
         HashSet<Guid> allowedToViewFields = rightsToView
-            .Where(right => right.AllowRights == 1)
+            .Where(right => right.AllowRights == (int)ATRightAllowRight.ViewFolderField)
             .Select(right => right.ObjectGuid)
             .ToHashSet();
         HashSet<Guid> allowedToEditFields = rightsToView
-            .Where(right => right.AllowRights == 2)
+            .Where(right => right.AllowRights == (int)ATRightAllowRight.EditFolderField)
             .Select(right => right.ObjectGuid)
             .ToHashSet();
         
@@ -170,7 +170,7 @@ public class FolderFieldService(
                 FieldId = fieldDef.FieldId,
                 FieldInstanceId = 0,
                 FieldProcessId = fieldDef.ProcessId,
-                DataType = (int)fieldDef.DataType,
+                DataType = fieldDef.DataType,
                 InstanceType = (FieldInstanceType)fieldDef.DataType,
                 FieldName = fieldDef.FieldName,
                 FieldValue = string.Empty,

@@ -121,10 +121,10 @@ public class NoteService : INoteService
             {
                 Message = request.Note.Note,
                 WorkItemId = workItem.WorkItemId,
-                SourceUser = workItem.SourceUser?.ToString(),
+                SourceUser = workItem.SourceUser,
                 SourceQueueId = workItem.SourceQueueId ?? 0,
                 EventId = workItem.EventId ?? 0,
-                LastAction = workItem.LastAction?.ToString()
+                LastAction = workItem.LastAction
             });
             
             var note = new DatabaseAccess.FenvozoDataModels.Atnote

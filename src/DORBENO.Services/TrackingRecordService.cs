@@ -59,10 +59,10 @@ namespace DORBENO.Services
                 var queue = await _queueRepository.FindAsync(q => q.Id == workItemReference.QueueId);
 
                 // Retrieve the EventDefinition
-                var eventDform = queue == null ? null : await _eventDefinitionRepository.FindAsync(atEvent => atEvent.EventId == queue.EventId && (atEvent.EventTypeId == (int)ATEventType.User || atEvent.EventTypeId == (int)ATEventType.Queue),includeEntities: atEvent=>atEvent.AtinboxEvents);
+                var eventDefinition = queue == null ? null : await _eventDefinitionRepository.FindAsync(atEvent => atEvent.EventId == queue.EventId && (atEvent.EventTypeId == (int)ATEventType.User || atEvent.EventTypeId == (int)ATEventType.Queue),includeEntities: atEvent=>atEvent.AtinboxEvents);
 
                 // Rights validation
-                if (eventDform?.EventTypeId == (int)ATEventType.User)
+                if (eventDefinition?.EventTypeId == (int)ATEventType.User)
                 {
                     if (workItemReference.AssignedTo != null && !workItemReference.AssignedTo.Equals(trackingRecordRequest.UserName, StringComparison.CurrentCultureIgnoreCase))
                     {
@@ -70,7 +70,7 @@ namespace DORBENO.Services
                         return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.Unauthorized, $"User {trackingRecordRequest.UserName} is assigned to inbox {workItemReference.QueueId}");
                     }
                 }
-                else if (eventDform?.EventTypeId == (int)ATEventType.Queue)
+                else if (eventDefinition?.EventTypeId == (int)ATEventType.Queue)
                 {
                     var process = await _processRepository.FindAsync(process => process.ProcessId == workItemReference.WorkItem.ProcessId);
                     var rightList = await _rightsRepository.ListUserRelatedRights(trackingRecordRequest.UserName, ObjectType.Process, ATRightAllowRight.ViewTracking, new Guid[] { process.ObjectId });
@@ -83,7 +83,7 @@ namespace DORBENO.Services
                 }
                 else
                 {
-                    _logger.Warning("EventTypeId {EventTypeId} for Event {EventName} is not recognized", eventDform?.EventTypeId, eventDform?.EventName);
+                    _logger.Warning("EventTypeId {EventTypeId} for Event {EventName} is not recognized", eventDefinition?.EventTypeId, eventDefinition?.EventName);
                     return new CodeResponse<List<TrackingRecordListItemDTO>>(ResponseCode.BadRequest, "Event type is not recognized");
                 }
                   

@@ -42,7 +42,7 @@ public class WorkItemService : IWorkItemService
                            ITriggerDefinitionRepository triggerDefinitionRepository,
                            IValidator<CreateWorkItemRequest> createWorkItemRequestValidator,
                            IPendingWorkItemReferenceRepository pendingWorkItemReferenceRepository,
-                           IServiceProvider _serviceProvider,
+                           IServiceProvider serviceProvider,
                            ILogger logger)
     {
         _workItemReferenceRepository = workItemReferenceRepository;
@@ -56,7 +56,7 @@ public class WorkItemService : IWorkItemService
         _triggerDefinitionRepository = triggerDefinitionRepository;
         _createWorkItemRequestValidator = createWorkItemRequestValidator;
         _pendingWorkItemReferenceRepository = pendingWorkItemReferenceRepository;
-        this._serviceProvider = _serviceProvider;
+        _serviceProvider = serviceProvider;
         _logger = logger;
     }
 
@@ -167,12 +167,12 @@ public class WorkItemService : IWorkItemService
         // Check if the user is allow to create a new work item
         AtprocessDefinition process = await _processRepository.FindAsync(p => p.ProcessId == createWorkItemRequest.ProcessId,
                                                                                    p => p.AtfieldDefinitions);
-        List<Atright> userProcessReadRight = await _rightsRepository.ListUserRelatedRights(userName,
+        List<Atright> userCreateWorkItemRight = await _rightsRepository.ListUserRelatedRights(userName,
                                                                                            ObjectType.Process,
                                                                                            ATRightAllowRight.CreateWorkitem,
                                                                                            process.ObjectId);
 
-        if (userProcessReadRight.Count == 0)
+        if (userCreateWorkItemRight.Count == 0)
         {
             _logger.Error("User {UserName} is not allowed to add workitem",
                          userName);
@@ -314,10 +314,10 @@ public class WorkItemService : IWorkItemService
                 {
                     await emailProcessor.ProcessTrigger(trigger.TriggerAction,
                                                         workItem.WorkItemId,
-                                                        workItem.SourceUser?.ToString(),
+                                                        workItem.SourceUser,
                                                         workItem.SourceQueueId,
                                                         workItem.EventId,   
-                                                        workItem.LastAction?.ToString());
+                                                        workItem.LastAction);
                 }else
                 {
                     await (processor?.ProcessTrigger(trigger.TriggerAction,
@@ -357,10 +357,10 @@ public class WorkItemService : IWorkItemService
                 {
                     await emailProcessor.ProcessTrigger(trigger.TriggerAction,
                                                         workItemReference.WorkItemId,
-                                                        workItemReference.SourceUser?.ToString(),
+                                                        workItemReference.SourceUser,
                                                         workItemReference.SourceQueueId,
                                                         workItemReference.EventId,
-                                                        workItemReference.LastAction?.ToString());
+                                                        workItemReference.LastAction);
                 } 
                 else
                 {
@@ -449,22 +449,22 @@ public class WorkItemService : IWorkItemService
         {
             ATTriggerAction triggerAction = (ATTriggerAction)trigger.ActionId;
             ITriggerProcessor processor = _serviceProvider.GetKeyedService<ITriggerProcessor>(triggerAction);
-            bool isMailProccessed = false;
+            bool isTriggerProcessed = false;
             if(processor is EmailTriggerProcessor emailProcessor)
             {
-               isMailProccessed = await emailProcessor.ProcessTrigger(trigger.TriggerAction,
+               isTriggerProcessed = await emailProcessor.ProcessTrigger(trigger.TriggerAction,
                                                     workItemReference.WorkItemId,
-                                                   workItemReference.SourceUser?.ToString(),
+                                                   workItemReference.SourceUser,
                                                    workItemReference.SourceQueueId,
                                                    workItemReference.EventId,
-                                                   workItemReference.LastAction?.ToString());
+                                                   workItemReference.LastAction);
             }else
             {
 
-                isMailProccessed = await (processor?.ProcessTrigger(trigger.TriggerAction,
+                isTriggerProcessed = await (processor?.ProcessTrigger(trigger.TriggerAction,
                                                                    workItemReference.WorkItemId) ?? Task.FromResult(false));
             }
-            if (isMailProccessed)
+            if (isTriggerProcessed)
             {
                 if (triggerAction is ATTriggerAction.RunSqlQueryWithResultInFolderField or ATTriggerAction.SendToEvent)
                 {
@@ -481,14 +481,14 @@ public class WorkItemService : IWorkItemService
         }
 
         //Move to queue
-        AtworkItemReference forwardFromQueue = await _workItemReferenceRepository.ForwardWorkItemAsync(forwardWorkItemRequest,
+        AtworkItemReference forwardedWorkItemReference = await _workItemReferenceRepository.ForwardWorkItemAsync(forwardWorkItemRequest,
                                                                                                         userName);
 
         //Delete if Pending
         await _pendingWorkItemReferenceRepository.DeleteByWorkItemReferenceIdAsync(forwardWorkItemRequest.WorkItemReferenceId);
 
         //Return DTO
-        WorkItemListItemDTO workItemListItem = MapAtWorkItemReferenceDTO(forwardFromQueue);
+        WorkItemListItemDTO workItemListItem = MapAtWorkItemReferenceDTO(forwardedWorkItemReference);
 
         return new CodeResponse<WorkItemListItemDTO>(ResponseCode.OK,
                                                      null,
@@ -520,19 +520,19 @@ public class WorkItemService : IWorkItemService
             {
                 int? fieldInstanceId = fDefinition.DataType switch
                 {
-                    (int)FieldDataType.Date => fDefinition.AtfieldInstanceDates.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
-                    (int)FieldDataType.Number => fDefinition.AtfieldInstanceNumbers.FirstOrDefault(fin => fin.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
-                    (int)FieldDataType.String => fDefinition.AtfieldInstanceStrings.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
-                    (int)FieldDataType.Option => fDefinition.AtfieldInstanceOptions.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
+                    FieldDataType.Date => fDefinition.AtfieldInstanceDates.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
+                    FieldDataType.Number => fDefinition.AtfieldInstanceNumbers.FirstOrDefault(fin => fin.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
+                    FieldDataType.String => fDefinition.AtfieldInstanceStrings.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
+                    FieldDataType.Option => fDefinition.AtfieldInstanceOptions.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldInstanceId,
                     _ => null
                 };
 
                 string? fieldInstanceValue = fDefinition.DataType switch
                 {
-                    (int)FieldDataType.Date => fDefinition.AtfieldInstanceDates.FirstOrDefault(fis => fis.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
-                    (int)FieldDataType.Number => fDefinition.AtfieldInstanceNumbers.FirstOrDefault(fin => fin.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
-                    (int)FieldDataType.String => fDefinition.AtfieldInstanceStrings.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
-                    (int)FieldDataType.Option => fDefinition.AtfieldInstanceOptions.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
+                    FieldDataType.Date => fDefinition.AtfieldInstanceDates.FirstOrDefault(fis => fis.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
+                    FieldDataType.Number => fDefinition.AtfieldInstanceNumbers.FirstOrDefault(fin => fin.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
+                    FieldDataType.String => fDefinition.AtfieldInstanceStrings.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
+                    FieldDataType.Option => fDefinition.AtfieldInstanceOptions.FirstOrDefault(fid => fid.WorkItemId == workItemReference.WorkItem.WorkItemId)?.FieldValue.ToString(),
                     _ => null
                 };
 
@@ -543,7 +543,7 @@ public class WorkItemService : IWorkItemService
                     FieldProcessId = fDefinition.ProcessId,
                     DataType = fDefinition.DataType,
                     FieldName = fDefinition.FieldName,
-                    FieldValue = fieldInstanceValue ?? (fDefinition.DataType != (int)FieldDataType.Option ? fDefinition.InitialValue : string.Empty)
+                    FieldValue = fieldInstanceValue ?? (fDefinition.DataType != FieldDataType.Option ? fDefinition.InitialValue : string.Empty)
                 };
             }).ToArray()
         };
@@ -578,7 +578,7 @@ public class WorkItemService : IWorkItemService
                                                     FieldId = fiNumber.FieldId,
                                                     FieldInstanceId = fiNumber.FieldInstanceId,
                                                     FieldProcessId = fiNumber.Field.ProcessId,
-                                                    DataType = (int)fiNumber.Field.DataType,
+                                                    DataType = fiNumber.Field.DataType,
                                                     FieldName = fiNumber.Field.FieldName,
                                                     FieldValue = fiNumber.FieldValue.Value.ToString("G29", CultureInfo.InvariantCulture),
                                                 })
@@ -589,18 +589,18 @@ public class WorkItemService : IWorkItemService
                                                                             FieldInstanceId = fiString.FieldInstanceId,
                                                                             FieldProcessId = fiString.Field.ProcessId,
                                                                             FieldValue = fiString.FieldValue,
-                                                                            DataType = (int)fiString.Field.DataType,
+                                                                            DataType = fiString.Field.DataType,
                                                                             FieldName = fiString.Field.FieldName,
                                                                         }))
                                                .Union(workItemReference.WorkItem.AtfieldInstanceDates.Where(fInstance => fInstance.Field != null && fInstance.Field.Display)
-                                                                       .Select(fiString => new WorkItemFieldListDTO
+                                                                       .Select(fiDate => new WorkItemFieldListDTO
                                                                         {
-                                                                            FieldId = fiString.FieldId,
-                                                                            FieldInstanceId = fiString.FieldInstanceId,
-                                                                            FieldProcessId = fiString.Field.ProcessId,
-                                                                            FieldValue = fiString.FieldValue.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
-                                                                            DataType = (int)fiString.Field.DataType,
-                                                                            FieldName = fiString.Field.FieldName,
+                                                                            FieldId = fiDate.FieldId,
+                                                                            FieldInstanceId = fiDate.FieldInstanceId,
+                                                                            FieldProcessId = fiDate.Field.ProcessId,
+                                                                            FieldValue = fiDate.FieldValue.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                                                                            DataType = fiDate.Field.DataType,
+                                                                            FieldName = fiDate.Field.FieldName,
                                                                         }))
                                                
                                 ]

@@ -45,15 +45,15 @@ public class AssignFolderFieldValueFromQueryTriggerProcessor : ITriggerProcessor
         switch (fieldType)
         {
             case FieldInstanceType.Number:
-                if (!decimal.TryParse(value, out decimal iValue))
+                if (!decimal.TryParse(value, out decimal decimalValue))
                     return false;
-                return await fieldInstanceNumberRepository.UpdateOrInsertValueAsync(model.FieldId, workItemId, iValue);
+                return await fieldInstanceNumberRepository.UpdateOrInsertValueAsync(model.FieldId, workItemId, decimalValue);
             case FieldInstanceType.String:
                 return await fieldInstanceStringRepository.UpdateOrInsertValueAsync(model.FieldId, workItemId, value);
             case FieldInstanceType.Date:
-                if (!DateTime.TryParse(value, out DateTime dtValue))
+                if (!DateTime.TryParse(value, out DateTime dateValue))
                     return false;
-                return await fieldInstanceDateRepository.UpdateOrInsertValueAsync(model.FieldId, workItemId, dtValue);
+                return await fieldInstanceDateRepository.UpdateOrInsertValueAsync(model.FieldId, workItemId, dateValue);
             default:
                 return false;
         }

@@ -11,12 +11,12 @@ public static class MailSender
     public static bool SendEmail(MailTask mailTask, string host, string userName, string password)
     {
         // Check for port number in host name
-        string[] s1 = host.Split(':');
+        string[] hostParts = host.Split(':');
         int port = 25;
-        if (s1.Length > 1)
+        if (hostParts.Length > 1)
         {
-            host = s1[0];
-            _ = int.TryParse(s1[1], out port);
+            host = hostParts[0];
+            _ = int.TryParse(hostParts[1], out port);
         }
 
         using SmtpClient client = new SmtpClient(host, port)
@@ -27,7 +27,7 @@ public static class MailSender
             EnableSsl = true
         };
         MailAddress msgFrom = new MailAddress(mailTask.From);
-        MailAddress from = new MailAddress(mailTask.ReplyTo);
+        MailAddress replyTo = new MailAddress(mailTask.ReplyTo);
 
         foreach (string recipient in mailTask.Recipients)
         {
@@ -36,7 +36,7 @@ public static class MailSender
             using MailMessage msg = new MailMessage(msgFrom, to)
             {
                 Priority = mailTask.Priority,
-                ReplyToList = {from},
+                ReplyToList = {replyTo},
                 Subject = mailTask.Subject,
                 SubjectEncoding = System.Text.Encoding.UTF8,
                 Body = mailTask.Message,

@@ -199,7 +199,7 @@ public class MessageProcessor : IMessageProcessor
         {
             return new ExceptionNoteModel
             {
-                ExceptionNote = exceptionData.ExceptionReason?.ToString()
+                ExceptionNote = exceptionData.ExceptionReason
             };
         }
         return null;
@@ -257,7 +257,7 @@ public class MessageProcessor : IMessageProcessor
             {
                 Created = workItem.Created,
                 Creator = workItem.Creator,
-                LockedBy = workItem.LockedBy?.ToString(),
+                LockedBy = workItem.LockedBy,
                 Priority = workItem.Priority,
                 WorkItemName = workItem.WorkItemName,
                 ProcessId = workItem.ProcessId
@@ -316,19 +316,19 @@ public class MessageProcessor : IMessageProcessor
         if (workItemReference != null)
         {
 
-            WorkItemReference Info = new WorkItemReference();
+            WorkItemReference info = new WorkItemReference();
 
-            Info.WorkItemReferenceID = workItemReference.WorkItemReferenceId.ToString();
-            Info.ArrivalDate = workItemReference.ArrivalDate?.ToString();
+            info.WorkItemReferenceID = workItemReference.WorkItemReferenceId.ToString();
+            info.ArrivalDate = workItemReference.ArrivalDate?.ToString();
 
-            Info.AssignedTo = workItemReference.AssignedTo?.ToString();
-            Info.ExpirationTime = workItemReference.ExpirationTime?.ToString();
-            Info.Expired = workItemReference.Expired.ToString();
-            Info.QueueId = workItemReference.QueueId?.ToString();
-            Info.LastAction = workItemReference.LastAction?.ToString();
-            Info.Status = workItemReference.Status.ToString();
+            info.AssignedTo = workItemReference.AssignedTo;
+            info.ExpirationTime = workItemReference.ExpirationTime?.ToString();
+            info.Expired = workItemReference.Expired.ToString();
+            info.QueueId = workItemReference.QueueId?.ToString();
+            info.LastAction = workItemReference.LastAction;
+            info.Status = workItemReference.Status.ToString();
 
-            return Info;
+            return info;
         }
         return null;
     }
@@ -413,9 +413,9 @@ public class MessageProcessor : IMessageProcessor
 
             return new UserTemplateModel
             {
-                CreatorDisplayName = creatorUser != null ? creatorUser.DisplayName?.ToString() : noDataMessage,
-                SourceUserDisplayName = sourceUser != null ? sourceUser.DisplayName?.ToString() : noDataMessage,
-                LastActionUserDisplayName = lastActionUser != null ? lastActionUser.DisplayName?.ToString() : noDataMessage
+                CreatorDisplayName = creatorUser != null ? creatorUser.DisplayName : noDataMessage,
+                SourceUserDisplayName = sourceUser != null ? sourceUser.DisplayName : noDataMessage,
+                LastActionUserDisplayName = lastActionUser != null ? lastActionUser.DisplayName : noDataMessage
             };
         }
         return null;
@@ -615,7 +615,7 @@ public class MessageProcessor : IMessageProcessor
             return new EventMessageModel
             {
                 EventName = eventDefinition.EventName,
-                Server = eventDefinition.Server?.ToString(),
+                Server = eventDefinition.Server,
                 EventType = eventType.ShortName
             };
         }

@@ -34,7 +34,7 @@ namespace DORBENO.Services.IAdminServices
                     s.ScheduleType?.ScheduleTypeId ?? 0,
                     s.Status.StatusName,
                     s.LastRun,
-                    s.ScheduleType?.ScheduleTypeId == 2 && CronExpression.TryParse(s.RecurrenceExpression ?? string.Empty, out var cron) ? (cron.GetNextOccurrence(DateTime.UtcNow)) : null,
+                    s.ScheduleType?.ScheduleTypeId == (int)Core.Enums.IAdmin.Schedule.Recurring && CronExpression.TryParse(s.RecurrenceExpression ?? string.Empty, out var cron) ? (cron.GetNextOccurrence(DateTime.UtcNow)) : null,
                     s.LastRunStatus?.StatusName
                 )).ToList();
             return new CodeResponse<List<ScheduleListItemDTO>>(Core.Enums.ResponseCode.OK, null, schedules);
@@ -72,7 +72,7 @@ namespace DORBENO.Services.IAdminServices
                 s.ScheduleType?.ScheduleTypeId ?? 0,
                 s.Status.StatusName,
                 s.LastRun,
-                s.ScheduleType?.ScheduleTypeId == 2 && CronExpression.TryParse(s.RecurrenceExpression ?? string.Empty, out var cron) ? (cron.GetNextOccurrence(DateTime.UtcNow)) : null,
+                s.ScheduleType?.ScheduleTypeId == (int)Core.Enums.IAdmin.Schedule.Recurring && CronExpression.TryParse(s.RecurrenceExpression ?? string.Empty, out var cron) ? (cron.GetNextOccurrence(DateTime.UtcNow)) : null,
                 s.LastRunStatus?.StatusName,
                 tasks,
                 s.RecurrenceExpression,

@@ -117,7 +117,7 @@ namespace DORBENO.Services.IAdminServices
                     s.ScheduleTypeId,
                     s.Status?.StatusName,
                     s.LastRun,
-                    s.ScheduleTypeId == 2 ? (CronExpression.Parse(s.RecurrenceExpression).GetNextOccurrence(DateTime.UtcNow)) : null,
+                    s.ScheduleTypeId == (int)Core.Enums.IAdmin.Schedule.Recurring ? (CronExpression.Parse(s.RecurrenceExpression).GetNextOccurrence(DateTime.UtcNow)) : null,
                     s.LastRunStatus?.StatusName,
                     s.AtscheduledTasks.Select(t => new ScheduleTaskDTO(
                         t.TaskId,

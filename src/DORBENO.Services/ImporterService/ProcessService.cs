@@ -78,12 +78,12 @@ namespace DORBENO.Services.ImporterService
             }
             catch (Exception ex)
             {
-                LogCreationError(ex);
+                LogRetrievalError(ex);
                 throw;
             }
         }
 
-        private void LogCreationError(Exception ex)
+        private void LogRetrievalError(Exception ex)
         {
             using (Serilog.Context.LogContext.PushProperty("LogContext", "ProcessService"))
             {

@@ -18,7 +18,7 @@ namespace DORBENO.Services.Validators
             // Validate WorkItemReferenceId
             RuleFor(x => x.WorkItemReferenceId).GreaterThan(0)
                 .WithMessage("WorkItemReferenceId must be greater than 0.")
-                .Must(action => workItemReferenceRepository.AnyAsync(wiReference => wiReference.WorkItemReferenceId == action).Result)
+                .Must(workItemReferenceId => workItemReferenceRepository.AnyAsync(wiReference => wiReference.WorkItemReferenceId == workItemReferenceId).Result)
                 .WithMessage("WorkItemReferenceId does not exist in the ATWorkItemReference table.");
 
             // Validate NewWorkItemName

@@ -13,7 +13,7 @@ public class ForwardWorkItemRequestValidator : AbstractValidator<ForwardWorkItem
         RuleFor(x => x.WorkItemReferenceId)
             .GreaterThan(0)
             .WithMessage("WorkItemReferenceId must be greater than 0.")
-            .Must((WorkItemReferenceId) => workItemReferenceRepository.AnyAsync(wiReference => wiReference.WorkItemReferenceId == WorkItemReferenceId).Result)
+            .Must(workItemReferenceId => workItemReferenceRepository.AnyAsync(wiReference => wiReference.WorkItemReferenceId == workItemReferenceId).Result)
             .WithMessage("WorkItemReferenceId does not exist in the work item reference table.");
 
         RuleFor(x => x.ActionFromDropDown)

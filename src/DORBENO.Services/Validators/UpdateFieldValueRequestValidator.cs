@@ -23,8 +23,7 @@ public class UpdateFieldValueRequestValidator : AbstractValidator<UpdateFolderFi
 		{
 			if (!fieldInstanceId.HasValue)
 			{
-				bool value = fieldDefinitionRepository.AnyAsync(fd => fd.FieldId == request.FieldId).Result;
-				return value;
+				return fieldDefinitionRepository.AnyAsync(fd => fd.FieldId == request.FieldId).Result;
 			}
 			else
 			{

@@ -53,14 +53,14 @@ public class CreateScheduleRequestValidator : AbstractValidator<ScheduleCreateRe
         RuleFor(x => x.ScheduleTypeId)
             .GreaterThan(0).WithMessage("ScheduleTypeId must be a valid positive value.");
 
-        When(x => x.ScheduleTypeId == 1, () =>
+        When(x => x.ScheduleTypeId == (int)Core.Enums.IAdmin.Schedule.OneTime, () =>
         {
             RuleFor(x => x.RecurrenceExpression)
                 .Must(expr => string.IsNullOrWhiteSpace(expr))
                 .WithMessage("RecurrenceExpression must be empty for OneTime schedules.");
         });
 
-        When(x => x.ScheduleTypeId != 1, () =>
+        When(x => x.ScheduleTypeId != (int)Core.Enums.IAdmin.Schedule.OneTime, () =>
         {
             RuleFor(x => x.RecurrenceExpression)
                 .NotEmpty().WithMessage("RecurrenceExpression is required for recurring schedules.")

@@ -80,7 +80,7 @@ namespace DORBENO.Services.Validators.IAdmin.Schedule
                 .GreaterThan(0).WithMessage("ScheduleTypeId must be a valid positive value.");
 
             // Conditional Logic: if OneTime (ScheduleTypeId == 1), RecurrenceExpression MUST be empty
-            When(x => x.ScheduleTypeId == 1, () =>
+            When(x => x.ScheduleTypeId == (int)Core.Enums.IAdmin.Schedule.OneTime, () =>
             {
                 RuleFor(x => x.RecurrenceExpression)
                     .Must(expr => string.IsNullOrWhiteSpace(expr))
@@ -88,11 +88,11 @@ namespace DORBENO.Services.Validators.IAdmin.Schedule
             });
 
             // Conditional Logic: if not OneTime, RecurrenceExpression is required and must be parseable
-            When(x => x.ScheduleTypeId != 1, () =>
+            When(x => x.ScheduleTypeId != (int)Core.Enums.IAdmin.Schedule.OneTime, () =>
             {
                 RuleFor(x => x.RecurrenceExpression)
                     .NotEmpty().WithMessage("RecurrenceExpression is required for recurring schedules.")
-                    .Must(expr => CronExpression.TryParse(expr, out var cronObj))
+                    .Must(expr => CronExpression.TryParse(expr, out _))
                     .WithMessage("RecurrenceExpression must be parseable as a cron expression.");
             });
 
